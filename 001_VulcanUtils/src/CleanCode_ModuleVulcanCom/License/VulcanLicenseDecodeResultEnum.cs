@@ -1,0 +1,10 @@
+namespace Vulcan.License
+{
+    public enum VulcanLicenseDecodeResultEnum
+    {
+        OK,
+        EXPIRED,
+        INVALID,
+        NONE
+    }
+}

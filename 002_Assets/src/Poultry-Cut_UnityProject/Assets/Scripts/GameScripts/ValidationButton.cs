@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ValidationButton : MonoBehaviour
+{
+    public void OnPress()
+    {
+        GameManager.instance.ValidateCut();
+    }
+}

@@ -1,0 +1,7 @@
+namespace SeldeTro
+{
+    public class Versioning
+    {
+        public static string Version = "1.6";
+    }
+}

@@ -1,0 +1,6 @@
+namespace Torbebex.Falcon.RUNTIME
+{
+    public class Falcon
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Torbebex.Falcon.RUNTIME
+{
+	public class ShowOnlyAttribute : PropertyAttribute
+	{
+
+	}
+}
