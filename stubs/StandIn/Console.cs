@@ -1,0 +1,226 @@
+// Stand-in for the screen and the hands: reads one command a line and runs the engine's frames.
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace StandIn
+{
+    public static class Console
+    {
+        const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy;
+
+        /// <summary>Reads commands until quit, the end of the input, or Application.Quit.</summary>
+        public static void Run(TextReader input)
+        {
+            string line;
+            while (!Engine.QuitRequested && (line = input.ReadLine()) != null)
+            {
+                try
+                {
+                    if (!Execute(line.Trim()))
+                        break;
+                }
+                catch (Exception e)
+                {
+                    System.Console.WriteLine("! " + (e is TargetInvocationException t ? t.InnerException : e).Message);
+                }
+            }
+        }
+
+        /// <summary>Runs one command; false for quit.</summary>
+        public static bool Execute(string line)
+        {
+            string[] words = Split(line, 2);
+            string rest = words.Length > 1 ? words[1] : "";
+            switch (words[0])
+            {
+                case "":
+                    break;
+                case "quit":
+                    return false;
+                case "frames":
+                    Frames(int.Parse(rest));
+                    break;
+                case "wait":
+                    Frames((int)Math.Ceiling(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture) / Time.FrameStep - 1e-3));
+                    break;
+                case "tree":
+                    Tree(rest);
+                    break;
+                case "show":
+                    Show(Split(rest, 2));
+                    break;
+                case "call":
+                    Call(rest);
+                    break;
+                case "add":
+                {
+                    string[] a = Split(rest, 2);
+                    Find(a[0]).AddComponent(FindType(a[1]));
+                    break;
+                }
+                case "set":
+                {
+                    string[] a = Split(rest, 3);
+                    (Component c, string field) = Member(Find(a[0]), a[1]);
+                    FieldInfo f = c.GetType().GetField(field, Any);
+                    Type type = f?.FieldType ?? c.GetType().GetProperty(field, Any).PropertyType;
+                    c.Set(field, Convert(JToken.Parse(a[2]), type));
+                    break;
+                }
+                default:
+                    System.Console.WriteLine("! unknown command " + words[0]);
+                    break;
+            }
+            return true;
+        }
+
+        static void Frames(int count)
+        {
+            for (int i = 0; i < count && !Engine.QuitRequested; i++)
+                Engine.Frame();
+        }
+
+        // A word, or a "quoted" one; the last part is the rest of the line.
+        static string[] Split(string text, int parts)
+        {
+            var words = new System.Collections.Generic.List<string>();
+            text = text.Trim();
+            while (text.Length > 0 && words.Count < parts - 1)
+            {
+                int end = text[0] == '"' ? text.IndexOf('"', 1) : text.IndexOf(' ');
+                if (end < 0)
+                    break;
+                words.Add(text[0] == '"' ? text.Substring(1, end - 1) : text.Substring(0, end));
+                text = text.Substring(end + 1).Trim();
+            }
+            words.Add(text.Length > 1 && text[0] == '"' && text[text.Length - 1] == '"' ? text.Substring(1, text.Length - 2) : text);
+            return words.ToArray();
+        }
+
+        static GameObject Find(string path) => Engine.Resolve(path) ?? throw new ArgumentException("no object " + path);
+
+        static Type FindType(string name)
+            => AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes())
+                   .OrderBy(t => t.FullName == name ? 0 : 1).FirstOrDefault(t => t.FullName == name || t.Name == name)
+               ?? throw new ArgumentException("no type " + name);
+
+        static (Component, string) Member(GameObject go, string text)
+        {
+            int dot = text.LastIndexOf('.');
+            Type type = FindType(text.Substring(0, dot));
+            return (go.GetComponent(type) ?? throw new ArgumentException("no " + type.Name + " on " + go.name), text.Substring(dot + 1));
+        }
+
+        static object Convert(JToken token, Type type)
+        {
+            if (typeof(Object).IsAssignableFrom(type) && token.Type == JTokenType.String)
+            {
+                GameObject go = Find((string)token);
+                return type == typeof(GameObject) ? go : go.GetComponent(type);
+            }
+            return token.ToObject(type);
+        }
+
+        // call PATH Component.Method [args] on a scene object, or call Namespace.Type.Method [args] on a static.
+        static void Call(string text)
+        {
+            string[] a = Split(text, 3);
+            object target = null;
+            Type type;
+            string method;
+            string args;
+            GameObject go = a.Length > 1 && a[1].Contains('.') && !a[1].StartsWith("[") ? Engine.Resolve(a[0]) : null;
+            if (go != null)
+            {
+                Component c;
+                (c, method) = Member(go, a[1]);
+                target = c;
+                type = c.GetType();
+                args = a.Length > 2 ? a[2] : "";
+            }
+            else
+            {
+                string[] b = Split(text, 2);
+                int dot = b[0].LastIndexOf('.');
+                type = FindType(b[0].Substring(0, dot));
+                method = b[0].Substring(dot + 1);
+                args = b.Length > 1 ? b[1] : "";
+            }
+            JArray values = args.Length == 0 ? new JArray() : JArray.Parse(args);
+            MethodInfo m = type.GetMethods(Any).FirstOrDefault(x => x.Name == method && x.GetParameters().Length == values.Count)
+                           ?? throw new MissingMethodException(type.Name, method);
+            ParameterInfo[] parameters = m.GetParameters();
+            object result = m.Invoke(m.IsStatic ? null : target, values.Select((v, i) => Convert(v, parameters[i].ParameterType)).ToArray());
+            if (result is IEnumerator routine && target is MonoBehaviour mb)
+                mb.StartCoroutine(routine);
+            else if (m.ReturnType != typeof(void))
+                System.Console.WriteLine("=> " + Format(result));
+        }
+
+        static string Format(object value)
+        {
+            switch (value)
+            {
+                case null:
+                    return "null";
+                case Object o:
+                    return o ? o.name + " (" + o.GetType().Name + ")" : "null";
+                case string s:
+                    return "\"" + s + "\"";
+                case IEnumerable list:
+                    return "[" + string.Join(", ", list.Cast<object>().Select(Format)) + "]";
+                default:
+                    return value.ToString();
+            }
+        }
+
+        static void Tree(string path)
+        {
+            if (path.Length > 0)
+            {
+                Print(Find(path), 0);
+                return;
+            }
+            foreach (int scene in Engine.ScenesWithObjects().ToArray())
+            {
+                System.Console.WriteLine("Scene " + Engine.SceneName(scene));
+                foreach (GameObject root in Engine.Roots(scene))
+                    Print(root, 1);
+            }
+        }
+
+        // The name, whether it is active, its components and the text that each shows.
+        static void Print(GameObject go, int depth)
+        {
+            string components = string.Join(", ", go.m_Components.Skip(1).Select(c => c.GetType().Name + (c is Behaviour b && !b.enabled ? " (disabled)" : "")));
+            string texts = string.Concat(go.m_Components.Select(c => c.GetType().GetProperty("text", typeof(string)))
+                .Zip(go.m_Components, (p, c) => p == null ? "" : " \"" + p.GetValue(c) + "\""));
+            System.Console.WriteLine(new string(' ', depth * 2) + go.name + (go.activeSelf ? "" : " (inactive)")
+                                     + (components.Length > 0 ? " [" + components + "]" : "") + texts);
+            foreach (Transform child in go.transform)
+                Print(child.gameObject, depth + 1);
+        }
+
+        static void Show(string[] a)
+        {
+            GameObject go = Find(a[0]);
+            if (a.Length < 2 || a[1].Length == 0)
+            {
+                Print(go, 0);
+                System.Console.WriteLine("position " + go.transform.position + " rotation " + go.transform.eulerAngles + " scale " + go.transform.localScale
+                                         + " tag " + go.tag + " layer " + go.layer);
+                return;
+            }
+            Component c = go.GetComponent(FindType(a[1])) ?? throw new ArgumentException("no " + a[1] + " on " + go.name);
+            for (Type t = c.GetType(); t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    System.Console.WriteLine(f.Name + " = " + Format(f.GetValue(c)));
+        }
+    }
+}

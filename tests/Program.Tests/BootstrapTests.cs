@@ -1,0 +1,29 @@
+using System.Linq;
+using StandIn;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+    // The engine stand-in is one static player: the tests that run it share one collection.
+    [Collection("Engine")]
+    public class BootstrapTests
+    {
+        [Fact]
+        public void Bootstrap_LoadsTheRegisteredScenesAndSkipsTheOthers()
+        {
+            Host.Scenes.Register(false);
+            Engine.RegisterScene("PoultryCut", () => new GameObject("Cutting"));
+
+            UnityEngine.SceneManagement.SceneManager.LoadScene(Host.Scenes.Bootstrap);
+            Engine.Frame();
+            Engine.Frame();
+
+            var loaded = Enumerable.Range(0, UnityEngine.SceneManagement.SceneManager.sceneCount)
+                .Select(i => UnityEngine.SceneManagement.SceneManager.GetSceneAt(i).name);
+            Assert.Equal(new[] { "Bootstrap", "PoultryCut" }, loaded);
+            Assert.NotNull(GameObject.Find("Cutting"));
+            Assert.Same(Object.FindObjectOfType<global::SceneManager>(), global::SceneManager.instance);
+        }
+    }
+}
