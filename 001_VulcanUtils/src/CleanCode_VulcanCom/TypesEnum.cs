@@ -49,13 +49,17 @@ namespace Vulcan.Objects.Pedagogy
         FAILURE_TIME_OUT,
         FAILURE_FATAL,
         IN_PROGRESS,
-        TODO
+        TODO,
+        Completed,
+        FINISHED
     }
 
     public enum ExerciseTypeEnum
     {
         DEFAULT,
-        CUSTOM
+        CUSTOM,
+        Dpe,
+        CATEGORY
     }
 
     public enum ProgressionStatusEnum

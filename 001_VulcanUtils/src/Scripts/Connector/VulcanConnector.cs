@@ -24,7 +24,8 @@ public enum UserRoleEnum
 {
     LEARNER = 0,
     TRAINER,
-    ADMINISTRATOR
+    ADMINISTRATOR,
+    ROLE_SUPER_ADMIN
 }
 
 namespace Vulcan.Com

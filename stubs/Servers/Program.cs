@@ -1,0 +1,31 @@
+// Stand-in for the servers the program talks to: each is started by name and port, on 127.0.0.1.
+using System;
+using System.Threading;
+
+namespace Servers
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            if (args.Length < 2 || !int.TryParse(args[1], out int port))
+            {
+                Console.Error.WriteLine("usage: Servers vulcan PORT");
+                return 2;
+            }
+            HttpStandIn server;
+            switch (args[0])
+            {
+                case "vulcan":
+                    server = new VulcanServer(port);
+                    break;
+                default:
+                    Console.Error.WriteLine("unknown server " + args[0]);
+                    return 2;
+            }
+            Console.WriteLine(args[0] + " stand-in on " + server.Url);
+            Thread.Sleep(Timeout.Infinite);
+            return 0;
+        }
+    }
+}
