@@ -19,6 +19,8 @@ namespace Host
                 sceneManager.Set("m_UI", new List<string> { envi ? "EnViUI" : "VulcanUI" });
                 sceneManager.Set("m_Ninja", "Ninja");
             });
+            if (!envi)
+                Engine.RegisterScene(VulcanUIScene.Name, VulcanUIScene.Build);
         }
     }
 }

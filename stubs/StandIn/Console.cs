@@ -1,11 +1,14 @@
 // Stand-in for the screen and the hands: reads one command a line and runs the engine's frames.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
 namespace StandIn
@@ -13,6 +16,8 @@ namespace StandIn
     public static class Console
     {
         const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy;
+
+        static GameObject s_Hovered;
 
         /// <summary>Reads commands until quit, the end of the input, or Application.Quit.</summary>
         public static void Run(TextReader input)
@@ -58,6 +63,15 @@ namespace StandIn
                 case "call":
                     Call(rest);
                     break;
+                case "click":
+                    Click(Find(rest));
+                    break;
+                case "type":
+                {
+                    string[] a = Split(rest, 2);
+                    TypeInto(Find(a[0]), a.Length > 1 ? a[1] : "");
+                    break;
+                }
                 case "add":
                 {
                     string[] a = Split(rest, 2);
@@ -89,7 +103,7 @@ namespace StandIn
         // A word, or a "quoted" one; the last part is the rest of the line.
         static string[] Split(string text, int parts)
         {
-            var words = new System.Collections.Generic.List<string>();
+            var words = new List<string>();
             text = text.Trim();
             while (text.Length > 0 && words.Count < parts - 1)
             {
@@ -178,6 +192,84 @@ namespace StandIn
                 default:
                     return value.ToString();
             }
+        }
+
+        // The pointer moves onto the object (exit and enter), then presses and releases it, as the engine's input module does:
+        // down goes up the hierarchy to the first object that handles it, up to that object, click to the first object
+        // that handles it if it is still the same after the release.
+        static void Click(GameObject go)
+        {
+            if (!go.activeInHierarchy)
+                throw new ArgumentException(go.name + " is not active");
+            var data = new PointerEventData();
+            Hover(go, data);
+            GameObject pressed = Send<IPointerDownHandler>(Handler<IPointerDownHandler>(go), h => h.OnPointerDown(data)) ?? Handler<IPointerClickHandler>(go);
+            GameObject click = Handler<IPointerClickHandler>(go);
+            Send<IPointerUpHandler>(pressed, h => h.OnPointerUp(data));
+            if (click != null && Handler<IPointerClickHandler>(go) == click)
+                Send<IPointerClickHandler>(click, h => h.OnPointerClick(data));
+        }
+
+        // Exit from the object under the pointer and its parents, enter into the new one and its parents, up to their common parent.
+        static void Hover(GameObject go, PointerEventData data)
+        {
+            if (s_Hovered == go)
+                return;
+            List<GameObject> exited = Chain(s_Hovered), entered = Chain(go);
+            s_Hovered = go;
+            foreach (GameObject g in exited.TakeWhile(g => !entered.Contains(g)))
+                Send<IPointerExitHandler>(g, h => h.OnPointerExit(data));
+            foreach (GameObject g in entered.TakeWhile(g => !exited.Contains(g)))
+                Send<IPointerEnterHandler>(g, h => h.OnPointerEnter(data));
+        }
+
+        // The object and its parents.
+        static List<GameObject> Chain(GameObject go)
+        {
+            var chain = new List<GameObject>();
+            for (Transform t = go ? go.transform : null; t != null; t = t.parent)
+                chain.Add(t.gameObject);
+            return chain;
+        }
+
+        // The components of an object that receive an event: a Behaviour only while it is active and enabled.
+        static T[] Receivers<T>(GameObject go)
+            => go == null ? new T[0] : go.GetComponents<Component>().Where(c => c is T && (!(c is Behaviour b) || b.isActiveAndEnabled)).Cast<T>().ToArray();
+
+        static GameObject Handler<T>(GameObject go)
+        {
+            for (Transform t = go.transform; t != null; t = t.parent)
+                if (Receivers<T>(t.gameObject).Length > 0)
+                    return t.gameObject;
+            return null;
+        }
+
+        // Runs the event on each receiver; an exception is logged and the others still run. Returns the object if any received it.
+        static GameObject Send<T>(GameObject go, Action<T> run)
+        {
+            T[] receivers = Receivers<T>(go);
+            foreach (T receiver in receivers)
+            {
+                try
+                {
+                    run(receiver);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
+            return receivers.Length > 0 ? go : null;
+        }
+
+        // The text is typed into the field, then the edit ends.
+        static void TypeInto(GameObject go, string text)
+        {
+            InputField field = go.GetComponent<InputField>() ?? throw new ArgumentException("no InputField on " + go.name);
+            if (!field.isActiveAndEnabled || !field.interactable)
+                throw new ArgumentException(go.name + " is not active and interactable");
+            field.text = text;
+            field.onEndEdit?.Invoke(field.text);
         }
 
         static void Tree(string path)

@@ -112,8 +112,10 @@ namespace StandIn
         internal static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go != null)
-                go.transform.root.gameObject.m_SceneHandle = DontDestroyOnLoadScene;
+            if (go != null && go.transform.parent != null)
+                Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
+            else if (go != null)
+                go.m_SceneHandle = DontDestroyOnLoadScene;
         }
 
         /// <summary>Sets a field as a scene file would, private ones too.</summary>
@@ -331,13 +333,18 @@ namespace StandIn
 
         static GameObject CopyHierarchy(GameObject source, Dictionary<object, object> map)
         {
-            var copy = new GameObject(source.name) { tag = source.tag, layer = source.layer };
+            var copy = new GameObject(source.name, source.transform.GetType()) { tag = source.tag, layer = source.layer };
             copy.m_ActiveSelf = source.m_ActiveSelf;
+            copy.transform.localPosition = source.transform.localPosition;
+            copy.transform.localRotation = source.transform.localRotation;
+            copy.transform.localScale = source.transform.localScale;
             map[source] = copy;
             map[source.transform] = copy.transform;
             foreach (Component c in source.m_Components.Skip(1))
             {
                 Component added = copy.AddComponentInternal(c.GetType());
+                if (c is Behaviour b)
+                    ((Behaviour)added).m_Enabled = b.m_Enabled;
                 ComponentAdded(added);
                 map[c] = added;
             }

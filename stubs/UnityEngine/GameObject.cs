@@ -20,8 +20,8 @@ namespace UnityEngine
         {
             this.name = name;
             Engine.Register(this);
-            AddComponentInternal(typeof(Transform));
-            foreach (Type t in components)
+            AddComponentInternal(components.FirstOrDefault(typeof(Transform).IsAssignableFrom) ?? typeof(Transform));
+            foreach (Type t in components.Where(t => !typeof(Transform).IsAssignableFrom(t)))
                 AddComponent(t);
         }
 
@@ -55,6 +55,8 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
+            if (type == typeof(RectTransform))
+                return transform as RectTransform ?? RectTransform.Replace(this);
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
                 if (GetComponent(rc.m_Type0) == null && !rc.m_Type0.IsAbstract)
                     AddComponent(rc.m_Type0);

@@ -21,7 +21,7 @@ namespace Program.Tests
 
             var loaded = Enumerable.Range(0, UnityEngine.SceneManagement.SceneManager.sceneCount)
                 .Select(i => UnityEngine.SceneManagement.SceneManager.GetSceneAt(i).name);
-            Assert.Equal(new[] { "Bootstrap", "PoultryCut" }, loaded);
+            Assert.Equal(new[] { "Bootstrap", "PoultryCut", "VulcanUI" }, loaded);
             Assert.NotNull(GameObject.Find("Cutting"));
             Assert.Same(Object.FindObjectOfType<global::SceneManager>(), global::SceneManager.instance);
         }

@@ -186,7 +186,7 @@ public class DemoScript : MonoBehaviour
         l_DummyResult.duration = "120000";
         l_DummyResult.failureCode = "";
         l_DummyResult.score = "90";
-        l_DummyResult.status = ExerciseStatusEnum.INPROGRESS;
+        l_DummyResult.status = ExerciseStatusEnum.IN_PROGRESS;
         l_DummyResult.sensors = new List<ResultSensor>();
         foreach (Sensor l_SensorToBeAdded in VulcanManager.LearningPath.exercises[0].sensors)
         {

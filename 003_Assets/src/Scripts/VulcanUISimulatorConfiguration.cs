@@ -125,9 +125,9 @@ public class VulcanSimulatorConfiguration : MonoBehaviour
     {
         switch (pDifficulty)
         {
-            case DifficultyEnum.NOOB:
+            case DifficultyEnum.BEGINNER:
                 return m_BeginnerDifficultySprite;
-            case DifficultyEnum.TRAINED:
+            case DifficultyEnum.ADVANCED:
                 return m_AdvancedDifficultySprite;
             case DifficultyEnum.EXPERT:
                 return m_ExpertDifficultySprite;

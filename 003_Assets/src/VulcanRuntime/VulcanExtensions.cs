@@ -1,9 +1,4 @@
-#if (VULCAN_3_2_4_OR_NEWER && POST_PROCESSING_3_0_0_OR_NEWER)
-using System.Linq;
 using UnityEngine;
-using UnityEngine.Rendering.PostProcessing;
-using Vulcan.Main;
-using Vulcan.Library.PathUtils;
 using Vulcan.Objects.Pedagogy;
 
 public static class VulcanExtensions
@@ -71,4 +66,3 @@ public static class VulcanExtensions
         }
     }
 }
-#endif

@@ -12,7 +12,11 @@ namespace Quarevo.Localization
     public enum Language
     {
         en,
-        fr
+        fr,
+        ENG = en,
+        English = en,
+        FR = fr,
+        French = fr
     }
     public class Localization : MonoBehaviour
 	{

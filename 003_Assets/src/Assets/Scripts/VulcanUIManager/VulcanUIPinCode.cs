@@ -148,14 +148,14 @@ public class VulcanUIPinCode : MonoBehaviour
         VulcanUIManager.ToggleColliders(m_DisabledBoxColliders);
         onResetClick();
 
-        if(VulcanManager.LearningPath.pathType == LearningPathExercisesOrderEnum.ChosenByTrainee)
+        if(VulcanManager.LearningPath.pathType == LearningPathExercisesOrderEnum.FREE)
         {
             if(VulcanUIManager.Instance.GetUseDomains())
                 VulcanUIManager.Instance.showPanel(VulcanUIManager.Instance.m_MachinesPanel);
             else
                 VulcanUIManager.Instance.showPanel(VulcanUIManager.Instance.m_ModulesPanel);
         }
-        else if(VulcanManager.LearningPath.pathType == LearningPathExercisesOrderEnum.ImposedBySupervisor)
+        else if(VulcanManager.LearningPath.pathType == LearningPathExercisesOrderEnum.IMPOSED)
         {
             VulcanUIManager.Instance.showPanel(VulcanUIManager.Instance.m_ImposedLearningPathPanel);
         }

@@ -37,19 +37,19 @@ public class VulcanUIResultsManager : MonoBehaviour
         if(m_lastResult != null)
         {
             if(m_lastResult.aborted)
-                return ExerciseStatusEnum.Aborted;
+                return ExerciseStatusEnum.FAILURE_ABORTED;
             else if(m_lastResult.fatalErrorKey != string.Empty)
-                return ExerciseStatusEnum.Fatal;
+                return ExerciseStatusEnum.FAILURE_FATAL;
             else if(pScore >= VulcanManager.RunningExercise.successThreshold && m_lastResult.fatalErrorKey == string.Empty)
-                return ExerciseStatusEnum.Success;
+                return ExerciseStatusEnum.SUCCEED;
             else
-                return ExerciseStatusEnum.Failed;
+                return ExerciseStatusEnum.FAILED;
 
         }
         else
         {
             Debug.LogError("Could not establish a result status because last result is null");
-            return ExerciseStatusEnum.Failed;
+            return ExerciseStatusEnum.FAILED;
         }
     }
 
@@ -191,11 +191,11 @@ public class VulcanUIResultsManager : MonoBehaviour
         float lGlobalScore = Mathf.Round(ComputeGlobalScore());
         m_ResultStatus = EstablishResultStatus(lGlobalScore);
 
-        if(m_ResultStatus == ExerciseStatusEnum.Success && VulcanManager.LearningPath.pathType == LearningPathExercisesOrderEnum.ImposedBySupervisor)
+        if(m_ResultStatus == ExerciseStatusEnum.SUCCEED && VulcanManager.LearningPath.pathType == LearningPathExercisesOrderEnum.IMPOSED)
             m_RetryButton.SetActive(false);
 
-        m_ResultScore.text = (m_ResultStatus == ExerciseStatusEnum.Success) ? Localization.GetValue("SUCCESS") : Localization.GetValue("FAILURE");
-        m_ResultKey.m_Key = (m_ResultStatus == ExerciseStatusEnum.Success) ? "SUCCESS" : "FAILURE";
+        m_ResultScore.text = (m_ResultStatus == ExerciseStatusEnum.SUCCEED) ? Localization.GetValue("SUCCESS") : Localization.GetValue("FAILURE");
+        m_ResultKey.m_Key = (m_ResultStatus == ExerciseStatusEnum.SUCCEED) ? "SUCCESS" : "FAILURE";
         m_LeftSide.SetScore(lGlobalScore);
         m_LeftSide.SetStars(ComputeNumberOfStars(lGlobalScore));
         m_LeftSide.SetDuration(Mathf.Round(m_lastResult.duration) * 1000f);        

@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using Vulcan;
 using Vulcan.Objects.Pedagogy;
 using Vulcan.Utils;
-using Vulcan.Objects.ServiceLocatorSample.Events;
 using Quarevo.Localization;
 
 public class VulcanUIExercisesManager : VulcanUIListManager

@@ -68,7 +68,7 @@ public class VulcanUIImposedLP : MonoBehaviour
     private void UpdateUI()
     {
         // Set the trophy if the learning path is completed
-        if (VulcanManager.LearningPathSummary.status == ProgressionStatusEnum.Completed)
+        if (VulcanManager.LearningPathSummary.status == ProgressionStatusEnum.DONE)
         {
             m_Trophy.SetActive(true);
             m_InstructionText.text = Localization.GetValue("COMPLETED_IMPOSED_LEARNING_PATH");

@@ -93,7 +93,7 @@ public class VulcanUILeftPanelManager : MonoBehaviour
             }
         }
 
-        if (VulcanUIManager.Instance.m_ImposedLearningPathPanel.activeSelf && VulcanManager.LearningPathSummary.status != ProgressionStatusEnum.Completed)
+        if (VulcanUIManager.Instance.m_ImposedLearningPathPanel.activeSelf && VulcanManager.LearningPathSummary.status != ProgressionStatusEnum.DONE)
         {
             Exercise lCurrentExerciseTBD = VulcanManager.LearningPath.exercises.Find(ex => ex.status != ExerciseStatusEnum.Completed);
 

@@ -86,7 +86,7 @@ public class VulcanUIManager : MonoBehaviour
         {
             Destroy(gameObject);
         }
-        SceneManager.sceneLoaded += OnSceneLoad;
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded += OnSceneLoad;
         InitDynamicVars();
         
         c_VulcanUIButton = Resources.Load("Prefabs/VulcanUIButton", typeof(GameObject));

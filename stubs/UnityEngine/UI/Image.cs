@@ -1,0 +1,24 @@
+// Stand-in for UnityEngine.UI.Image: a sprite on the UI, with its fill amount.
+namespace UnityEngine.UI
+{
+    public class Image : Graphic
+    {
+        [SerializeField]
+        Sprite m_Sprite;
+
+        [SerializeField]
+        float m_FillAmount = 1f;
+
+        public Sprite sprite
+        {
+            get => m_Sprite;
+            set => m_Sprite = value;
+        }
+
+        public float fillAmount
+        {
+            get => m_FillAmount;
+            set => m_FillAmount = Mathf.Clamp01(value);
+        }
+    }
+}
