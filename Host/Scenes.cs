@@ -19,6 +19,7 @@ namespace Host
                 sceneManager.Set("m_UI", new List<string> { envi ? "EnViUI" : "VulcanUI" });
                 sceneManager.Set("m_Ninja", "Ninja");
             });
+            PoultryCutScene.Register(envi);
             if (!envi)
                 Engine.RegisterScene(VulcanUIScene.Name, VulcanUIScene.Build);
         }

@@ -72,6 +72,20 @@ namespace StandIn
                     TypeInto(Find(a[0]), a.Length > 1 ? a[1] : "");
                     break;
                 }
+                case "touch":
+                case "untouch":
+                {
+                    string[] a = Split(rest, 2);
+                    bool touched = words[0] == "touch" ? Contacts.Touch(Find(a[0]), Find(a[1])) : Contacts.Untouch(Find(a[0]), Find(a[1]));
+                    if (!touched)
+                        System.Console.WriteLine("! " + (words[0] == "touch" ? "no contact: a collider is disabled or its object inactive" : "they do not touch"));
+                    break;
+                }
+                case "press":
+                case "release":
+                    if (!(words[0] == "press" ? Controllers.Press(rest) : Controllers.Release(rest)))
+                        System.Console.WriteLine("! " + rest + " is already " + (words[0] == "press" ? "pressed" : "released"));
+                    break;
                 case "add":
                 {
                     string[] a = Split(rest, 2);

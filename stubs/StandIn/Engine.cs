@@ -578,7 +578,7 @@ namespace StandIn
                 }
         }
 
-        /// <summary>Runs one frame of 1/60 s: pending scene loads, Start, FixedUpdate, Update, Invoke, coroutines, LateUpdate, end of frame, Destroy.</summary>
+        /// <summary>Runs one frame of 1/60 s: pending scene loads, Start, FixedUpdate and contacts, Update, Invoke, coroutines, LateUpdate, end of frame, Destroy.</summary>
         public static void Frame()
         {
             foreach (var load in s_PendingLoads.ToArray())
@@ -595,6 +595,7 @@ namespace StandIn
                 Time.fixedTime += Time.fixedDeltaTime;
                 Time.s_InFixedUpdate = true;
                 Broadcast("FixedUpdate");
+                Contacts.Stay();
                 Time.s_InFixedUpdate = false;
             }
             Broadcast("Update");

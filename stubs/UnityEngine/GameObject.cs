@@ -87,5 +87,15 @@ namespace UnityEngine
         }
 
         public static GameObject Find(string name) => Engine.Find(name);
+
+        // A cube with its mesh (a blank placeholder), the default material and a box collider.
+        public static GameObject CreatePrimitive(PrimitiveType type)
+        {
+            var go = new GameObject(type.ToString());
+            go.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = type.ToString() };
+            go.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Standard")) { name = "Default-Material" };
+            go.AddComponent<BoxCollider>();
+            return go;
+        }
     }
 }

@@ -102,9 +102,12 @@ namespace UnityEngine
 
         public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
 
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
+        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self) => Rotate(Quaternion.Euler(eulers), relativeTo);
+
+        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self) => Rotate(Quaternion.AngleAxis(angle, axis), relativeTo);
+
+        void Rotate(Quaternion q, Space relativeTo)
         {
-            Quaternion q = Quaternion.Euler(eulers);
             if (relativeTo == Space.Self)
                 localRotation = localRotation * q;
             else

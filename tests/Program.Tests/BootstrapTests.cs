@@ -13,7 +13,6 @@ namespace Program.Tests
         public void Bootstrap_LoadsTheRegisteredScenesAndSkipsTheOthers()
         {
             Host.Scenes.Register(false);
-            Engine.RegisterScene("PoultryCut", () => new GameObject("Cutting"));
 
             UnityEngine.SceneManagement.SceneManager.LoadScene(Host.Scenes.Bootstrap);
             Engine.Frame();
@@ -21,8 +20,8 @@ namespace Program.Tests
 
             var loaded = Enumerable.Range(0, UnityEngine.SceneManagement.SceneManager.sceneCount)
                 .Select(i => UnityEngine.SceneManagement.SceneManager.GetSceneAt(i).name);
-            Assert.Equal(new[] { "Bootstrap", "PoultryCut", "VulcanUI" }, loaded);
-            Assert.NotNull(GameObject.Find("Cutting"));
+            Assert.Equal(new[] { "Bootstrap", "PoultryCut", "PoultryCutEnvironment", "VulcanUI" }, loaded);
+            Assert.NotNull(GameManager.instance);
             Assert.Same(Object.FindObjectOfType<global::SceneManager>(), global::SceneManager.instance);
         }
     }

@@ -534,7 +534,10 @@ public class GameManager : MonoBehaviour
             Destroy(m_CurrentAnimal.gameObject);
             m_CurrentAnimal = null;
         }
-        Destroy(m_MeatsRoot.gameObject);
+        if (m_MeatsRoot)
+        {
+            Destroy(m_MeatsRoot.gameObject);
+        }
         SoundManager.CancelAll();
         CopyTransform(m_ScenarioPosition, m_PlayerRoot);
         OnEndMission?.Invoke();

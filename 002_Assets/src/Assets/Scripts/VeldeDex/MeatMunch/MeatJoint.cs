@@ -111,6 +111,10 @@ public class MeatJoint : MonoBehaviour
 			{
 				Debug.LogError(string.Format("[{0}] {1} no parent found", GetType(), gameObject.name));
 			}
+			else
+			{
+				m_ParentPart.AddJoint(this);
+			}
 		}
 
 		if (m_DisableAfterInit)

@@ -181,7 +181,7 @@ public class MeatPart : MonoBehaviour
 	{
 		// Generate hematoma if possible
 		if (m_HematomaMaterial.Count > 0 && m_TryGenerateHematoma &&
-			UnityEngine.Random.Range(0, 100) <= GameManager.instance.conformityChance)
+			UnityEngine.Random.Range(0, 100) < GameManager.instance.conformityChance)
 		{
 			SetHematoma(new Material(m_HematomaMaterial[UnityEngine.Random.Range(0, m_HematomaMaterial.Count)]));
 		}

@@ -78,7 +78,7 @@ public class VulcanConnector : MonoBehaviour, IConnector
 
     public void SwitchLaterality(UserLateralityEnum newLaterality)
     {
-        if (newLaterality == UserLateralityEnum.left)
+        if (newLaterality == UserLateralityEnum.LEFT_HANDED)
         {
             HandManager.instance.SelectLeftLaterality();
             m_LateralityPreview.sprite = m_LeftHanded;
@@ -111,7 +111,7 @@ public class VulcanConnector : MonoBehaviour, IConnector
 
     public void SwitchLaterality()
     {
-        SwitchLaterality(HandManager.instance.userLaterality == HandManager.Hand.Right ? UserLateralityEnum.left : UserLateralityEnum.right);
+        SwitchLaterality(HandManager.instance.userLaterality == UserLaterality.Right ? UserLateralityEnum.LEFT_HANDED : UserLateralityEnum.RIGHT_HANDED);
     }
 
     void OnUserLogged(object userInfos)
@@ -196,12 +196,12 @@ public class VulcanConnector : MonoBehaviour, IConnector
         var sensor = m_RunningExercise.sensors.Find(p => p.tag.Equals(tag));
         if (sensor != null)
         {
-            return VulcanExtensions.Compute(sensor, value) * 100;
+            return VulcanExtensions.Compute(sensor, value, sensor.method == SensorScoreMethodEnum.RANGE ? VulcanExtensions.ComputeMethod.RangeComputation : VulcanExtensions.ComputeMethod.OverflowRangeComputation) * 100;
         }
         return 0;
     }
 
-    public void SendResults(Result result)
+    public void SendResults(CutVR.Result result)
     {
         VulcanUIResult uiResult = new VulcanUIResult(new Dictionary<string, float>(), (float)result.totalTime.TotalSeconds, string.Empty, null, false);
         uiResult.sensorsScores.Add(__AVERAGE_TIME, ComputeSensor(__AVERAGE_TIME, (float)result.averageTimePerPiece.TotalSeconds));

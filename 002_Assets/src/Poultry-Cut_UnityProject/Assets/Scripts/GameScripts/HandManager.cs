@@ -179,8 +179,6 @@ public class HandManager : MonoBehaviour
     {
         while (metalHand.handRenderer == null || plasticHand.handRenderer == null)
         {
-            metalHand.handRenderer.SwitchHandModel(HandRenderer.Hands.Glove);
-            plasticHand.handRenderer.SwitchHandModel(HandRenderer.Hands.Knife);
             yield return null;
         }
 
@@ -198,6 +196,7 @@ public class HandManager : MonoBehaviour
                 StopCoroutine(m_SwitchMaterialRoutine);
             }
             m_SwitchMaterialRoutine = StartCoroutine(SetCutScenarioGlovesOnModelInstanctiation(metalHand, plasticHand));
+            return;
         }
         metalHand.handRenderer.SwitchHandModel(HandRenderer.Hands.Glove);
         plasticHand.handRenderer.SwitchHandModel(HandRenderer.Hands.Knife);
@@ -207,8 +206,6 @@ public class HandManager : MonoBehaviour
     {
         while (metalHand.handRenderer == null || plasticHand.handRenderer == null)
         {
-            metalHand.handRenderer.SwitchHandModel(HandRenderer.Hands.Ninja);
-            plasticHand.handRenderer.SwitchHandModel(HandRenderer.Hands.Ninja);
             yield return null;
         }
 
@@ -226,6 +223,7 @@ public class HandManager : MonoBehaviour
                 StopCoroutine(m_SwitchMaterialRoutine);
             }
             m_SwitchMaterialRoutine = StartCoroutine(SetGameGlovesOnModelInstanctiation(metalHand, plasticHand));
+            return;
         }
         metalHand.handRenderer.SwitchHandModel(HandRenderer.Hands.Ninja);
         plasticHand.handRenderer.SwitchHandModel(HandRenderer.Hands.Ninja);

@@ -1,0 +1,81 @@
+// Stand-in for the Input System's InputAction, InputActionProperty and InputActionReference: no device drives an action; the console presses and releases them by name.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.InputSystem
+{
+    public sealed class InputAction
+    {
+        // The enabled actions, as the Input System lists them; StandIn.Controllers presses them by name.
+        internal static readonly List<InputAction> s_Enabled = new List<InputAction>();
+
+        bool m_Pressed;
+
+        public InputAction(string name = null)
+        {
+            this.name = name;
+        }
+
+        public string name { get; }
+
+        // The control that drives the action: no device is connected here.
+        public InputControl activeControl => null;
+
+        public event Action<CallbackContext> performed;
+        public event Action<CallbackContext> canceled;
+
+        public void Enable()
+        {
+            if (!s_Enabled.Contains(this))
+                s_Enabled.Add(this);
+        }
+
+        // As in Unity, disabling an action that is in progress cancels it.
+        public void Disable()
+        {
+            Press(false);
+            s_Enabled.Remove(this);
+        }
+
+        // A button goes down (performed) or up (canceled); false if it already was. An exception in a callback is logged and the others still run.
+        internal bool Press(bool down)
+        {
+            if (m_Pressed == down || !s_Enabled.Contains(this))
+                return false;
+            m_Pressed = down;
+            foreach (Delegate callback in (down ? performed : canceled)?.GetInvocationList() ?? Array.Empty<Delegate>())
+            {
+                try
+                {
+                    ((Action<CallbackContext>)callback)(new CallbackContext());
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
+            return true;
+        }
+
+        public struct CallbackContext
+        {
+        }
+    }
+
+    public struct InputActionProperty
+    {
+        public InputActionProperty(InputAction action)
+        {
+            this.action = action;
+        }
+
+        public InputAction action { get; }
+    }
+
+    public class InputActionReference : ScriptableObject
+    {
+        public InputAction action { get; private set; }
+
+        public static InputActionReference Create(InputAction action) => new InputActionReference { action = action, name = action?.name };
+    }
+}

@@ -1,0 +1,37 @@
+// Stand-in for UnityEngine.Rigidbody, RigidbodyConstraints, Joint and FixedJoint: bodies keep their values; there is no physics simulation.
+using System;
+
+namespace UnityEngine
+{
+    public class Rigidbody : Component
+    {
+        public float mass { get; set; } = 1f;
+        public bool isKinematic { get; set; }
+        public Vector3 velocity { get; set; }
+        public Vector3 angularVelocity { get; set; }
+        public RigidbodyConstraints constraints { get; set; }
+
+        // The stand-in's colliders have no shape: the centre of mass is the body's position.
+        public Vector3 worldCenterOfMass => transform.position;
+        public Quaternion rotation => transform.rotation;
+    }
+
+    [Flags]
+    public enum RigidbodyConstraints
+    {
+        None = 0,
+        FreezePositionX = 2,
+        FreezePositionY = 4,
+        FreezePositionZ = 8,
+        FreezePosition = FreezePositionX | FreezePositionY | FreezePositionZ
+    }
+
+    public class Joint : Component
+    {
+        public Rigidbody connectedBody { get; set; }
+    }
+
+    public class FixedJoint : Joint
+    {
+    }
+}
