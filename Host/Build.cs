@@ -55,6 +55,18 @@ namespace Host
             return image;
         }
 
+        /// <summary>An object of a serializable class, with its serialized fields set.</summary>
+        public static object New(Type type, params (string field, object value)[] fields)
+        {
+            object value = Activator.CreateInstance(type, true);
+            foreach (var f in fields)
+                value.Set(f.field, f.value);
+            return value;
+        }
+
+        /// <summary>A silent clip of that length.</summary>
+        public static AudioClip Clip(string name, float seconds) => AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false);
+
         /// <summary>Missing art: a blank placeholder.</summary>
         public static Sprite Blank(string name) => new Sprite { name = name };
 

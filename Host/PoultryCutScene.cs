@@ -121,17 +121,6 @@ namespace Host
             return action;
         }
 
-        static AudioClip Clip(string name, float seconds) => AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false);
-
-        /// <summary>An object of a serializable class, with its serialized fields set.</summary>
-        static object New(Type type, params (string field, object value)[] fields)
-        {
-            object value = Activator.CreateInstance(type, true);
-            foreach (var f in fields)
-                value.Set(f.field, f.value);
-            return value;
-        }
-
         static GameManager.AnimalConfiguration Configuration(Animal animal, string missionKey, Transform prefab, params PartName[] cutOrder)
         {
             var steps = cutOrder.Select(part => (GameManager.Step)New(typeof(GameManager.Step), ("m_ValidParts", new List<PartName> { part }))).ToList();
@@ -287,6 +276,9 @@ namespace Host
                 renderer.m_handModelsList = Enum.GetValues(typeof(HandRenderer.Hands)).Cast<HandRenderer.Hands>()
                     .Select(model => (HandModel<HandRenderer.Hands>)New(typeof(HandModel<HandRenderer.Hands>), ("m_gloveType", model),
                         ("m_handObject", Node(model.ToString(), go.transform, typeof(SkinnedMeshRenderer))))).ToList();
+                var blade = Node("Blade", go.transform.Find("Ninja"), typeof(BoxCollider), typeof(NinjaBlade)).GetComponent<NinjaBlade>();
+                blade.Set("m_CutMaterial", new Material(Shader.Find("Standard")) { name = "BladeCut" });
+                blade.Set("m_CutFX", new List<AudioClip> { Clip("Slice1", 0.3f), Clip("Slice2", 0.3f) });
                 var hand = go.AddComponent<Hand>();
                 hand.Set("m_Laterality", side);
                 hand.Set("m_HandRenderer", renderer);

@@ -63,8 +63,9 @@ namespace StandIn
         {
             bool trigger = pair.a.isTrigger || pair.b.isTrigger;
             Vector3 point = (pair.a.transform.position + pair.b.transform.position) * 0.5f;
-            Send(pair.a, trigger ? "OnTrigger" + phase : "OnCollision" + phase, trigger ? (object)pair.b : new Collision(pair.b, point));
-            Send(pair.b, trigger ? "OnTrigger" + phase : "OnCollision" + phase, trigger ? (object)pair.a : new Collision(pair.a, point));
+            Vector3 normal = (pair.a.transform.position - pair.b.transform.position).normalized;
+            Send(pair.a, trigger ? "OnTrigger" + phase : "OnCollision" + phase, trigger ? (object)pair.b : new Collision(pair.b, point, normal));
+            Send(pair.b, trigger ? "OnTrigger" + phase : "OnCollision" + phase, trigger ? (object)pair.a : new Collision(pair.a, point, -normal));
         }
 
         // To the behaviours of the collider's object and of its Rigidbody's object, disabled ones too, as Unity does.

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Collider, BoxCollider and SphereCollider: shapes that keep their state; they touch when the console says so.
+// Stand-in for UnityEngine.Collider, BoxCollider, SphereCollider and MeshCollider: shapes that keep their state; they touch when the console says so.
 namespace UnityEngine
 {
     public class Collider : Component
@@ -28,5 +28,10 @@ namespace UnityEngine
 
     public class SphereCollider : Collider
     {
+    }
+
+    public class MeshCollider : Collider
+    {
+        public Mesh sharedMesh { get; set; }
     }
 }

@@ -5,10 +5,10 @@ namespace UnityEngine
     {
         readonly ContactPoint[] m_Contacts;
 
-        internal Collision(Collider collider, Vector3 point)
+        internal Collision(Collider collider, Vector3 point, Vector3 normal)
         {
             this.collider = collider;
-            m_Contacts = new[] { new ContactPoint { point = point } };
+            m_Contacts = new[] { new ContactPoint { point = point, normal = normal } };
         }
 
         public Collider collider { get; }
@@ -20,5 +20,6 @@ namespace UnityEngine
     public struct ContactPoint
     {
         public Vector3 point { get; internal set; }
+        public Vector3 normal { get; internal set; }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Rigidbody, RigidbodyConstraints, Joint and FixedJoint: bodies keep their values; there is no physics simulation.
+// Stand-in for UnityEngine.Rigidbody, RigidbodyConstraints, ForceMode, Joint and FixedJoint: bodies keep their values; there is no physics simulation.
 using System;
 
 namespace UnityEngine
@@ -14,6 +14,23 @@ namespace UnityEngine
         // The stand-in's colliders have no shape: the centre of mass is the body's position.
         public Vector3 worldCenterOfMass => transform.position;
         public Quaternion rotation => transform.rotation;
+
+        // There is no simulation: the force changes the velocity as one physics step would, and nothing moves.
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        {
+            if (isKinematic)
+                return;
+            float step = mode == ForceMode.Force || mode == ForceMode.Acceleration ? Time.fixedDeltaTime : 1f;
+            velocity += force * (step / (mode == ForceMode.Force || mode == ForceMode.Impulse ? mass : 1f));
+        }
+    }
+
+    public enum ForceMode
+    {
+        Force = 0,
+        Impulse = 1,
+        VelocityChange = 2,
+        Acceleration = 5
     }
 
     [Flags]

@@ -10,7 +10,7 @@ namespace Program.Tests
     public class BootstrapTests
     {
         [Fact]
-        public void Bootstrap_LoadsTheRegisteredScenesAndSkipsTheOthers()
+        public void Bootstrap_LoadsTheGameTheUIAndTheNinjaScenes()
         {
             Host.Scenes.Register(false);
 
@@ -20,7 +20,7 @@ namespace Program.Tests
 
             var loaded = Enumerable.Range(0, UnityEngine.SceneManagement.SceneManager.sceneCount)
                 .Select(i => UnityEngine.SceneManagement.SceneManager.GetSceneAt(i).name);
-            Assert.Equal(new[] { "Bootstrap", "PoultryCut", "PoultryCutEnvironment", "VulcanUI" }, loaded);
+            Assert.Equal(new[] { "Bootstrap", "PoultryCut", "PoultryCutEnvironment", "VulcanUI", "Ninja" }, loaded);
             Assert.NotNull(GameManager.instance);
             Assert.Same(Object.FindObjectOfType<global::SceneManager>(), global::SceneManager.instance);
         }

@@ -1,4 +1,3 @@
-using System;
 using StandIn;
 using UnityEngine;
 using Vulcan;
@@ -14,22 +13,6 @@ namespace Program.Tests
         const string Results = "VulcanUI/Layout/ResultsPanel/Sensors/Sensor#";
 
         static GameManager Game => GameManager.instance;
-
-        // Offline, as the UI does once a level is confirmed: the exercise is launched and the mission starts.
-        static void Launch(string tag, Action<Exercise> setUp = null)
-        {
-            Start();
-            VulcanUIManager.Instance.InitOfflineMode();
-            Frames(5);
-            Exercise exercise = VulcanManager.LearningPath.exercises.Find(e => e.tag == tag);
-            setUp?.Invoke(exercise);
-            var module = new Module(tag.Substring(0, tag.LastIndexOf('.')));
-            module.exercises.Add(exercise);
-            VulcanUIManager.Instance.m_ExercisesPanel.GetComponent<VulcanUIExercisesManager>().SetModule(module);
-            VulcanUIManager.Instance.m_LevelsPanel.GetComponent<VulcanUILevelsManager>().SetLevels(exercise);
-            VulcanUIManager.Instance.LaunchExercise(exercise);
-            Frames(3);
-        }
 
         static MeatPart Part(string name) => Game.currentAnimal.Find(name).GetComponent<MeatPart>();
 

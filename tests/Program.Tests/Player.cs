@@ -1,9 +1,11 @@
 using System;
 using System.IO;
+using System.Linq;
 using StandIn;
 using UnityEngine;
 using UnityEngine.UI;
 using Vulcan;
+using Vulcan.Objects.Pedagogy;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -13,8 +15,13 @@ namespace Program.Tests
     // Starts the program as the Host does and plays it: frames, clicks, texts.
     public static class Player
     {
+        // A new start: what the last one kept across scenes goes, as a new process would not have it.
         public static void Start(bool envi = false)
         {
+            foreach (GameObject kept in UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.root.gameObject)
+                         .Where(g => g.scene.name == "DontDestroyOnLoad").Distinct().ToArray())
+                UnityEngine.Object.Destroy(kept);
+            Frames(1);
             Engine.QuitRequested = false;
             Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "ProgramTests-" + Guid.NewGuid().ToString("N"));
             VulcanManager.LogoutTrainee();
@@ -23,6 +30,22 @@ namespace Program.Tests
             UnityEngine.SceneManagement.SceneManager.LoadScene(Host.Scenes.Bootstrap);
             Frames(3);
             Quarevo.Localization.Localization.instance.SetLanguage(Quarevo.Localization.Language.fr);
+        }
+
+        // Offline, as the UI does once a level is confirmed: the exercise is launched and the mission starts.
+        public static void Launch(string tag, Action<Exercise> setUp = null)
+        {
+            Start();
+            VulcanUIManager.Instance.InitOfflineMode();
+            Frames(5);
+            Exercise exercise = VulcanManager.LearningPath.exercises.Find(e => e.tag == tag);
+            setUp?.Invoke(exercise);
+            var module = new Module(tag.Substring(0, tag.LastIndexOf('.')));
+            module.exercises.Add(exercise);
+            VulcanUIManager.Instance.m_ExercisesPanel.GetComponent<VulcanUIExercisesManager>().SetModule(module);
+            VulcanUIManager.Instance.m_LevelsPanel.GetComponent<VulcanUILevelsManager>().SetLevels(exercise);
+            VulcanUIManager.Instance.LaunchExercise(exercise);
+            Frames(3);
         }
 
         public static void Frames(int count)

@@ -120,6 +120,8 @@ public class NinjaSpawnerManager : MonoBehaviour
 	private Coroutine m_UpdateRoutine = null;
 	private Coroutine m_RecycleRoutine = null;
 	private Coroutine m_Opening = null;
+	private Coroutine m_CutBodyRecycleRoutine = null;
+	private Coroutine m_CutBodyUpdateRoutine = null;
 
 	private int m_Score = 0;
 	private int m_ThrowNumber = 0;
@@ -222,6 +224,14 @@ public class NinjaSpawnerManager : MonoBehaviour
 		{
 			StopCoroutine(m_Opening);
 		}
+		if (m_CutBodyRecycleRoutine != null)
+		{
+			StopCoroutine(m_CutBodyRecycleRoutine);
+		}
+		if (m_CutBodyUpdateRoutine != null)
+		{
+			StopCoroutine(m_CutBodyUpdateRoutine);
+		}
 
 		m_AudioSource.Stop();
 
@@ -310,8 +320,8 @@ public class NinjaSpawnerManager : MonoBehaviour
 
 			m_UpdateRoutine = StartCoroutine(MyUpdate());
 			m_RecycleRoutine = StartCoroutine(Recycle());
-			StartCoroutine(CutBodyRecycle());
-			StartCoroutine(CutBodyUpdate());
+			m_CutBodyRecycleRoutine = StartCoroutine(CutBodyRecycle());
+			m_CutBodyUpdateRoutine = StartCoroutine(CutBodyUpdate());
 			m_Opening = StartCoroutine(StartSFXDelayed(opening));
 
 			m_Playing = true;
@@ -484,9 +494,9 @@ public class NinjaSpawnerManager : MonoBehaviour
 		float timer = 0f;
 		float delta = deltaScore / delay;
 		int sum = 0;
-		while ((timer += Time.deltaTime) < delay)
+		while (sum < deltaScore)
 		{
-			int thisFrame = (int)(delta * Time.deltaTime);
+			int thisFrame = (timer += Time.deltaTime) < delay ? (int)(delta * Time.deltaTime) : deltaScore - sum;
 			sum += thisFrame;
 
 			m_Score += thisFrame;
@@ -513,9 +523,6 @@ public class NinjaSpawnerManager : MonoBehaviour
 
 			yield return m_WaitForEndOfFrame;
 		}
-
-		m_Score += deltaScore - sum;
-		m_ScoreText.text = scoreText;
 	}
 
 	private void AddScore(int score)
