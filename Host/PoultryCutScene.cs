@@ -5,7 +5,9 @@ using Quarevo.SDK;
 using StandIn;
 using UnityEngine;
 using UnityEngine.InputSystem;
+using UnityEngine.Events;
 using UnityEngine.UI;
+using UnityEngine.XR.Interaction.Toolkit;
 using static Host.Build;
 using Hand = Quarevo.SDK.Hand;
 using PartName = MeatPart.PartName;
@@ -32,6 +34,7 @@ namespace Host
         public static void Register(bool envi)
         {
             Engine.RegisterScene(Name, () => Build(envi));
+            Engine.Resources["SteamVR_HoverHighlight"] = new Material(Shader.Find("Valve/VR/HoverHighlight")) { name = "SteamVR_HoverHighlight" };
             Engine.RegisterScene(Environment, () =>
             {
                 Node("Floor", null, typeof(Floor), typeof(BoxCollider)).transform.localScale = new Vector3(10f, 0.1f, 10f);
@@ -60,7 +63,7 @@ namespace Host
             });
             Transform player = Node("PlayerRoot", null).transform;
             manager.Set("m_PlayerRoot", player);
-            manager.Set("m_TeleportController", Node("TeleportController", player));
+            manager.Set("m_TeleportController", Teleport(player));
             manager.Set("m_ScenarioPosition", Node("ScenarioPosition", null).transform);
             Transform ninja = Node("NinjaPosition", null).transform;
             ninja.localPosition = new Vector3(0f, 0f, -5f);
@@ -111,6 +114,31 @@ namespace Host
                 connector.Set("m_LeftHanded", Blank("LeftHanded"));
                 connector.Set("m_RightHanded", Blank("RightHanded"));
             }
+        }
+
+        // The player's rig: the main camera with its fade overlay, and the teleport controller, whose button shows the ray
+        // and whose provider moves the rig with a fade.
+        static GameObject Teleport(Transform player)
+        {
+            var camera = Node("Main Camera", player, typeof(Camera), typeof(CameraFadeScript));
+            camera.tag = "MainCamera";
+            camera.transform.localPosition = new Vector3(0f, 1.7f, 0f);
+            GameObject fade = Node("FadeCanvas", camera.transform, typeof(Canvas), typeof(Animator));
+            camera.GetComponent<CameraFadeScript>().Set("m_cameraFadeAnimator", fade.GetComponent<Animator>());
+            camera.GetComponent<CameraFadeScript>().Set("m_canvasObject", fade);
+
+            var teleport = Node("TeleportController", player, typeof(XRRig), typeof(LocomotionSystem), typeof(QuarevoTeleportationProvider), typeof(TeleportController));
+            teleport.GetComponent<XRRig>().Set("m_RigBaseGameObject", player.gameObject);
+            teleport.GetComponent<XRRig>().Set("m_CameraGameObject", camera);
+            teleport.GetComponent<LocomotionSystem>().Set("m_XRRig", teleport.GetComponent<XRRig>());
+            teleport.GetComponent<QuarevoTeleportationProvider>().Set("m_System", teleport.GetComponent<LocomotionSystem>());
+            teleport.GetComponent<QuarevoTeleportationProvider>().Set("m_teleportationFadeDuration", 0.5f);
+            var controller = teleport.GetComponent<TeleportController>();
+            controller.Set("m_teleportationControllerObject", Node("TeleportRay", teleport.transform, typeof(ActionBasedController), typeof(XRRayInteractor)));
+            controller.m_teleportActivationActionReference = InputActionReference.Create(Action("Teleport"));
+            controller.onTeleportActivate = new UnityEvent();
+            controller.onTeleportCancel = new UnityEvent();
+            return teleport;
         }
 
         // The controllers' actions, enabled as the input action manager of the XR rig does.
@@ -286,6 +314,10 @@ namespace Host
                 controller.Set("m_GrabAction", new InputActionProperty(Action(side + "Grab")));
                 controller.Set("m_InteractAction", new InputActionProperty(Action(side + "Use")));
                 controller.Set("m_HapticDeviceAction", new InputActionProperty(Action(side + "Haptic")));
+                go.AddComponent<Animator>();
+                var animator = go.AddComponent<HandAnimator>();
+                foreach (FingerType finger in new[] { FingerType.Thumb, FingerType.Index, FingerType.Middle, FingerType.Ring, FingerType.Pinky })
+                    animator.Set(finger.ToString().ToLower() + "Action", new InputActionProperty(Action(side + finger.ToString())));
                 handManager.Set(side == Laterality.Left ? "m_LeftHand" : "m_RightHand", hand);
             }
         }

@@ -20,6 +20,7 @@ namespace Host
                 sceneManager.Set("m_Ninja", "Ninja");
             });
             PoultryCutScene.Register(envi);
+            RuntimeResources.Register();
             Engine.RegisterScene(NinjaScene.Name, NinjaScene.Build);
             if (!envi)
                 Engine.RegisterScene(VulcanUIScene.Name, VulcanUIScene.Build);

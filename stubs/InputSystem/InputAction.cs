@@ -10,6 +10,7 @@ namespace UnityEngine.InputSystem
         internal static readonly List<InputAction> s_Enabled = new List<InputAction>();
 
         bool m_Pressed;
+        float m_Value;
 
         public InputAction(string name = null)
         {
@@ -37,11 +38,18 @@ namespace UnityEngine.InputSystem
             s_Enabled.Remove(this);
         }
 
-        // A button goes down (performed) or up (canceled); false if it already was. An exception in a callback is logged and the others still run.
-        internal bool Press(bool down)
+        // The value of its control: 1 for a button down, or what the control is pressed to; 0 when up.
+        public TValue ReadValue<TValue>() where TValue : struct => (TValue)(object)m_Value;
+
+        // A control goes down (performed) or up (canceled); false if it already was. Held down, it only takes the new value.
+        // An exception in a callback is logged and the others still run.
+        internal bool Press(bool down, float value = 1f)
         {
-            if (m_Pressed == down || !s_Enabled.Contains(this))
+            if (!s_Enabled.Contains(this) || m_Pressed == down && m_Value == (down ? value : 0f))
                 return false;
+            m_Value = down ? value : 0f;
+            if (m_Pressed == down)
+                return true;
             m_Pressed = down;
             foreach (Delegate callback in (down ? performed : canceled)?.GetInvocationList() ?? Array.Empty<Delegate>())
             {

@@ -45,19 +45,25 @@ namespace Servers
                 {
                     return;
                 }
-                string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
-                int status;
-                string answer;
-                lock (this)
-                {
-                    (status, answer) = Handle(context.Request, body);
-                }
-                context.Response.StatusCode = status;
-                context.Response.ContentType = "application/json; charset=utf-8";
-                byte[] bytes = Encoding.UTF8.GetBytes(answer ?? "");
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
+                Respond(context);
             }
+        }
+
+        /// <summary>Answers a request: by default, the JSON that Handle computes from its text.</summary>
+        protected virtual void Respond(HttpListenerContext context)
+        {
+            string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
+            int status;
+            string answer;
+            lock (this)
+            {
+                (status, answer) = Handle(context.Request, body);
+            }
+            context.Response.StatusCode = status;
+            context.Response.ContentType = "application/json; charset=utf-8";
+            byte[] bytes = Encoding.UTF8.GetBytes(answer ?? "");
+            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            context.Response.Close();
         }
 
         /// <summary>The status and the body that answer a request.</summary>

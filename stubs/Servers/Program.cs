@@ -10,7 +10,7 @@ namespace Servers
         {
             if (args.Length < 2 || !int.TryParse(args[1], out int port))
             {
-                Console.Error.WriteLine("usage: Servers vulcan PORT");
+                Console.Error.WriteLine("usage: Servers vulcan PORT | files PORT [FOLDER]");
                 return 2;
             }
             HttpStandIn server;
@@ -18,6 +18,9 @@ namespace Servers
             {
                 case "vulcan":
                     server = new VulcanServer(port);
+                    break;
+                case "files":
+                    server = new FileServer(port, args.Length > 2 ? args[2] : Environment.CurrentDirectory);
                     break;
                 default:
                     Console.Error.WriteLine("unknown server " + args[0]);

@@ -83,9 +83,13 @@ namespace StandIn
                 }
                 case "press":
                 case "release":
-                    if (!(words[0] == "press" ? Controllers.Press(rest) : Controllers.Release(rest)))
-                        System.Console.WriteLine("! " + rest + " is already " + (words[0] == "press" ? "pressed" : "released"));
+                {
+                    string[] a = Split(rest, 2);
+                    float value = a.Length > 1 ? float.Parse(a[1], System.Globalization.CultureInfo.InvariantCulture) : 1f;
+                    if (!(words[0] == "press" ? Controllers.Press(a[0], value) : Controllers.Release(a[0])))
+                        System.Console.WriteLine("! " + a[0] + " is already " + (words[0] == "press" ? "pressed" : "released"));
                     break;
+                }
                 case "add":
                 {
                     string[] a = Split(rest, 2);
@@ -149,6 +153,8 @@ namespace StandIn
         {
             if (typeof(Object).IsAssignableFrom(type) && token.Type == JTokenType.String)
             {
+                if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))
+                    return Resources.Load((string)token, type);
                 GameObject go = Find((string)token);
                 return type == typeof(GameObject) ? go : go.GetComponent(type);
             }

@@ -104,8 +104,8 @@ namespace StandIn
             return null;
         }
 
-        internal static IEnumerable<Object> FindAll(Type type)
-            => s_Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.m_Components).Where(c => type.IsInstanceOfType(c) && !c.m_Destroyed);
+        internal static IEnumerable<Object> FindAll(Type type, bool includeInactive = false)
+            => s_Objects.Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.m_Components).Where(c => type.IsInstanceOfType(c) && !c.m_Destroyed);
 
         internal static Scene SceneOf(GameObject go) => new Scene { m_Handle = go.transform.root.gameObject.m_SceneHandle };
 
@@ -587,6 +587,7 @@ namespace StandIn
                 LoadScene(load.name, load.mode);
                 load.operation.Complete();
             }
+            UnityEngine.Networking.UnityWebRequest.Poll();
             Time.frameCount++;
             Time.time += Time.FrameStep;
             Broadcast("Start", false);

@@ -17,6 +17,19 @@ namespace UnityEngine
 
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
+        public bool playOnAwake { get; set; } = true;
+        public float volume { get; set; } = 1f;
+        public float pitch { get; set; } = 1f;
+        public float spatialBlend { get; set; }
+        public float maxDistance { get; set; } = 500f;
+        public AudioRolloffMode rolloffMode { get; set; }
+
+        // The position in the playing clip, in seconds.
+        public float time
+        {
+            get => m_Playing != null ? Time.time - m_PlayStart : 0f;
+            set => m_PlayStart = Time.time - value;
+        }
 
         public bool isPlaying
             => isActiveAndEnabled && (m_Playing != null && (loop || Time.time < m_PlayStart + m_Playing.length - 1e-4f) || Time.time < m_OneShotsEnd - 1e-4f);
@@ -38,6 +51,8 @@ namespace UnityEngine
                 m_OneShotsEnd = Mathf.Max(m_OneShotsEnd, Time.time + clip.length);
         }
 
+        public void Pause() => m_Playing = null;
+
         public void Stop()
         {
             m_Playing = null;
@@ -50,5 +65,12 @@ namespace UnityEngine
                 Debug.LogWarning("Can not play a disabled audio source");
             return isActiveAndEnabled;
         }
+    }
+
+    public enum AudioRolloffMode
+    {
+        Logarithmic,
+        Linear,
+        Custom
     }
 }

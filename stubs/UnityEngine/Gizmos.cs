@@ -3,6 +3,8 @@ namespace UnityEngine
 {
     public static class Gizmos
     {
+        public static Color color { get; set; }
+
         public static void DrawWireSphere(Vector3 center, float radius) { }
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
         public static void DrawLine(Vector3 from, Vector3 to) { }

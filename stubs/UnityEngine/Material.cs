@@ -30,6 +30,30 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => m_Properties[name] = value;
 
         public void SetColor(string name, Color value) => m_Properties[name] = value;
+
+        // A property never set reads as the shader's default, here zero.
+        public float GetFloat(string name) => m_Properties.TryGetValue(name, out object value) ? (float)value : 0f;
+
+        public Color color
+        {
+            get => m_Properties.TryGetValue("_Color", out object value) ? (Color)value : Color.white;
+            set => SetColor("_Color", value);
+        }
+
+        public Texture mainTexture
+        {
+            get => m_Properties.TryGetValue("_MainTex", out object value) ? (Texture)value : null;
+            set => SetTexture("_MainTex", value);
+        }
+
+        public void SetTextureOffset(string name, Vector2 value) => m_Properties[name + "_Offset"] = value;
+
+        public Vector2 GetTextureOffset(string name) => m_Properties.TryGetValue(name + "_Offset", out object value) ? (Vector2)value : Vector2.zero;
+
+        public void SetTextureScale(string name, Vector2 value) => m_Properties[name + "_Scale"] = value;
+
+        // Activates the pass for drawing: there is no graphics device.
+        public bool SetPass(int pass) => true;
     }
 
     public sealed class Shader : Object

@@ -7,6 +7,9 @@ namespace UnityEngine
     {
         Vector3[] m_Vertices = Array.Empty<Vector3>();
         Vector2[] m_Uv = Array.Empty<Vector2>();
+        Vector2[] m_Uv2 = Array.Empty<Vector2>();
+        Vector3[] m_Normals = Array.Empty<Vector3>();
+        Vector4[] m_Tangents = Array.Empty<Vector4>();
         int[] m_Triangles = Array.Empty<int>();
 
         // As in Unity, the arrays are copied in and out.
@@ -22,10 +25,41 @@ namespace UnityEngine
             set => m_Uv = (Vector2[])value.Clone();
         }
 
+        // Nothing here adds blend shapes to a mesh.
+        public int blendShapeCount => 0;
+
         public int[] triangles
         {
             get => (int[])m_Triangles.Clone();
             set => m_Triangles = (int[])value.Clone();
+        }
+
+        public Vector2[] uv2
+        {
+            get => (Vector2[])m_Uv2.Clone();
+            set => m_Uv2 = (Vector2[])value.Clone();
+        }
+
+        public Vector3[] normals
+        {
+            get => (Vector3[])m_Normals.Clone();
+            set => m_Normals = (Vector3[])value.Clone();
+        }
+
+        public Vector4[] tangents
+        {
+            get => (Vector4[])m_Tangents.Clone();
+            set => m_Tangents = (Vector4[])value.Clone();
+        }
+
+        public void Clear()
+        {
+            m_Vertices = Array.Empty<Vector3>();
+            m_Uv = Array.Empty<Vector2>();
+            m_Uv2 = Array.Empty<Vector2>();
+            m_Normals = Array.Empty<Vector3>();
+            m_Tangents = Array.Empty<Vector4>();
+            m_Triangles = Array.Empty<int>();
         }
     }
 

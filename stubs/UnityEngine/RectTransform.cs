@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine.RectTransform: a UI object's Transform, with anchors, pivot and size; its rect follows its parent's.
+// Stand-in for UnityEngine.RectTransform: a UI object's Transform, with anchors, pivot and size; its rect follows its parent's, a root canvas's is the screen.
 using System.Linq;
+using StandIn;
 
 namespace UnityEngine
 {
@@ -20,19 +21,25 @@ namespace UnityEngine
         public Vector2 anchorMin
         {
             get => m_AnchorMin;
-            set => m_AnchorMin = value;
+            set => Resize(() => m_AnchorMin = value);
         }
 
         public Vector2 anchorMax
         {
             get => m_AnchorMax;
-            set => m_AnchorMax = value;
+            set => Resize(() => m_AnchorMax = value);
         }
 
         public Vector2 sizeDelta
         {
             get => m_SizeDelta;
-            set => m_SizeDelta = value;
+            set => Resize(() => m_SizeDelta = value);
+        }
+
+        public Vector2 anchoredPosition
+        {
+            get => m_AnchoredPosition;
+            set => m_AnchoredPosition = value;
         }
 
         public Vector2 pivot
@@ -45,23 +52,23 @@ namespace UnityEngine
         public Vector2 offsetMin
         {
             get => new Vector2(m_AnchoredPosition.x - m_SizeDelta.x * m_Pivot.x, m_AnchoredPosition.y - m_SizeDelta.y * m_Pivot.y);
-            set
+            set => Resize(() =>
             {
                 Vector2 offset = value - offsetMin;
                 m_SizeDelta -= offset;
                 m_AnchoredPosition += new Vector2(offset.x * (1f - m_Pivot.x), offset.y * (1f - m_Pivot.y));
-            }
+            });
         }
 
         public Vector2 offsetMax
         {
             get => new Vector2(m_AnchoredPosition.x + m_SizeDelta.x * (1f - m_Pivot.x), m_AnchoredPosition.y + m_SizeDelta.y * (1f - m_Pivot.y));
-            set
+            set => Resize(() =>
             {
                 Vector2 offset = value - offsetMax;
                 m_SizeDelta += offset;
                 m_AnchoredPosition += new Vector2(offset.x * m_Pivot.x, offset.y * m_Pivot.y);
-            }
+            });
         }
 
         // The size is the anchors' share of the parent's rect plus sizeDelta; the position is around the pivot.
@@ -69,6 +76,8 @@ namespace UnityEngine
         {
             get
             {
+                if (parent == null && gameObject.GetComponent<Canvas>() != null)
+                    return new Rect(-m_Pivot.x * Screen.width, -m_Pivot.y * Screen.height, Screen.width, Screen.height);
                 Vector2 parentSize = ParentSize();
                 float width = parentSize.x * (m_AnchorMax.x - m_AnchorMin.x) + m_SizeDelta.x;
                 float height = parentSize.y * (m_AnchorMax.y - m_AnchorMin.y) + m_SizeDelta.y;
@@ -76,13 +85,26 @@ namespace UnityEngine
             }
         }
 
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
+        public void SetSizeWithCurrentAnchors(Axis axis, float size) => Resize(() =>
         {
             Vector2 parentSize = ParentSize();
             if (axis == Axis.Horizontal)
                 m_SizeDelta.x = size - parentSize.x * (m_AnchorMax.x - m_AnchorMin.x);
             else
                 m_SizeDelta.y = size - parentSize.y * (m_AnchorMax.y - m_AnchorMin.y);
+        });
+
+        // When the size changes, the engine tells the components of the object and of its children.
+        void Resize(System.Action change)
+        {
+            Vector2 before = rect.size;
+            change();
+            Vector2 after = rect.size;
+            if (after.x == before.x && after.y == before.y)
+                return;
+            foreach (MonoBehaviour mb in gameObject.GetComponentsInChildren<MonoBehaviour>())
+                if (mb.m_Awoken && mb.isActiveAndEnabled)
+                    Engine.Send(mb, "OnRectTransformDimensionsChange");
         }
 
         Vector2 ParentSize() => parent is RectTransform p ? p.rect.size : Vector2.zero;

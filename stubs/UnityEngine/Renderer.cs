@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Renderer, MeshRenderer and SkinnedMeshRenderer: which materials and mesh an object shows; nothing is drawn.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -19,6 +20,12 @@ namespace UnityEngine
                     m_Materials = new Material[1];
                 m_Materials[0] = value;
             }
+        }
+
+        public Material sharedMaterial
+        {
+            get => m_Materials.Length == 0 ? null : m_Materials[0];
+            set => material = value;
         }
 
         public Material[] materials
@@ -57,5 +64,12 @@ namespace UnityEngine
         public Transform rootBone { get; set; }
         public Transform[] bones { get; set; } = Array.Empty<Transform>();
         public bool updateWhenOffscreen { get; set; }
+        public Bounds localBounds { get; set; }
+
+        readonly Dictionary<int, float> m_BlendShapeWeights = new Dictionary<int, float>();
+
+        public void SetBlendShapeWeight(int index, float value) => m_BlendShapeWeights[index] = value;
+
+        public float GetBlendShapeWeight(int index) => m_BlendShapeWeights.TryGetValue(index, out float value) ? value : 0f;
     }
 }

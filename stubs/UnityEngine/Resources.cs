@@ -10,6 +10,9 @@ namespace UnityEngine
     {
         public static Object Load(string path) => Load(path, typeof(Object));
 
+        // The objects of the scenes, inactive ones too.
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object => Engine.FindAll(typeof(T), true).Cast<T>().ToArray();
+
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 
         public static Object Load(string path, Type systemTypeInstance)

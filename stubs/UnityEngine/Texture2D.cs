@@ -5,6 +5,8 @@ namespace UnityEngine
 {
     public class Texture : Object
     {
+        public virtual int width => 0;
+        public virtual int height => 0;
     }
 
     public class Texture2D : Texture
@@ -13,17 +15,21 @@ namespace UnityEngine
 
         public Texture2D(int width, int height)
         {
-            this.width = width;
-            this.height = height;
+            m_Width = width;
+            m_Height = height;
             m_Pixels = new Color32[width * height];
         }
 
-        public int width { get; }
-        public int height { get; }
+        readonly int m_Width, m_Height;
+
+        public override int width => m_Width;
+        public override int height => m_Height;
 
         public Color GetPixel(int x, int y) => m_Pixels[Index(x, y)];
 
         public void SetPixel(int x, int y, Color color) => m_Pixels[Index(x, y)] = color;
+
+        public Color[] GetPixels() => Array.ConvertAll(m_Pixels, p => (Color)p);
 
         public void SetPixels(Color[] colors)
         {

@@ -345,7 +345,7 @@ namespace Torbebex.Falcon.RUNTIME
             }
 
         }
-        public static void AddSubTask(string mainId, string subId, Func<cSubItem, int, float, object, eSubTaskReturn> perFrameCb, object data)
+        public static void AddSubTask(string mainId, string subId, Func<cSubItem, int, float, object, eSubTaskReturn> perFrameCb, object data = null)
         {
             InitIfNecessary();
 
@@ -419,7 +419,7 @@ namespace Torbebex.Falcon.RUNTIME
         {
             return ExecuteInSomeSeconds(secondsToWaitBeforeExecute, fct, data, fctEachFrame);
         }
-        public static string ExecuteInSomeSeconds(float secondsToWaitBeforeExecute, System.Action<System.Object> fct, System.Object data, Action<float, int, System.Object> fctEachFrame = null)
+        public static string ExecuteInSomeSeconds(float secondsToWaitBeforeExecute, System.Action<System.Object> fct, System.Object data = null, Action<float, int, System.Object> fctEachFrame = null)
         {
             string taskID = "ExecuteInSomeSeconds_" + System.Guid.NewGuid().ToString();
             AsynchronousTaskManager.CreateMainTask(taskID);

@@ -1,7 +1,21 @@
-// Stand-in for UnityEngine.EventSystems.EventSystem: the scene's UI event component; the console's click and type are its input.
+// Stand-in for UnityEngine.EventSystems.EventSystem: the scene's UI event component, current while enabled; the console's click and type are its input.
 namespace UnityEngine.EventSystems
 {
     public class EventSystem : UIBehaviour
     {
+        public static EventSystem current { get; set; }
+
+        public int pixelDragThreshold { get; set; } = 10;
+
+        protected virtual void OnEnable()
+        {
+            current = this;
+        }
+
+        protected virtual void OnDisable()
+        {
+            if (current == this)
+                current = null;
+        }
     }
 }

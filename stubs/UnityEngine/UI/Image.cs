@@ -1,8 +1,20 @@
-// Stand-in for UnityEngine.UI.Image: a sprite on the UI, with its fill amount.
+// Stand-in for UnityEngine.UI.Image: a sprite on the UI, with its fill amount and how it is laid.
 namespace UnityEngine.UI
 {
     public class Image : Graphic
     {
+        public enum Type
+        {
+            Simple,
+            Sliced,
+            Tiled,
+            Filled
+        }
+
+        public Type type { get; set; }
+
+        public bool fillCenter { get; set; } = true;
+
         [SerializeField]
         Sprite m_Sprite;
 

@@ -21,6 +21,15 @@ namespace UnityEngine.UI
         public Graphic targetGraphic { get; set; }
 
         public bool interactable { get; set; } = true;
+
+        public ColorBlock colors { get; set; } = new ColorBlock { normalColor = Color.white };
+    }
+
+    // The tint of each state; nothing is drawn.
+    [Serializable]
+    public struct ColorBlock
+    {
+        public Color normalColor { get; set; }
     }
 
     // The sprites of the highlighted, pressed and disabled states: nothing is drawn, so none is read.

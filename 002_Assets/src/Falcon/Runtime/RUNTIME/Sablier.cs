@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Torbebex.Falcon.PROD;
 using UnityEngine;
 using UnityEngine.UI;
 

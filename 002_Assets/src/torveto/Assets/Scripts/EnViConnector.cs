@@ -297,7 +297,7 @@ public class EnViConnector : MonoBehaviour, IConnector
 
         if (IsUserLogged())
         {
-            SeldeTro.ReportingManager.StartMission(string.Format("{0}{1}{2}", (int)GameManager.GetInstance().gameMode, GameManager.GetInstance().remainingUnits, GameManager.GetInstance().GetMissionKey()), m_MissionName.text, m_MissionDescription.text, GameManager.instance.gameMode == GameManager.GameMode.Evaluation ? MissionMode.EVALUATION : MissionMode.TRAINING, (res, err) =>
+            SeldeTro.ReportingManager.StartMission(string.Format("{0}{1}{2}", (int)GameManager.GetInstance().gameMode, GameManager.GetInstance().remainingUnits, GameManager.GetInstance().GetMissionKey()), m_MissionName.text, m_MissionDescription.text, GameManager.instance.gameMode == GameManager.GameMode.Evaluation ? MissionMode.Evaluation : MissionMode.Formation, (res, err) =>
             {
                 if (res)
                 {
@@ -313,7 +313,7 @@ public class EnViConnector : MonoBehaviour, IConnector
 
     private void UpdateHandPreview()
     {
-        if(HandManager.instance.userLaterality == Hand.LEFT)
+        if(HandManager.instance.userLaterality == UserLaterality.Left)
         {
             m_HandPreview.sprite = m_LeftHandPreview;
             m_LateralityText.text = "Mode " + LocalizationShortcuts.UI.LEFT_HANDED;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using Quarevo.SDK;
-using Quarevo.SDK.Constants;
+using static Quarevo.SDK.Constants;
 
 public class DebugUI : MonoBehaviour
 {

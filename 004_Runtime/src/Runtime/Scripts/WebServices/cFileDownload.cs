@@ -361,7 +361,7 @@ namespace Torbebex.Falcon.RUNTIME.WebServices
                         mFileSize = size;
                         mAcceptRange = acceptRange;
 
-                        if (mFileSize > mTotalBytesRead)
+                        if (!res || mFileSize > mTotalBytesRead)
                         {
                             if (res && acceptRange)
                             {

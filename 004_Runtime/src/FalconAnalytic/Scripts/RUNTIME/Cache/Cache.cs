@@ -263,6 +263,7 @@ namespace Torbebex.Falcon.RUNTIME.CacheSystem
 			File.Delete(cacheFullPath + item.Filename);
 			settings.Size -= item.Size;
 			cacheItems.Remove(item);
+			areCacheItemsSaved = false;
 
 			SaveAll();
 

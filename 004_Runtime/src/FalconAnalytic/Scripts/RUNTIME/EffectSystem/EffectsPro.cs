@@ -37,10 +37,10 @@ namespace Torbebex.Falcon.RUNTIME.EffectSystem
 					mList.Add(new Effect_ImageUIFade(gameObject,Effect_ImageUIFade.eType.Out,waitDuration, duration, amortissement, callback));
 				break;
 			case eEffectType.CrossFadeAB:
-					mList.Add(new Effect_CrossFade(gameObject,Effect_CrossFade.eType.In, duration, waitDuration, amortissement, callback));
+					mList.Add(new Effect_CrossFade(gameObject,Effect_CrossFade.eType.In, waitDuration, duration, amortissement, callback));
 				break;
 			case eEffectType.CrossFadeBA:
-					mList.Add(new Effect_CrossFade(gameObject,Effect_CrossFade.eType.Out, duration, waitDuration, amortissement, callback));
+					mList.Add(new Effect_CrossFade(gameObject,Effect_CrossFade.eType.Out, waitDuration, duration, amortissement, callback));
 				break;
 			}
 			

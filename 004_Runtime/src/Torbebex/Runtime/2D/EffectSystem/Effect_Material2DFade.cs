@@ -36,7 +36,7 @@ namespace Torbebex.Falcon.RUNTIME.EffectSystem
             else
             {
                 duration = duration * pow;
-                mStartValue = pow;
+                mStartValue = 1f - pow;
             }
         }
 
