@@ -22,7 +22,9 @@ namespace Host
             PoultryCutScene.Register(envi);
             RuntimeResources.Register();
             Engine.RegisterScene(NinjaScene.Name, NinjaScene.Build);
-            if (!envi)
+            if (envi)
+                Engine.RegisterScene(EnViUIScene.Name, EnViUIScene.Build);
+            else
                 Engine.RegisterScene(VulcanUIScene.Name, VulcanUIScene.Build);
         }
     }

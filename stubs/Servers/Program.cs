@@ -10,7 +10,7 @@ namespace Servers
         {
             if (args.Length < 2 || !int.TryParse(args[1], out int port))
             {
-                Console.Error.WriteLine("usage: Servers vulcan PORT | files PORT [FOLDER]");
+                Console.Error.WriteLine("usage: Servers vulcan|seldetro|licence|hub PORT | files PORT [FOLDER]");
                 return 2;
             }
             HttpStandIn server;
@@ -19,6 +19,17 @@ namespace Servers
                 case "vulcan":
                     server = new VulcanServer(port);
                     break;
+                case "seldetro":
+                    server = new SeldeTroServer(port);
+                    break;
+                case "licence":
+                    server = new LicenceServer(port);
+                    break;
+                case "hub":
+                    new HubServer(port);
+                    Console.WriteLine("hub stand-in on 127.0.0.1:" + port);
+                    Thread.Sleep(Timeout.Infinite);
+                    return 0;
                 case "files":
                     server = new FileServer(port, args.Length > 2 ? args[2] : Environment.CurrentDirectory);
                     break;

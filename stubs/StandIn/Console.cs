@@ -102,7 +102,7 @@ namespace StandIn
                     (Component c, string field) = Member(Find(a[0]), a[1]);
                     FieldInfo f = c.GetType().GetField(field, Any);
                     Type type = f?.FieldType ?? c.GetType().GetProperty(field, Any).PropertyType;
-                    c.Set(field, Convert(JToken.Parse(a[2]), type));
+                    c.Set(field, Convert(Json(a[2]), type));
                     break;
                 }
                 default:
@@ -187,7 +187,9 @@ namespace StandIn
                 args = b.Length > 1 ? b[1] : "";
             }
             JArray values = args.Length == 0 ? new JArray() : JArray.Parse(args);
-            MethodInfo m = type.GetMethods(Any).FirstOrDefault(x => x.Name == method && x.GetParameters().Length == values.Count)
+            // Of the overloads with as many parameters, the first the arguments convert to.
+            MethodInfo[] overloads = type.GetMethods(Any).Where(x => x.Name == method && x.GetParameters().Length == values.Count).ToArray();
+            MethodInfo m = overloads.FirstOrDefault(x => Converts(values, x.GetParameters())) ?? overloads.FirstOrDefault()
                            ?? throw new MissingMethodException(type.Name, method);
             ParameterInfo[] parameters = m.GetParameters();
             object result = m.Invoke(m.IsStatic ? null : target, values.Select((v, i) => Convert(v, parameters[i].ParameterType)).ToArray());
@@ -195,6 +197,31 @@ namespace StandIn
                 mb.StartCoroutine(routine);
             else if (m.ReturnType != typeof(void))
                 System.Console.WriteLine("=> " + Format(result));
+        }
+
+        static bool Converts(JArray values, ParameterInfo[] parameters)
+        {
+            try
+            {
+                return values.Select((v, i) => Convert(v, parameters[i].ParameterType)).All(v => true);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        // A JSON value; a bare word, as a last word whose quotes the console took off, is a string.
+        static JToken Json(string text)
+        {
+            try
+            {
+                return JToken.Parse(text);
+            }
+            catch (Newtonsoft.Json.JsonReaderException)
+            {
+                return text;
+            }
         }
 
         static string Format(object value)

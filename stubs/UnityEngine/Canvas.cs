@@ -4,5 +4,6 @@ namespace UnityEngine
     [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour
     {
+        public int sortingOrder { get; set; }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the engine's immediate-mode GUI (GUI, GUILayout, GUIStyle, GUIUtility, TextEditor): there is no screen, so nothing is drawn and no control is clicked.
+// Stand-in for the engine's immediate-mode GUI (GUI, GUILayout, GUIStyle, GUIUtility, TextEditor) and GL: there is no screen, so nothing is drawn and no control is clicked.
 namespace UnityEngine
 {
     public static class GUI

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.EventSystems.EventSystem: the scene's UI event component, current while enabled; the console's click and type are its input.
+// Stand-in for UnityEngine.EventSystems.EventSystem and StandaloneInputModule: the scene's UI event component, current while enabled; the console's click and type are its input.
 namespace UnityEngine.EventSystems
 {
     public class EventSystem : UIBehaviour
@@ -17,5 +17,10 @@ namespace UnityEngine.EventSystems
             if (current == this)
                 current = null;
         }
+    }
+
+    // The console's click and type stand for the mouse and keyboard.
+    public class StandaloneInputModule : UIBehaviour
+    {
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Networking's download, upload and certificate handlers: what a request receives and sends.
+// Stand-in for UnityEngine.Networking's download, upload and certificate handlers and multipart form sections: what a request receives and sends.
 using System;
 using System.IO;
 using System.Text;

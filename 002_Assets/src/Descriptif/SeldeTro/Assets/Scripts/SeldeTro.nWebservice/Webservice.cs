@@ -2,7 +2,6 @@ using Torbebex.Falcon.RUNTIME.WebServices;
 using UnityEngine;
 using JsonFx.Json;
 using System.Collections.Generic;
-using SeldeTro.nUtilities;
 using System;
 using UnityEngine.Networking;
 

@@ -1,0 +1,174 @@
+using System;
+using System.IO;
+using System.Linq;
+using SeldeTro.nWebservice;
+using Servers;
+using StandIn;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.UI;
+using Xunit;
+using static Program.Tests.Player;
+
+namespace Program.Tests
+{
+    // The EnVi build against the SeldeTro, hub and licence stand-ins. The licences stay in force: the platform jobs are tried
+    // from behind them (the distribution licence's overlay is the game's only gate; the hub is not chosen).
+    public class EnViTests : IDisposable
+    {
+        const string Screens = "EnViUI/Screens/";
+
+        readonly SeldeTroServer m_Platform = new SeldeTroServer(HttpStandIn.FreePort());
+
+        public void Dispose()
+        {
+            m_Platform.Dispose();
+            Host.EnViUIScene.UseHub = false;
+            Webservice.Logout();
+        }
+
+        static string Screen(string path) => Text(Screens + path);
+
+        void StartOnThePlatform()
+        {
+            Start(true);
+            Webservice.hostAPI = m_Platform.Url + "/";
+        }
+
+        void LogIn(string login, string password)
+        {
+            StandIn.Console.Execute("type " + Screens + "Login/Login " + login);
+            StandIn.Console.Execute("type " + Screens + "Login/Password " + password);
+            Click(Screens + "Login/ConnectionButton", 30);
+        }
+
+        [Fact]
+        public void Start_ShowsTheSerialScreen_AndTheLicenceServerRefusesTheSerial()
+        {
+            using var licences = new LicenceServer(HttpStandIn.FreePort());
+            UnityWebRequest.HostPorts["licences.example"] = int.Parse(licences.Url.Split(':').Last());
+            Start(true);
+            const string Normal = "DistributionLicenceManager/Content/CanvasScreen/Normal/";
+
+            Assert.True(Find("DistributionLicenceManager/Content").activeSelf);
+            Assert.Equal("Licence Requise", Text(Normal + "Text"));
+            StandIn.Console.Execute("type " + Normal + "Field/InputField ABCD-1234");
+            Click(Normal + "Field/ButtonOk", 30);
+
+            Assert.Equal("The licence server refuses this code.\n[cutvr]", Text(Normal + "TextError"));
+            Assert.True(Find("DistributionLicenceManager/Content").activeSelf);
+            Assert.False(File.Exists(Path.Combine(Application.dataPath, "..", "DistributionLicense.lic")));
+        }
+
+        [Fact]
+        public void HubChosen_RefusesTheProgram_WhichQuits()
+        {
+            int port = HttpStandIn.FreePort();
+            using var hub = new HubServer(port);
+            Host.EnViUIScene.HubPort = port;
+            Host.EnViUIScene.UseHub = true;
+
+            Start(true);
+            Assert.False(Find("DistributionLicenceManager").activeSelf);
+            for (int i = 0; i < 60 * 5 && !Engine.QuitRequested; i++)
+            {
+                System.Threading.Thread.Sleep(5);
+                Frames(1);
+            }
+
+            Assert.True(Engine.QuitRequested);
+            Assert.EndsWith("Not authorized by server</color>", Text("SeldeTroDesc/Canvas/Image/Text"));
+            Engine.QuitRequested = false;
+        }
+
+        [Fact]
+        public void Trainee_LogsInOnlyWithTheRightPassword_AndACoachGetsHisTrainees()
+        {
+            StartOnThePlatform();
+
+            LogIn("lea.durand", "wrong");
+            Assert.False(Find(Screens + "Main").activeSelf);
+            LogIn("lea.durand", "trainee-pass");
+            Assert.True(Find(Screens + "Main").activeSelf);
+            Assert.Equal("p-1", Webservice.mLoggedUser.idPerso);
+            Assert.Equal("cutvr", Webservice.mCurrentApplication.id);
+            Click(Screens + "Main/LogoutButton");
+            Assert.Null(Webservice.mLoggedUser);
+            Assert.True(Find(Screens + "Login").activeSelf);
+
+            LogIn("paul.martin", "coach-pass");
+            Assert.Equal(new[] { "p-1", "p-2" }, Webservice.mApprenants.Select(a => a.idPerso));
+        }
+
+        [Fact]
+        public void ChosenMission_IsRecordedAndReported_AndItsEndShowsTheResults()
+        {
+            StartOnThePlatform();
+            LogIn("lea.durand", "trainee-pass");
+
+            Click(Screens + "Main/EvaluationButton");
+            Click(Screens + "Main/ScenarioMissions/DuckPart2");
+            Click(Screens + "Main/Count1");
+            Assert.Equal("[Évaluation] Canard filets", Screen("Main/MissionName"));
+            Click(Screens + "Main/StartButton", 30);
+            JObjectAssert(m_Platform.Passages.Values.Single(), "p-1", "Evaluation");
+            Assert.Equal("1 / 1", Screen("InGame/Remaining"));
+
+            Click("ValidationButton", 30);
+
+            var passage = m_Platform.Passages.Values.Single();
+            Assert.Equal(4, passage["events"].Count());
+            Assert.Equal("Ordre de découpe", (string)passage["events"][0]["name"]);
+            Assert.Equal("False", (string)passage["end"]["success"]);
+            Assert.True(Find(Screens + "InGame/Results").GetComponent<Canvas>().enabled);
+            Assert.Equal("2 erreurs", Screen("InGame/Results/ProcessScore/Com"));
+        }
+
+        static void JObjectAssert(Newtonsoft.Json.Linq.JObject passage, string user, string mode)
+        {
+            Assert.Equal(user, (string)passage["user"]);
+            Assert.Equal(mode, (string)passage["mode"]);
+        }
+
+        [Fact]
+        public void NinjaLevelChosen_StartsANinjaMission_AndTheStatsButtonOpensThePlatformsPage()
+        {
+            StartOnThePlatform();
+            LogIn("lea.durand", "trainee-pass");
+            var output = new StringWriter();
+            TextWriter console = System.Console.Out;
+            System.Console.SetOut(output);
+
+            Click(Screens + "Main/NinjaButton");
+            Click(Screens + "Main/NinjaMissions/Chief");
+            Click(Screens + "Main/StatsButton", 30);
+            System.Console.SetOut(console);
+            Click(Screens + "Main/StartButton", 30);
+
+            Assert.Contains("OpenURL " + m_Platform.Url + "/stats/p-1", output.ToString());
+            Assert.Equal(GameManager.GameMode.Ninja, GameManager.instance.gameMode);
+            Assert.Equal(GameManager.NinjaDifficulty.CHIEF, GameManager.instance.ninjaDifficulty);
+            Assert.Equal("Formation", (string)m_Platform.Passages.Values.Single()["mode"]);
+        }
+
+        [Fact]
+        public void SeldeTroDesc_ReadsThePlatformFromItsConfig_AndWritesADefaultOneWhenItIsMissing()
+        {
+            string config = Path.Combine(Application.dataPath, "..", "SeldeTroConfig.cfg");
+            string shipped = File.ReadAllText(config);
+            Start(true);
+            Assert.Equal("http://127.0.0.1:5082/", Webservice.hostAPI);
+
+            File.Delete(config);
+            try
+            {
+                Start(true);
+                Assert.Contains("<serverIp>https://api.platform-c.example/</serverIp>", File.ReadAllText(config));
+            }
+            finally
+            {
+                File.WriteAllText(config, shipped);
+            }
+        }
+    }
+}
