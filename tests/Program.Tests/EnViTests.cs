@@ -111,7 +111,8 @@ namespace Program.Tests
             Click(Screens + "Main/Count1");
             Assert.Equal("[Évaluation] Canard filets", Screen("Main/MissionName"));
             Click(Screens + "Main/StartButton", 30);
-            JObjectAssert(m_Platform.Passages.Values.Single(), "p-1", "Evaluation");
+            Assert.Equal("p-1", (string)m_Platform.Passages.Values.Single()["user"]);
+            Assert.Equal("Evaluation", (string)m_Platform.Passages.Values.Single()["mode"]);
             Assert.Equal("1 / 1", Screen("InGame/Remaining"));
 
             Click("ValidationButton", 30);
@@ -122,12 +123,6 @@ namespace Program.Tests
             Assert.Equal("False", (string)passage["end"]["success"]);
             Assert.True(Find(Screens + "InGame/Results").GetComponent<Canvas>().enabled);
             Assert.Equal("2 erreurs", Screen("InGame/Results/ProcessScore/Com"));
-        }
-
-        static void JObjectAssert(Newtonsoft.Json.Linq.JObject passage, string user, string mode)
-        {
-            Assert.Equal(user, (string)passage["user"]);
-            Assert.Equal(mode, (string)passage["mode"]);
         }
 
         [Fact]
