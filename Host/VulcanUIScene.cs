@@ -47,6 +47,7 @@ namespace Host
             details.m_ValidateButton = Button("ValidateButton", details.transform, "VALIDATE");
 
             ui.m_Modal = Modal("Modal", canvas);
+            SkinnedButtons(ui.m_VulcanUIColor);
             ui.m_LicensePanel = Panel("LicensePanel", layout, "LICENSE_INVALID");
             ui.m_LoadingPanel = Panel("LoadingPanel", layout, "LOADING");
             ui.m_OfflinePanel = Panel("OfflinePanel", layout, "OFFLINE_MODE");
@@ -95,6 +96,8 @@ namespace Host
             domains.m_DetailsPanel = details;
             domains.m_ModulesPanel = modules;
             domains.m_AllowedDomains = new List<string> { "CUTVR.CHICKEN", "CUTVR.DUCK", "CUTVR.MINIGAME" };
+            domains.m_MaxElementsPerPage = 1;
+            ui.Set("m_useDomains", true);
             ui.m_MachinesPanel = domains.gameObject;
 
             ui.m_ResultsPanel = Results(layout, details, out Button retry, out Button next);
@@ -117,8 +120,10 @@ namespace Host
             imposed.m_ContinueButton = next;
             ui.m_ImposedLearningPathPanel = Inactive(imposed.gameObject);
 
-            var inExercise = UI<VulcanUIInExercisePanelManager>("InExercisePanel", layout);
+            // Beside Layout: an exercise hides Layout and shows this panel, whose button abandons the exercise.
+            var inExercise = UI<VulcanUIInExercisePanelManager>("InExercisePanel", canvas);
             Label("Title", inExercise.transform, "IN_EXERCISE");
+            Button("QuitButton", inExercise.transform, "QUIT", () => Object.FindObjectOfType<VulcanConnector>().QuitMission());
             inExercise.Set("m_AppLogoPage", UI("AppLogoPage", inExercise.transform));
             inExercise.Set("m_AppLogoImage", Image("AppLogo", inExercise.transform.Find("AppLogoPage")));
             inExercise.Set("m_BriefingPage", Inactive(UI("BriefingPage", inExercise.transform)));
@@ -211,10 +216,32 @@ namespace Host
                 go.AddComponent<Button>();
                 Label("Text", go.transform);
             });
-            Prefab("VulcanUIButton", go => Button("Button", go.transform, null));
-            Prefab("VulcanUICircularButton", go => Button("Button", go.transform, null));
             Inactive(modal.gameObject);
             return modal;
+        }
+
+        // The skinned buttons the UI loads, with their skin: held down, a button fills its gauge, and a long enough press calls onLongClick.
+        static void SkinnedButtons(Color pGaugeColor)
+        {
+            var skin = new VulcanUIData
+            {
+                name = "VulcanUIData", buttonSprite = Blank("VulcanUIButton"), buttonCircleSprite = Blank("VulcanUICircularButton"),
+                defaultColor = Color.white, defaultGaugeColor = pGaugeColor
+            };
+            Engine.Resources["VulcanUIData"] = skin;
+            foreach (bool circle in new[] { false, true })
+                Prefab(circle ? "VulcanUICircularButton" : "VulcanUIButton", go =>
+                {
+                    go.AddComponent<Image>();
+                    go.AddComponent<Button>();
+                    var button = go.AddComponent<VulcanUIButton>();
+                    button.skinData = skin;
+                    button.circleButton = circle;
+                    button.requiredHoldTime = 1f;
+                    button.onLongClick = new UnityEngine.Events.UnityEvent();
+                    button.Set("gaugeImage", Image("Gauge", go.transform));
+                    Label("Text", go.transform);
+                });
         }
 
         // The PIN pad: digits, backspace, reset, close, and the four filled dots that show the digits typed.
@@ -297,7 +324,7 @@ namespace Host
             Button("QuitButton", left.transform, "QUIT", ui.ShowQuitConfirmModal);
             Button("ParametersButton", left.transform, "PARAMETERS", () => ui.showPanel(ui.m_ParametersPanel));
             ui.Set("m_connectButton", Button("ConnectButton", left.transform, "CONNECT", ui.ConnectToVulcan).gameObject);
-            ui.Set("m_disconnectButton", Button("OfflineButton", left.transform, "WORK_OFFLINE", ui.InitOfflineMode).gameObject);
+            ui.Set("m_disconnectButton", Inactive(Button("OfflineButton", left.transform, "WORK_OFFLINE", ui.InitOfflineMode).gameObject));
             Button("EnglishButton", left.transform, null, switcher.SwitchToEnglish).GetComponentInChildren<Text>().text = "EN";
             Button("FrenchButton", left.transform, null, switcher.SwitchToFrench).GetComponentInChildren<Text>().text = "FR";
             ui.m_LeftPanelManager = left;

@@ -170,7 +170,7 @@ namespace Servers
         (int, string) ResultRoutes(string verb, string path, string body, JObject user)
         {
             Match m;
-            if (verb == "POST" && path == "/api/simu/results" || verb == "GET" && path == "/api/simu/results/new")
+            if (verb == "POST" && (path == "/api/simu/results" || path == "/api/simu/results/legacy") || verb == "GET" && path == "/api/simu/results/new")
             {
                 JObject result = verb == "POST" ? JObject.Parse(body) : new JObject();
                 result["id"] = "r-" + (Results.Count + 1);
@@ -178,20 +178,18 @@ namespace Servers
                 Results[(string)result["id"]] = result;
                 return Json(result);
             }
-            if ((m = Regex.Match(path, "^/api/simu/results/([^/]+)(/samples)?$")).Success && (verb == "PUT" || verb == "POST"))
+            if ((m = Regex.Match(path, "^/api/simu/results/([^/]+)(/samples(/legacy)?)?$")).Success && (verb == "PUT" || verb == "POST"))
             {
                 if (!Results.TryGetValue(m.Groups[1].Value, out JObject result))
                     return NotFound;
                 JObject sent = JObject.Parse(body);
                 if (m.Groups[2].Success)
-                    result["samplings"] = sent["samplings"];
+                    result["samplings"] = m.Groups[3].Success ? sent["sampling"]["learningVars"] : sent["samplings"];
                 else
                     result.Merge(sent, new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
                 result["id"] = m.Groups[1].Value;
                 return Json(result);
             }
-            if (verb == "POST" && (path == "/api/simu/results/legacy" || Regex.IsMatch(path, "^/api/simu/results/[^/]+/samples/legacy$")))
-                return (200, "\"OK\"");
             return NotFound;
         }
     }

@@ -55,7 +55,7 @@ namespace Program.Tests
             Assert.Equal(2, Game.nbUnitsToCut);
             Assert.True(Game.nextMeatHelper);
             Assert.Equal(30, Game.conformityChance);
-            Assert.True(Find("VulcanUI/Layout/InExercisePanel").activeSelf);
+            Assert.True(Find("VulcanUI/InExercisePanel").activeSelf);
             Assert.False(Game.currentAnimal.Find("Thigh_Left/Joint").gameObject.activeSelf);
             Assert.True(Game.currentAnimal.Find("Wing_Left/Joint").gameObject.activeSelf);
         }
@@ -162,15 +162,17 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void QuittingTheMission_AbortsIt_AndShowsTheAbortedResult()
+        public void QuitButtonOfTheInExercisePanel_AbortsTheMission_AndShowsTheLeftPanelAndTheAbortedResult()
         {
             Launch("CUTVR.CHICKEN.FULLCUT");
             Cut("Wing_Left");
+            Assert.False(Find("VulcanUI/LeftPanel").activeSelf);
 
-            Find("VulcanConnector").GetComponent<VulcanConnector>().QuitMission();
-            Frames(2);
+            Click("VulcanUI/InExercisePanel/QuitButton", 2);
 
             Assert.Equal(GameManager.GameState.Aborted, Game.gameState);
+            Assert.True(Find("VulcanUI/LeftPanel").activeSelf);
+            Assert.False(Find("VulcanUI/InExercisePanel").activeSelf);
             Assert.Null(Game.currentAnimal);
             Assert.True(Find("VulcanUI/Layout/ResultsPanel").activeSelf);
             Assert.Equal("Échec", Text("VulcanUI/Layout/ResultsPanel/ResultScore"));

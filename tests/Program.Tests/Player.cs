@@ -26,6 +26,7 @@ namespace Program.Tests
             Engine.PersistentDataPath = Path.Combine(Path.GetTempPath(), "ProgramTests-" + Guid.NewGuid().ToString("N"));
             VulcanManager.LogoutTrainee();
             typeof(VulcanManager).GetProperty("OfflineModeEnabled").SetValue(null, false);
+            typeof(VulcanManager).GetField("s_Connector", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             Host.Scenes.Register(envi);
             UnityEngine.SceneManagement.SceneManager.LoadScene(Host.Scenes.Bootstrap);
             Frames(3);

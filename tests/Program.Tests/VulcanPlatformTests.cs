@@ -71,6 +71,13 @@ namespace Program.Tests
             Assert.Equal(ExerciseStatusEnum.SUCCEED, mConnector.requestGetTraineeLearningPathSummary(lTrainee).exercises[0].status);
             Assert.True(mConnector.requestUpdateResult(lTrainee, lResultId, new Result { score = "90" }));
             Assert.Equal("90", (string)mServer.Results[lResultId]["score"]);
+            Assert.True(mConnector.requestSendResultWithSensors(lTrainee, new LegacyResult()));
+            Assert.True(mConnector.requestSendSamples(lTrainee, lResultId, new LegacySamplingWrapper
+            {
+                sampling = new LegacySampling { learningVars = new System.Collections.Generic.List<SensorSamples> { new SensorSamples() } }
+            }));
+            Assert.Equal(2, mServer.Results.Count);
+            Assert.Single(mServer.Results[lResultId]["samplings"]);
         }
 
         [Fact]

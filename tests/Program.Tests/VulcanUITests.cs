@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using Servers;
 using UnityEngine;
 using UnityEngine.UI;
@@ -26,6 +25,7 @@ namespace Program.Tests
 
             Assert.True(Find(Layout + "LicensePanel").activeSelf);
             Assert.False(Find(Layout + "ClassesPanel").activeSelf);
+            Assert.False(Find("VulcanUI/LeftPanel/OfflineButton").activeSelf);
             Assert.Equal("Aucune licence valide n'a été trouvée. Contactez votre administrateur.", Text(Layout + "LicensePanel/Text"));
             Click("VulcanUI/LeftPanel/EnglishButton");
             Assert.Equal("No valid licence was found. Please contact your administrator.", Text(Layout + "LicensePanel/Text"));
@@ -33,14 +33,17 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void OfflineMode_ShowsTheModules_AndAModuleItsExercisesGreyedWithoutRight()
+        public void OfflineMode_ShowsTheMachines_AMachineItsOwnModules_AndAModuleItsExercisesGreyedWithoutRight()
         {
             Start();
 
             UI.InitOfflineMode();
             Frames(5);
+            Assert.Equal("1/3", Text(Layout + "MachinesPanel/Count"));
+            Click(Layout + "MachinesPanel/NextPageButton");
+            Click(Layout + "MachinesPanel/List/Domain#d-duck");
             Assert.True(Find(Layout + "ModulesPanel").activeSelf);
-            Assert.Equal(3, Find(Layout + "ModulesPanel/List").transform.childCount);
+            Assert.Equal(1, Find(Layout + "ModulesPanel/List").transform.childCount);
             Assert.Equal("Offline TRAINEE", Text("VulcanUI/LeftPanel/Authentication/Text"));
             Click(Layout + "ModulesPanel/List/Module#CUTVR.DUCK");
             Assert.Equal("Découpe d'un canard, entier ou en parties.", Text(Layout + "DetailsPanel/Description"));
@@ -52,6 +55,26 @@ namespace Program.Tests
             Assert.Equal("Canard", Text("VulcanUI/LeftPanel/Module/Text"));
             Click("VulcanUI/LeftPanel/Module");
             Assert.True(Find(Layout + "ModulesPanel").activeSelf);
+        }
+
+        [Fact]
+        public void VulcanUIButton_HeldLongEnough_FillsItsGaugeAndCallsItsLongClick()
+        {
+            Start();
+            var button = ((GameObject)UnityEngine.Object.Instantiate(VulcanUIManager.c_VulcanUICircularButton, Find("VulcanUI").transform)).GetComponent<VulcanUIButton>();
+            int longClicks = 0;
+            button.onLongClick.AddListener(() => longClicks++);
+
+            button.OnPointerEnter(null);
+            button.OnPointerDown(null);
+            Frames(30);
+            Assert.Equal(0.5f, button.transform.Find("Gauge").GetComponent<Image>().fillAmount, 2);
+            button.OnPointerUp(null);
+            Assert.Equal(0, longClicks);
+            button.OnPointerDown(null);
+            Frames(61);
+            button.OnPointerUp(null);
+            Assert.Equal(1, longClicks);
         }
 
         [Fact]
@@ -95,6 +118,18 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void RangeSensor_ScoresFromOneOnTheTargetToZeroAtTheEdge()
+        {
+            var sensor = new Vulcan.Objects.Pedagogy.Sensor { min = 0, target = 4, max = 8 };
+            float Score(float value) => sensor.Compute(value, VulcanExtensions.ComputeMethod.RangeComputation);
+
+            Assert.Equal(1f, Score(4));
+            Assert.Equal(0.75f, Score(5));
+            Assert.Equal(0.25f, Score(1));
+            Assert.Equal(0f, Score(8));
+        }
+
+        [Fact]
         public void Results_ShowScoreStarsTimeAndSensorRows()
         {
             Start();
@@ -124,40 +159,67 @@ namespace Program.Tests
             Assert.Equal("30%", Text(Results + "/Sensors/Sensor#CUTVR._SENSORS_.KNIFE_UPKEEP#s-knife/Score"));
         }
 
+        // Past the licence check: the connector of a licence that names the stand-in, then the classes panel.
+        static void Connect(VulcanServer server)
+        {
+            StandIn.Console.Execute("call Vulcan.VulcanManager.Connect [{\"host\":\"" + server.Url + "\",\"serialNumber\":\"CUTVR-SIM-0001\","
+                                    + "\"activationKey\":\"stand-in-activation-0001\",\"organizationId\":\"org-1\",\"product\":{\"id\":\"cutvr\"}}]");
+            StandIn.Console.Execute("call VulcanUIManager VulcanUIManager.showPanel [\"VulcanUI/Layout/ClassesPanel\"]");
+            Frames(3);
+        }
+
+        static void LogIn(string user, string pin)
+        {
+            Click(Layout + "UsersPanel/List/User#" + user);
+            foreach (char digit in pin)
+                Click("VulcanUI/PincodeModal/PinPanel/Digit" + digit, 1);
+            Frames(8);
+        }
+
         [Fact]
         public void ClassesUsersAndPinLogin_AgainstThePlatformStandIn()
         {
             using var server = new VulcanServer(HttpStandIn.FreePort());
             Start();
-            VulcanConfig.SetConfigFilePath(Path.Combine(Application.dataPath, "VulcanConfig.ini"));
-            VulcanConfig.ReadConfigFile();
-            var connector = new Vulcan.Com.VulcanConnector(new VulcanLicense
-            {
-                host = server.Url, serialNumber = "CUTVR-SIM-0001", activationKey = "stand-in-activation-0001", organizationId = "org-1",
-                product = new Product { id = "cutvr" }
-            });
-            connector.initialize();
-            typeof(VulcanManager).GetField("s_Connector", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, connector);
+            Connect(server);
 
-            UI.showPanel(UI.m_ClassesPanel);
-            Frames(3);
             Assert.Equal("Cutting line A", Text(Layout + "ClassesPanel/List/Class#class-1/Text"));
             Click(Layout + "ClassesPanel/List/Class#class-1");
             Assert.Equal("Bruno PETIT", Text(Layout + "UsersPanel/List/User#u-2/Text"));
-            Click(Layout + "UsersPanel/List/User#u-2");
-            Assert.True(Find("VulcanUI/PincodeModal").activeSelf);
-            foreach (char digit in "2468")
-                Click("VulcanUI/PincodeModal/PinPanel/Digit" + digit, 1);
-            Frames(8);
+            LogIn("u-2", "1111");
+            Assert.Null(VulcanManager.LoggedUser);
+            Frames(40);
+            LogIn("u-2", "2468");
 
             Assert.Equal("Bruno", VulcanManager.LoggedUser.firstName);
-            Assert.True(Find(Layout + "ModulesPanel").activeSelf);
+            Assert.False(Find("VulcanUI/PincodeModal").activeSelf);
+            Assert.True(Find(Layout + "MachinesPanel").activeSelf);
             Assert.Equal("Bruno PETIT", Text("VulcanUI/LeftPanel/Authentication/Text"));
             UI.ShowLogoutConfirmModal();
             Click("VulcanUI/Modal/Buttons/ModalButton(Clone)");
             Assert.Null(VulcanManager.LoggedUser);
             Assert.True(Find(Layout + "ClassesPanel").activeSelf);
-            typeof(VulcanManager).GetField("s_Connector", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
+
+        [Fact]
+        public void ImposedLearningPath_MovesToItsNextExerciseOnceASucceededResultIsHeldByThePlatform()
+        {
+            using var server = new VulcanServer(HttpStandIn.FreePort());
+            Start();
+            Connect(server);
+            Click(Layout + "ClassesPanel/List/Class#class-2");
+            LogIn("u-3", "1357");
+            Assert.Equal("Duck thigh", Text(Layout + "DetailsPanel/Title"));
+
+            UI.LaunchExercise(VulcanManager.LearningPath.exercises[0]);
+            Find("VulcanConnector").GetComponent<VulcanConnector>().SendResults(new CutVR.Result(0, 0, 0, default, System.TimeSpan.FromSeconds(60), default));
+            Assert.Equal("SUCCEED", (string)server.Results["r-1"]["status"]);
+            UI.showPanel(UI.m_ImposedLearningPathPanel);
+            Frames(8);
+
+            Assert.Equal("Duck fillet", Text(Layout + "DetailsPanel/Title"));
+            Assert.Equal("50%", Text(Layout + "ImposedLearningPathPanel/ProgressText"));
+            Assert.Equal(0.5f, Find(Layout + "ImposedLearningPathPanel/Progress").GetComponent<Image>().fillAmount);
         }
     }
 }

@@ -50,7 +50,6 @@ namespace Vulcan.Objects.Pedagogy
         FAILURE_FATAL,
         IN_PROGRESS,
         TODO,
-        Completed,
         FINISHED
     }
 

@@ -17,7 +17,7 @@ public static class VulcanExtensions
         }
         else if (value >= sensor.min && value <= sensor.max)
         {
-            return Mathf.Abs(value - sensor.target) / Mathf.Max(Mathf.Abs(sensor.min - sensor.target), Mathf.Abs(sensor.max - sensor.target));
+            return 1f - Mathf.Abs(value - sensor.target) / Mathf.Max(Mathf.Abs(sensor.min - sensor.target), Mathf.Abs(sensor.max - sensor.target));
         }
         else
         {

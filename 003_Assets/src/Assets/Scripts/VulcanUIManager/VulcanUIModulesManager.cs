@@ -41,7 +41,7 @@ public class VulcanUIModulesManager : VulcanUIListManager
     {
         m_Modules = new List<Vulcan.Objects.Pedagogy.Module>();
 
-        VulcanManager.LearningPath.exercises.ForEach(exercise =>
+        VulcanManager.LearningPath.exercises.FindAll(exercise => m_Domain == null || exercise.domain.id == m_Domain.id).ForEach(exercise =>
         {
             Match exerciseMatch = EXERCISE_REGEXP.Match(exercise.tag);
             var lModuleTag = exerciseMatch.Groups[1] + "." + exerciseMatch.Groups[2];
@@ -146,5 +146,6 @@ public class VulcanUIModulesManager : VulcanUIListManager
 
     public void SetDomain(Vulcan.Objects.Pedagogy.Domain pDomain)
     {
+        m_Domain = pDomain;
     }
 }

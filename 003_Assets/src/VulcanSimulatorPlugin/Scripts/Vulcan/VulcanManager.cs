@@ -61,23 +61,31 @@ namespace Vulcan
             s_Connector = null;
             if (VulcanLicenseManager.isLicenseValid())
             {
-                try
-                {
-                    IVulcanConnector lConnector = new Vulcan.Com.VulcanConnector(VulcanLicenseManager.getLicense());
-                    lConnector.initialize();
-                    s_Connector = lConnector;
-                    OfflineModeEnabled = false;
-                }
-                catch (Exception lException)
-                {
-                    Logger.LogError("VulcanManager : simulator login failed, " + lException.Message);
-                }
+                Connect(VulcanLicenseManager.getLicense());
             }
             else
             {
                 Logger.LogError("VulcanManager : no valid licence, no connection");
             }
             pCallback?.Invoke();
+        }
+
+        /// <summary>
+        /// Creates, initializes and keeps the connector of a licence.
+        /// </summary>
+        private static void Connect(VulcanLicense pLicense)
+        {
+            try
+            {
+                IVulcanConnector lConnector = new Vulcan.Com.VulcanConnector(pLicense);
+                lConnector.initialize();
+                s_Connector = lConnector;
+                OfflineModeEnabled = false;
+            }
+            catch (Exception lException)
+            {
+                Logger.LogError("VulcanManager : simulator login failed, " + lException.Message);
+            }
         }
 
         /// <summary>

@@ -79,10 +79,10 @@ public class VulcanUIImposedLP : MonoBehaviour
             // Update the progress circle
             float lProgressCircleValue = VulcanManager.LearningPath.progress;
             m_ProgressText.text = Mathf.Round(lProgressCircleValue).ToString() + "%";
-            m_Progress.fillAmount = lProgressCircleValue;
+            m_Progress.fillAmount = lProgressCircleValue / 100f;
 
             // Get the first learning path exercise which is not fully completed
-            Exercise lCurrentExerciseTBD = VulcanManager.LearningPath.exercises.Find(ex => ex.status != ExerciseStatusEnum.Completed);
+            Exercise lCurrentExerciseTBD = VulcanManager.LearningPath.exercises.Find(ex => ex.status != ExerciseStatusEnum.SUCCEED);
             if (IsExerciseSupported(lCurrentExerciseTBD))
             {
                 string lEexcerciseTitle = (lCurrentExerciseTBD.type == ExerciseTypeEnum.Dpe) ? Localization.GetValue(lCurrentExerciseTBD.tag) : lCurrentExerciseTBD.name;

@@ -95,7 +95,7 @@ public class VulcanUILeftPanelManager : MonoBehaviour
 
         if (VulcanUIManager.Instance.m_ImposedLearningPathPanel.activeSelf && VulcanManager.LearningPathSummary.status != ProgressionStatusEnum.DONE)
         {
-            Exercise lCurrentExerciseTBD = VulcanManager.LearningPath.exercises.Find(ex => ex.status != ExerciseStatusEnum.Completed);
+            Exercise lCurrentExerciseTBD = VulcanManager.LearningPath.exercises.Find(ex => ex.status != ExerciseStatusEnum.SUCCEED);
 
             Match lMatch = VulcanUIModulesManager.EXERCISE_REGEXP.Match(lCurrentExerciseTBD.tag);
 
