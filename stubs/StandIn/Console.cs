@@ -100,7 +100,9 @@ namespace StandIn
                 {
                     string[] a = Split(rest, 3);
                     (Component c, string field) = Member(Find(a[0]), a[1]);
-                    FieldInfo f = c.GetType().GetField(field, Any);
+                    FieldInfo f = null;
+                    for (Type t = c.GetType(); f == null && t != null; t = t.BaseType)
+                        f = t.GetField(field, Any);
                     Type type = f?.FieldType ?? c.GetType().GetProperty(field, Any).PropertyType;
                     c.Set(field, Convert(Json(a[2]), type));
                     break;

@@ -110,29 +110,58 @@ namespace Program.Tests
             Assert.Equal("80%", Score("KNIFE_UPKEEP#s-knife"));
         }
 
+        static GameObject LeftHand => Find("HandManager/LeftHand");
+
+        static GameObject Disk => Find("RotationDisk");
+
+        // The left hand on the disk's edge touches it and holds its use button.
+        static void UseTheDisk()
+        {
+            LeftHand.transform.position = Disk.transform.position + new Vector3(0.3f, 0f, 0f);
+            Contacts.Touch(LeftHand, Disk);
+            Controllers.Press("LeftUse");
+        }
+
+        // The left hand goes round the disk's edge, 3 degrees every two frames.
+        static void GoRoundTheDisk()
+        {
+            for (int step = 1; step <= 10; step++)
+            {
+                LeftHand.transform.position = Disk.transform.position + Quaternion.Euler(0f, step * 3f, 0f) * new Vector3(0.3f, 0f, 0f);
+                Frames(2);
+            }
+        }
+
         [Fact]
         public void RotationDisk_TurnsWithTheHandWhileTheUseButtonIsHeld()
         {
             Launch("CUTVR.CHICKEN.FULLCUT");
-            GameObject hand = Find("HandManager/LeftHand");
-            GameObject disk = Find("RotationDisk");
-            hand.transform.position = disk.transform.position + new Vector3(0.3f, 0f, 0f);
-            Contacts.Touch(hand, disk);
-
-            Controllers.Press("LeftUse");
-            for (int step = 1; step <= 10; step++)
-            {
-                hand.transform.position = disk.transform.position + Quaternion.Euler(0f, step * 3f, 0f) * new Vector3(0.3f, 0f, 0f);
-                Frames(2);
-            }
-            float turned = disk.transform.eulerAngles.y;
+            UseTheDisk();
+            GoRoundTheDisk();
+            float turned = Disk.transform.eulerAngles.y;
             Controllers.Release("LeftUse");
-            hand.transform.position = disk.transform.position + new Vector3(0f, 0f, 0.3f);
+            LeftHand.transform.position = Disk.transform.position + new Vector3(0f, 0f, 0.3f);
             Frames(5);
 
             Assert.InRange(turned, 20f, 40f);
-            Assert.Equal(turned, disk.transform.eulerAngles.y);
+            Assert.Equal(turned, Disk.transform.eulerAngles.y);
             Assert.Equal(turned, Game.currentAnimal.eulerAngles.y, 2);
+        }
+
+        [Fact]
+        public void RotationDisk_StopsWhenTheHandUsingItLeavesIt_ThoughTheHandTouchesAnObjectUsedOnLeaving()
+        {
+            Launch("CUTVR.CHICKEN.FULLCUT");
+            GameObject wing = Game.currentAnimal.Find("Wing_Left").gameObject;
+            wing.GetComponent<Meat>().Set("m_HandExitBehaviour", Quarevo.SDK.GenericTellaNexObject.OnHandExitBehaviour.ContinueToUse);
+            UseTheDisk();
+            Contacts.Touch(LeftHand, wing);
+
+            Contacts.Untouch(LeftHand, Disk);
+            GoRoundTheDisk();
+            Controllers.Release("LeftUse");
+
+            Assert.Equal(0f, Disk.transform.eulerAngles.y);
         }
 
         [Fact]

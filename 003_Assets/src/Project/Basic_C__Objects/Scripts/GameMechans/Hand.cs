@@ -126,7 +126,7 @@ namespace Quarevo.SDK
                 m_ContactObjects.Remove(obj);
             }
             else { return; }
-            if (obj.Equals(m_CurrentUsingObject) && m_CurrentContactObject.onHandExitBehaviour == GenericTellaNexObject.OnHandExitBehaviour.StopUsing)
+            if (obj.Equals(m_CurrentUsingObject) && obj.onHandExitBehaviour == GenericTellaNexObject.OnHandExitBehaviour.StopUsing)
             {
                 InteractionButtonRelease();
             }
