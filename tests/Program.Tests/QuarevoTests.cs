@@ -207,6 +207,19 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void DropZone_OnceDestroyed_NoLongerShowsItsGhostWhenItsObjectIsGrabbed()
+        {
+            GrabScene<ObjectBaseScript>("Cube");
+            Object.Destroy(Find("DropZone").GetComponent<ObjectDropZone>());
+            Frames(1);
+
+            Contacts.Touch(Find("XRHand"), Find("Cube"));
+            Controllers.Press("Select");
+            Assert.False(Find("DropZone/Ghost").activeSelf);
+            Controllers.Release("Select");
+        }
+
+        [Fact]
         public void LightSaber_GrowsWithTheTrigger()
         {
             GrabScene<LightSaberObject>("Cube");

@@ -13,6 +13,11 @@ namespace Quarevo.SDK
         /// </summary>
         public Dictionary<string, QuarevoEvent> m_eventDictionary = new Dictionary<string, QuarevoEvent>();
 
+        /// <summary>
+        /// The wrapper subscribed for each Action, to unsubscribe that one.
+        /// </summary>
+        private Dictionary<Action, Action<object>> m_actionWrappers = new Dictionary<Action, Action<object>>();
+
         private void Awake()
         {
             if (current == null)
@@ -94,7 +99,8 @@ namespace Quarevo.SDK
         /// <param name="pAction">Callbacks</param>
         public void SubscribeQuarevoEvent(string pKey, Action pAction)
         {
-            Action<object> a = (o) => { pAction.Invoke(); };
+            if (!m_actionWrappers.TryGetValue(pAction, out Action<object> a))
+                m_actionWrappers.Add(pAction, a = (o) => { pAction.Invoke(); });
             CreateQuarevoEvent(pKey).QuarevoActionEvent1Param += a;
         }
 
@@ -116,7 +122,7 @@ namespace Quarevo.SDK
         /// <param name="pAction">Callbacks</param>
         public void UnsubscribeQuarevoEvent(string pKey, Action pAction)
         {
-            Action<object> a = (o) => { pAction.Invoke(); };
+            m_actionWrappers.TryGetValue(pAction, out Action<object> a);
             GetQuarevoEvent(pKey).QuarevoActionEvent1Param -= a;
             CheckEventStillRegistered(pKey);
         }
