@@ -115,6 +115,27 @@ namespace Program.Tests
             Assert.False(Find("NinjaCanvas/RewardGroup/RewardCanvas").activeSelf);
         }
 
+        // The frames until a target is thrown.
+        static int FramesToTheFirstThrow()
+        {
+            int frames = 0;
+            for (; Thrown().Length == 0 && frames < 60 * 10; frames++)
+                Frames(1);
+            return frames;
+        }
+
+        [Fact]
+        public void SecondGame_ThrowsItsFirstTargetAsLongAfterItsStartAsTheFirstGame()
+        {
+            Launch("CUTVR.MINIGAME.NINJA");
+            int first = FramesToTheFirstThrow();
+            Play(false);
+
+            VulcanUIManager.Instance.LaunchExercise(Vulcan.VulcanManager.LearningPath.exercises.Find(e => e.tag == "CUTVR.MINIGAME.NINJA"));
+            Frames(3);
+            Assert.Equal(first, FramesToTheFirstThrow());
+        }
+
         [Fact]
         public void StarThreshold_CrossedByTheLastPointsOfACut_ShowsTheStar()
         {

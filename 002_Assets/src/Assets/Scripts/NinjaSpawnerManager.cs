@@ -314,6 +314,7 @@ public class NinjaSpawnerManager : MonoBehaviour
 			m_ThrowNumber = 0;
 			m_NbTargetsCut = 0;
 			m_TotalTargetThrown = 0;
+			m_TimerBeforeNextThrow = 1f;
 
 			m_NbStars = 0;
 			m_StarGroup.Show(0);
