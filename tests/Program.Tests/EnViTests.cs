@@ -82,6 +82,23 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void HubChosen_WithNoHubOnItsPort_TriesToConnectAboutOnceASecond()
+        {
+            Host.EnViUIScene.HubPort = HttpStandIn.FreePort();
+            Host.EnViUIScene.UseHub = true;
+            try
+            {
+                Start(true);
+                System.Threading.Thread.Sleep(2500);
+                Assert.InRange(SeldeTro.SeldeTroDesc.GetTentativesConnectionCount(), 3, 5);
+            }
+            finally
+            {
+                SeldeTro.SeldeTroDesc.DisconnectFromHubServer();
+            }
+        }
+
+        [Fact]
         public void Trainee_LogsInOnlyWithTheRightPassword_AndACoachGetsHisTrainees()
         {
             StartOnThePlatform();

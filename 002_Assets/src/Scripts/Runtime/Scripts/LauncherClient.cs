@@ -94,7 +94,7 @@ namespace SeldeTro.LauncherSystem
         {
             if (!IsConnected())
             {
-                Start();
+                new Thread(() => { Thread.Sleep(1000); Run(); }) { IsBackground = true }.Start();
             }
         }
 
