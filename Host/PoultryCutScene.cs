@@ -16,7 +16,7 @@ using Side = MeatPart.Side;
 namespace Host
 {
     // The "PoultryCut" scene: the game manager and its animals, the hands, knife, sharpener, rotation disk, plank, boxes,
-    // TV with timers and cut plan, validation button and sounds; and "PoultryCutEnvironment": the floor and the light.
+    // TV with timers and cut plan, validation button, sounds and debug tools; and "PoultryCutEnvironment": the floor and the light.
     public static class PoultryCutScene
     {
         public const string Name = "PoultryCut";
@@ -106,6 +106,7 @@ namespace Host
             TV();
             var validation = UI("ValidationButton", null, typeof(ValidationButton), typeof(Image), typeof(Button));
             validation.GetComponent<Button>().onClick.AddListener(validation.GetComponent<ValidationButton>().OnPress);
+            DebugTools(player.Find("Main Camera"));
 
             if (!envi)
             {
@@ -114,6 +115,21 @@ namespace Host
                 connector.Set("m_LeftHanded", Blank("LeftHanded"));
                 connector.Set("m_RightHanded", Blank("RightHanded"));
             }
+        }
+
+        // The debug tools: a canvas with the button that analyses the cut so far and brings a new chicken, and the console text
+        // in the headset, which its ConsoleZoom doubles and restores.
+        static void DebugTools(Transform camera)
+        {
+            Transform canvas = UI("DebugCanvas", null, typeof(Canvas)).transform;
+            Button button = Button("NewChickenButton", canvas, null);
+            button.GetComponentInChildren<Text>().text = "New chicken";
+            var newChicken = button.gameObject.AddComponent<NewChickenButton>();
+            newChicken.Set("m_Animal", Animal.Chicken);
+            button.onClick.AddListener(newChicken.ButtonPressed);
+            var zoom = Label("DebugConsole", UI("ConsoleCanvas", camera, typeof(Canvas)).transform).gameObject.AddComponent<ConsoleZoom>();
+            zoom.Set("zoomMultiplier", 2f);
+            zoom.Set("console", zoom.gameObject.AddComponent<VRDebugConsole>());
         }
 
         // The player's rig: the main camera with its fade overlay, and the teleport controller, whose button shows the ray

@@ -165,6 +165,25 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void DebugTools_NewChickenButtonAnalysesTheCutAndBringsAnotherChicken_AndTheConsoleZoomsAndUnzooms()
+        {
+            Launch("CUTVR.CHICKEN.FULLCUT");
+            Transform first = Game.currentAnimal;
+
+            Click("DebugCanvas/NewChickenButton");
+            Assert.True(Find("VulcanUI/Layout/ResultsPanel").activeSelf);
+            Assert.True(first);
+            Assert.NotSame(first, Game.currentAnimal);
+            Assert.Equal(Animal.Chicken, Game.currentAnimal.GetComponent<Body>().animal);
+
+            var zoom = Find("PlayerRoot/Main Camera/ConsoleCanvas/DebugConsole").GetComponent<ConsoleZoom>();
+            zoom.Zoom();
+            Assert.Equal(Vector3.one * 2f, zoom.transform.localScale);
+            zoom.Unzoom();
+            Assert.Equal(Vector3.one, zoom.transform.localScale);
+        }
+
+        [Fact]
         public void CutThigh_GrabbedAndReleasedOnThePlank_IsReplacedByItsPieces()
         {
             Launch("CUTVR.CHICKEN.FULLCUT", exercise => exercise.variables.Find(v => v.tag.EndsWith("NEXT_PART_HELPER")).value = "false");
