@@ -83,6 +83,10 @@ namespace Host
                 Mission("Operator", ninja, () => connector.SetNinjaDifficulty(0), true), Mission("Skirmisher", ninja, () => connector.SetNinjaDifficulty(1)),
                 Mission("Chief", ninja, () => connector.SetNinjaDifficulty(2))
             });
+            // The main screen opens on the scenario missions: the Ninja ones hidden, and the connector's menu state saying so.
+            foreach (Transform mission in ninja)
+                mission.gameObject.SetActive(false);
+            connector.Set("m_ScenarioMenu", true);
             Button("HandButton", mainPanel, null, connector.SwitchHand);
             Button("StartButton", mainPanel, null, () =>
             {
@@ -123,7 +127,8 @@ namespace Host
             {
                 var result = UI<UIResultBlock>(block, results.transform);
                 result.Set("m_Stars", new List<Image> { Image("Star1", result.transform), Image("Star2", result.transform), Image("Star3", result.transform) });
-                result.Set("m_Score", Label("Score", result.transform));
+                if (block == "GlobalScore")
+                    result.Set("m_Score", Label("Score", result.transform));
                 result.Set("m_Title", Label("Title", result.transform));
                 result.Set("m_Com", Label("Com", result.transform));
                 results.Set("m_" + block, result);

@@ -140,6 +140,8 @@ namespace Program.Tests
             Assert.Equal("False", (string)passage["end"]["success"]);
             Assert.True(Find(Screens + "InGame/Results").GetComponent<Canvas>().enabled);
             Assert.Equal("2 erreurs", Screen("InGame/Results/ProcessScore/Com"));
+            Assert.Equal(new[] { "GlobalScore" }, Find(Screens + "InGame/Results").GetComponentsInChildren<Text>()
+                .Where(t => t.text.EndsWith("%")).Select(t => t.transform.parent.name));
         }
 
         [Fact]
@@ -161,6 +163,20 @@ namespace Program.Tests
             Assert.Equal(GameManager.GameMode.Ninja, GameManager.instance.gameMode);
             Assert.Equal(GameManager.NinjaDifficulty.CHIEF, GameManager.instance.ninjaDifficulty);
             Assert.Equal("Formation", (string)m_Platform.Passages.Values.Single()["mode"]);
+        }
+
+        [Fact]
+        public void MainScreen_OpensOnTheScenarioMissions_AndNinjaThenAScenarioModeSwitchTheLists()
+        {
+            StartOnThePlatform();
+            LogIn("lea.durand", "trainee-pass");
+            bool[] Shown() => new[] { Find(Screens + "Main/ScenarioMissions/Chicken").activeSelf, Find(Screens + "Main/NinjaMissions/Operator").activeSelf };
+
+            Assert.Equal(new[] { true, false }, Shown());
+            Click(Screens + "Main/NinjaButton");
+            Assert.Equal(new[] { false, true }, Shown());
+            Click(Screens + "Main/TrainingButton");
+            Assert.Equal(new[] { true, false }, Shown());
         }
 
         [Fact]
