@@ -82,6 +82,23 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void HubChosen_WithNoHubOnItsPort_TriesToConnectAboutOnceASecond()
+        {
+            Host.EnViUIScene.HubPort = HttpStandIn.FreePort();
+            Host.EnViUIScene.UseHub = true;
+            try
+            {
+                Start(true);
+                System.Threading.Thread.Sleep(2500);
+                Assert.InRange(SeldeTro.SeldeTroDesc.GetTentativesConnectionCount(), 3, 5);
+            }
+            finally
+            {
+                SeldeTro.SeldeTroDesc.DisconnectFromHubServer();
+            }
+        }
+
+        [Fact]
         public void Trainee_LogsInOnlyWithTheRightPassword_AndACoachGetsHisTrainees()
         {
             StartOnThePlatform();
@@ -123,6 +140,8 @@ namespace Program.Tests
             Assert.Equal("False", (string)passage["end"]["success"]);
             Assert.True(Find(Screens + "InGame/Results").GetComponent<Canvas>().enabled);
             Assert.Equal("2 erreurs", Screen("InGame/Results/ProcessScore/Com"));
+            Assert.Equal(new[] { "GlobalScore" }, Find(Screens + "InGame/Results").GetComponentsInChildren<Text>()
+                .Where(t => t.text.EndsWith("%")).Select(t => t.transform.parent.name));
         }
 
         [Fact]
@@ -144,6 +163,20 @@ namespace Program.Tests
             Assert.Equal(GameManager.GameMode.Ninja, GameManager.instance.gameMode);
             Assert.Equal(GameManager.NinjaDifficulty.CHIEF, GameManager.instance.ninjaDifficulty);
             Assert.Equal("Formation", (string)m_Platform.Passages.Values.Single()["mode"]);
+        }
+
+        [Fact]
+        public void MainScreen_OpensOnTheScenarioMissions_AndNinjaThenAScenarioModeSwitchTheLists()
+        {
+            StartOnThePlatform();
+            LogIn("lea.durand", "trainee-pass");
+            bool[] Shown() => new[] { Find(Screens + "Main/ScenarioMissions/Chicken").activeSelf, Find(Screens + "Main/NinjaMissions/Operator").activeSelf };
+
+            Assert.Equal(new[] { true, false }, Shown());
+            Click(Screens + "Main/NinjaButton");
+            Assert.Equal(new[] { false, true }, Shown());
+            Click(Screens + "Main/TrainingButton");
+            Assert.Equal(new[] { true, false }, Shown());
         }
 
         [Fact]
