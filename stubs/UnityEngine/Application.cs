@@ -20,7 +20,8 @@ namespace UnityEngine
 
         public static bool isPlaying => true;
         public static bool isEditor => false;
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+        // The program is built for Windows.
+        public static RuntimePlatform platform => RuntimePlatform.WindowsPlayer;
 
         public static void Quit() => Engine.QuitRequested = true;
 
@@ -38,7 +39,6 @@ namespace UnityEngine
         WindowsEditor = 7,
         IPhonePlayer = 8,
         Android = 11,
-        LinuxPlayer = 13,
         WebGLPlayer = 17
     }
 }

@@ -146,34 +146,25 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void Cache_StoresBytesUnderAUrl_ServesThemFromDiskAfterARestart_AndDropsAMissingFile()
+        public void Cache_StoresBytesUnderAUrlInThePlayersCacheFolder_ServesThemFromDiskAfterARestart_AndDropsAMissingFile()
         {
             const string url = "http://cdn.example/img.png";
-            // On this platform the cache has no folder of its own: it is the working directory.
-            string cwd = Directory.GetCurrentDirectory();
-            Directory.SetCurrentDirectory(mFolder);
             Action restart = () =>
             {
                 typeof(Cache).GetField("ensured", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
                 Cache.Init();
             };
-            try
-            {
-                restart();
-                Cache.AddItem(url, new byte[] { 1, 2, 3 });
-                Cache.SaveAll();
-                restart();
-                Assert.Equal(new byte[] { 1, 2, 3 }, Cache.GetItemBytes(url));
+            restart();
+            Cache.AddItem(url, new byte[] { 1, 2, 3 });
+            Cache.SaveAll();
+            Assert.Equal(Path.Combine(mFolder, "Caches"), Path.GetDirectoryName(Path.GetFullPath(Cache.GetItemPath(url))));
+            restart();
+            Assert.Equal(new byte[] { 1, 2, 3 }, Cache.GetItemBytes(url));
 
-                File.Delete(Cache.GetItemPath(url));
-                Assert.Null(Cache.GetItemBytes(url));
-                restart();
-                Assert.False(Cache.HasItem(url));
-            }
-            finally
-            {
-                Directory.SetCurrentDirectory(cwd);
-            }
+            File.Delete(Cache.GetItemPath(url));
+            Assert.Null(Cache.GetItemBytes(url));
+            restart();
+            Assert.False(Cache.HasItem(url));
         }
 
         [Fact]
