@@ -76,6 +76,8 @@ namespace Servers
                         ((JArray)open["events"]).Add(fields);
                     return Json(new { status = true });
                 case "editor/validate-skill":
+                    if (User(query["userIdPerso"]) == null || m_Seed["skills"].All(s => (string)s["id"] != query["skill"]))
+                        return Refused("Unknown user or skill");
                     Skills.Add((query["userIdPerso"], query["skill"]));
                     return Json(new { status = true });
                 case "editor/get-skill-tree":

@@ -126,6 +126,22 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void SkillValidation_IsRefusedForASkillThePlatformHasNot()
+        {
+            StartOnThePlatform();
+            LogIn("lea.durand", "trainee-pass");
+            Click(Screens + "Main/StartButton", 30);
+            var answers = new System.Collections.Generic.List<bool>();
+
+            Webservice.ValidSkill("p-1", "juggling", (ok, error) => answers.Add(ok));
+            Webservice.ValidSkill("p-1", "cut-duck", (ok, error) => answers.Add(ok));
+            Frames(30);
+
+            Assert.Equal(new[] { false, true }, answers);
+            Assert.Equal(new[] { ("p-1", "cut-duck") }, m_Platform.Skills);
+        }
+
+        [Fact]
         public void NinjaLevelChosen_StartsANinjaMission_AndTheStatsButtonOpensThePlatformsPage()
         {
             StartOnThePlatform();
