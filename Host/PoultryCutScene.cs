@@ -142,9 +142,9 @@ namespace Host
         }
 
         // The controllers' actions, enabled as the input action manager of the XR rig does.
-        static InputAction Action(string name)
+        static InputAction Action(string name, string binding = null)
         {
-            var action = new InputAction(name);
+            var action = new InputAction(name, binding);
             action.Enable();
             return action;
         }
@@ -290,7 +290,7 @@ namespace Host
             plan.Set("m_AnimalCutPlans", plans);
         }
 
-        // The two hands under the hand manager: each with its controller's grab and use actions and its glove, ninja and knife models.
+        // The two hands under the hand manager: each with its controller's actions, bound to that hand's XR controller, and its glove, ninja and knife models.
         static void Hands()
         {
             var handManager = Node("HandManager", null, typeof(HandManager)).GetComponent<HandManager>();
@@ -311,13 +311,14 @@ namespace Host
                 hand.Set("m_Laterality", side);
                 hand.Set("m_HandRenderer", renderer);
                 var controller = go.AddComponent<HandController>();
-                controller.Set("m_GrabAction", new InputActionProperty(Action(side + "Grab")));
-                controller.Set("m_InteractAction", new InputActionProperty(Action(side + "Use")));
-                controller.Set("m_HapticDeviceAction", new InputActionProperty(Action(side + "Haptic")));
+                string device = "<XRController>{" + side + "Hand}/";
+                controller.Set("m_GrabAction", new InputActionProperty(Action(side + "Grab", device + "gripPressed")));
+                controller.Set("m_InteractAction", new InputActionProperty(Action(side + "Use", device + "triggerPressed")));
+                controller.Set("m_HapticDeviceAction", new InputActionProperty(Action(side + "Haptic", device + "*")));
                 go.AddComponent<Animator>();
                 var animator = go.AddComponent<HandAnimator>();
                 foreach (FingerType finger in new[] { FingerType.Thumb, FingerType.Index, FingerType.Middle, FingerType.Ring, FingerType.Pinky })
-                    animator.Set(finger.ToString().ToLower() + "Action", new InputActionProperty(Action(side + finger.ToString())));
+                    animator.Set(finger.ToString().ToLower() + "Action", new InputActionProperty(Action(side + finger.ToString(), device + finger.ToString().ToLower())));
                 handManager.Set(side == Laterality.Left ? "m_LeftHand" : "m_RightHand", hand);
             }
         }

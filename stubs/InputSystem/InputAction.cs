@@ -1,4 +1,4 @@
-// Stand-in for the Input System's InputAction, InputActionProperty and InputActionReference: no device drives an action; the console presses and releases them by name.
+// Stand-in for the Input System's InputAction, InputActionProperty and InputActionReference: the console presses and releases them by name, as the controller its binding names would.
 using System;
 using System.Collections.Generic;
 
@@ -9,18 +9,25 @@ namespace UnityEngine.InputSystem
         // The enabled actions, as the Input System lists them; StandIn.Controllers presses them by name.
         internal static readonly List<InputAction> s_Enabled = new List<InputAction>();
 
+        readonly InputDevice m_Device;
+        readonly bool m_WholeDevice;
         bool m_Pressed;
         float m_Value;
 
-        public InputAction(string name = null)
+        // The binding's device is the XR controller of its usage: "<XRController>{RightHand}/gripPressed"; "/*" binds every control of it.
+        public InputAction(string name = null, string binding = null)
         {
             this.name = name;
+            if (binding == null)
+                return;
+            m_Device = InputDevice.Controller(binding.Substring(binding.IndexOf('{') + 1, binding.IndexOf('}') - binding.IndexOf('{') - 1));
+            m_WholeDevice = binding.EndsWith("/*");
         }
 
         public string name { get; }
 
-        // The control that drives the action: no device is connected here.
-        public InputControl activeControl => null;
+        // The control that drives the action: its controller, once the action (or, bound whole, any control of it) has been pressed.
+        public InputControl activeControl { get; private set; }
 
         public event Action<CallbackContext> performed;
         public event Action<CallbackContext> canceled;
@@ -51,6 +58,9 @@ namespace UnityEngine.InputSystem
             if (m_Pressed == down)
                 return true;
             m_Pressed = down;
+            if (down && m_Device != null)
+                foreach (InputAction a in s_Enabled.FindAll(x => x == this || x.m_WholeDevice && x.m_Device == m_Device))
+                    a.activeControl = m_Device;
             foreach (Delegate callback in (down ? performed : canceled)?.GetInvocationList() ?? Array.Empty<Delegate>())
             {
                 try
@@ -68,6 +78,8 @@ namespace UnityEngine.InputSystem
         public struct CallbackContext
         {
         }
+
+        public override string ToString() => name + (activeControl == null ? "" : " on " + activeControl.device);
     }
 
     public struct InputActionProperty
@@ -78,6 +90,8 @@ namespace UnityEngine.InputSystem
         }
 
         public InputAction action { get; }
+
+        public override string ToString() => action?.ToString() ?? "none";
     }
 
     public class InputActionReference : ScriptableObject

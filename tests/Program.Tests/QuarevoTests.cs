@@ -224,6 +224,20 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void HapticImpulse_GoesToTheControllerOfItsHand_OnceThatControllerIsUsed()
+        {
+            Start();
+            var right = Find("HandManager/RightHand").GetComponent<HandController>();
+            Assert.False(right.SendHapticImpulse(0.5f, 0.2f));
+            Controllers.Press("RightGrab");
+            Controllers.Release("RightGrab");
+
+            Assert.True(right.SendHapticImpulse(0.5f, 0.2f));
+            Assert.Equal("RightHaptic on XRController {RightHand} (last haptic impulse: channel 1, amplitude 0.5, duration 0.2)", right.hapticDeviceAction.ToString());
+            Assert.False(Find("HandManager/LeftHand").GetComponent<HandController>().SendHapticImpulse(0.5f, 0.2f));
+        }
+
+        [Fact]
         public void Toolbox_OpensByItsLatch_StoresAnItem_AndGivesItBackToAHand()
         {
             ToolboxScene();
