@@ -42,12 +42,14 @@ namespace Servers
             {
                 var reader = new StreamReader(client.GetStream());
                 var writer = new StreamWriter(client.GetStream()) { AutoFlush = true };
-                string line;
+                string line, name = "a client";
                 try
                 {
                     while ((line = reader.ReadLine()) != null)
                     {
                         string[] message = Array.ConvertAll(line.Split('|'), Uri.UnescapeDataString);
+                        if (message[0] == "HELLO")
+                            name = message[1];
                         if (message[0] == "HELLO" && message[1] != "HUB")
                             Send(writer, "AUTHORIZATION", "False", message[1], "", "", "", "", "This application is not authorized by the hub.");
                         else if (message[0] == "LAUNCH_APP")
@@ -59,6 +61,7 @@ namespace Servers
                 catch (IOException)
                 {
                 }
+                Console.WriteLine("hub: the connection of " + name + " is closed");
             }
         }
 

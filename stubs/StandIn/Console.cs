@@ -19,7 +19,7 @@ namespace StandIn
 
         static GameObject s_Hovered;
 
-        /// <summary>Reads commands until quit, the end of the input, or Application.Quit.</summary>
+        /// <summary>Reads commands until quit, the end of the input, or Application.Quit; then the program ends.</summary>
         public static void Run(TextReader input)
         {
             string line;
@@ -35,6 +35,7 @@ namespace StandIn
                     System.Console.WriteLine("! " + (e is TargetInvocationException t ? t.InnerException : e).Message);
                 }
             }
+            Engine.Quit();
         }
 
         /// <summary>Runs one command; false for quit.</summary>

@@ -614,8 +614,13 @@ namespace StandIn
                 s_Destroys.Remove(destroy);
                 DestroyNow(destroy.target);
             }
-            if (QuitRequested)
-                foreach (MonoBehaviour mb in s_Behaviours.ToArray())
+        }
+
+        /// <summary>The program ends, as the player does: every active behaviour gets OnApplicationQuit once.</summary>
+        public static void Quit()
+        {
+            foreach (MonoBehaviour mb in s_Behaviours.ToArray())
+                if (mb.isActiveAndEnabled)
                     Send(mb, "OnApplicationQuit");
         }
     }

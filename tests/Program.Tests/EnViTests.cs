@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using SeldeTro;
 using SeldeTro.nWebservice;
 using Servers;
 using StandIn;
@@ -78,6 +79,9 @@ namespace Program.Tests
 
             Assert.True(Engine.QuitRequested);
             Assert.EndsWith("Not authorized by server</color>", Text("SeldeTroDesc/Canvas/Image/Text"));
+            Assert.True(SeldeTroDesc.IsHubServerConnected());
+            StandIn.Console.Run(new StringReader(""));
+            Assert.Null(SeldeTroDesc.GetClient());
             Engine.QuitRequested = false;
         }
 
