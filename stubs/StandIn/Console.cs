@@ -101,9 +101,8 @@ namespace StandIn
                 {
                     string[] a = Split(rest, 3);
                     (Component c, string field) = Member(Find(a[0]), a[1]);
-                    FieldInfo f = c.GetType().GetField(field, Any);
-                    Type type = f?.FieldType ?? c.GetType().GetProperty(field, Any).PropertyType;
-                    c.Set(field, Convert(Json(a[2]), type));
+                    MemberInfo m = Engine.Field(c.GetType(), field) ?? throw new ArgumentException("no field " + field);
+                    c.Set(field, Convert(Json(a[2]), (m as FieldInfo)?.FieldType ?? ((PropertyInfo)m).PropertyType));
                     break;
                 }
                 default:

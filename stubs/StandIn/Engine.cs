@@ -121,22 +121,32 @@ namespace StandIn
         /// <summary>Sets a field as a scene file would, private ones too.</summary>
         public static void Set(this object target, string field, object value)
         {
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            switch (Field(target.GetType(), field))
             {
-                FieldInfo f = t.GetField(field, Members);
-                if (f != null)
-                {
+                case FieldInfo f:
                     f.SetValue(target, value);
-                    return;
-                }
-                PropertyInfo p = t.GetProperty(field, Members);
-                if (p != null && p.CanWrite)
-                {
+                    break;
+                case PropertyInfo p:
                     p.SetValue(target, value);
-                    return;
-                }
+                    break;
+                default:
+                    throw new MissingFieldException(target.GetType().Name, field);
             }
-            throw new MissingFieldException(target.GetType().Name, field);
+        }
+
+        /// <summary>The field, else the writable property, of that name in the type or the first of its bases that has one, private ones too.</summary>
+        public static MemberInfo Field(Type type, string name)
+        {
+            for (Type t = type; t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, Members);
+                if (f != null)
+                    return f;
+                PropertyInfo p = t.GetProperty(name, Members);
+                if (p != null && p.CanWrite)
+                    return p;
+            }
+            return null;
         }
 
         // ---- Life cycle
