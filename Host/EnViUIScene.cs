@@ -34,7 +34,8 @@ namespace Host
             desc.port = HubPort;
             desc.launchedAppOutOfHubServer = !UseHub;
             Transform hubCanvas = UI("Canvas", desc.transform, typeof(Canvas)).transform;
-            Label("Text", UI("Image", hubCanvas, typeof(Image)).transform);
+            hubCanvas.GetComponent<Canvas>().sortingOrder = 1; // over the EnVi screens while the hub is asked
+            Label("Text", Background("Image", hubCanvas).transform);
 
             Licence();
 
@@ -131,7 +132,7 @@ namespace Host
             return results;
         }
 
-        // The distribution licence: its camera, the headset's message, and the screen's serial field, OK button and expired panel.
+        // The distribution licence: its camera, the headset's message, and the screen's background, serial field, OK button and expired panel.
         static void Licence()
         {
             var licence = Node("DistributionLicenceManager", null, typeof(DistributionLicenceManager)).GetComponent<DistributionLicenceManager>();
@@ -140,6 +141,7 @@ namespace Host
             Node("CameraLicence", content, typeof(Camera));
             Label("Text", UI("Image", UI("CanvasVr", content, typeof(Canvas)).transform, typeof(Image)).transform);
             Transform screen = UI("CanvasScreen", content, typeof(Canvas)).transform;
+            Background("Background", screen);
             Transform normal = UI("Normal", screen).transform;
             Transform field = UI("Field", normal).transform;
             UI("InputField", field, typeof(Image), typeof(InputField));
@@ -149,6 +151,16 @@ namespace Host
             Transform expired = UI("Expired", screen).transform;
             Button("ButtonReNew", expired, null);
             Label("Text", expired);
+        }
+
+        // A full-screen background image on a canvas: it takes the pointer over what lies under the canvas.
+        static Image Background(string name, Transform canvas)
+        {
+            var image = UI<Image>(name, canvas);
+            image.rectTransform.anchorMin = Vector2.zero;
+            image.rectTransform.anchorMax = new Vector2(1f, 1f);
+            image.rectTransform.sizeDelta = Vector2.zero;
+            return image;
         }
     }
 }

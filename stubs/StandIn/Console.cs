@@ -100,7 +100,7 @@ namespace StandIn
                 case "set":
                 {
                     string[] a = Split(rest, 3);
-                    (Component c, string field) = Member(Find(a[0]), a[1]);
+                    (object c, string field) = Member(Find(a[0]), a[1]);
                     MemberInfo m = Engine.Field(c.GetType(), field) ?? throw new ArgumentException("no field " + field);
                     c.Set(field, Convert(Json(a[2]), (m as FieldInfo)?.FieldType ?? ((PropertyInfo)m).PropertyType));
                     break;
@@ -142,11 +142,13 @@ namespace StandIn
                    .OrderBy(t => t.FullName == name ? 0 : 1).FirstOrDefault(t => t.FullName == name || t.Name == name)
                ?? throw new ArgumentException("no type " + name);
 
-        static (Component, string) Member(GameObject go, string text)
+        // A component of the object, or the object itself for GameObject.
+        static (object, string) Member(GameObject go, string text)
         {
             int dot = text.LastIndexOf('.');
             Type type = FindType(text.Substring(0, dot));
-            return (go.GetComponent(type) ?? throw new ArgumentException("no " + type.Name + " on " + go.name), text.Substring(dot + 1));
+            object target = type == typeof(GameObject) ? go : go.GetComponent(type);
+            return (target ?? throw new ArgumentException("no " + type.Name + " on " + go.name), text.Substring(dot + 1));
         }
 
         static object Convert(JToken token, Type type)
@@ -172,10 +174,8 @@ namespace StandIn
             GameObject go = a.Length > 1 && a[1].Contains('.') && !a[1].StartsWith("[") ? Engine.Resolve(a[0]) : null;
             if (go != null)
             {
-                Component c;
-                (c, method) = Member(go, a[1]);
-                target = c;
-                type = c.GetType();
+                (target, method) = Member(go, a[1]);
+                type = target.GetType();
                 args = a.Length > 2 ? a[2] : "";
             }
             else
@@ -243,11 +243,18 @@ namespace StandIn
 
         // The pointer moves onto the object (exit and enter), then presses and releases it, as the engine's input module does:
         // down goes up the hierarchy to the first object that handles it, up to that object, click to the first object
-        // that handles it if it is still the same after the release.
+        // that handles it if it is still the same after the release. A graphic drawn over the object that covers the screen
+        // takes the click instead.
         static void Click(GameObject go)
         {
             if (!go.activeInHierarchy)
                 throw new ArgumentException(go.name + " is not active");
+            GameObject cover = Cover(go);
+            if (cover != null)
+            {
+                System.Console.WriteLine("! the click lands on " + string.Join("/", Chain(cover).Select(g => g.name).Reverse()) + ", drawn over " + go.name);
+                go = cover;
+            }
             var data = new PointerEventData();
             Hover(go, data);
             GameObject pressed = Send<IPointerDownHandler>(Handler<IPointerDownHandler>(go), h => h.OnPointerDown(data)) ?? Handler<IPointerClickHandler>(go);
@@ -256,6 +263,22 @@ namespace StandIn
             if (click != null && Handler<IPointerClickHandler>(go) == click)
                 Send<IPointerClickHandler>(click, h => h.OnPointerClick(data));
         }
+
+        // The raycast-target graphic that covers the screen on the highest canvas drawn over the object's own canvas, if any.
+        static GameObject Cover(GameObject go)
+        {
+            Canvas own = RootCanvas(go);
+            return Object.FindObjectsOfType<Graphic>()
+                .Select(g => (g, canvas: RootCanvas(g.gameObject)))
+                .Where(x => x.canvas && x.canvas.isActiveAndEnabled && x.canvas.sortingOrder > (own ? own.sortingOrder : int.MinValue)
+                            && x.g.raycastTarget && x.g.isActiveAndEnabled
+                            && RectTransformUtility.RectangleContainsScreenPoint(x.g.rectTransform, Vector2.zero)
+                            && RectTransformUtility.RectangleContainsScreenPoint(x.g.rectTransform, new Vector2(Screen.width, Screen.height)))
+                .OrderByDescending(x => x.canvas.sortingOrder).Select(x => x.g.gameObject).FirstOrDefault();
+        }
+
+        // The outermost canvas the object is in.
+        static Canvas RootCanvas(GameObject go) => Chain(go).Select(g => g.GetComponent<Canvas>()).LastOrDefault(c => c != null);
 
         // Exit from the object under the pointer and its parents, enter into the new one and its parents, up to their common parent.
         static void Hover(GameObject go, PointerEventData data)

@@ -76,7 +76,7 @@ namespace UnityEngine
         {
             get
             {
-                if (parent == null && gameObject.GetComponent<Canvas>() != null)
+                if (!(parent is RectTransform) && gameObject.GetComponent<Canvas>() != null)
                     return new Rect(-m_Pivot.x * Screen.width, -m_Pivot.y * Screen.height, Screen.width, Screen.height);
                 Vector2 parentSize = ParentSize();
                 float width = parentSize.x * (m_AnchorMax.x - m_AnchorMin.x) + m_SizeDelta.x;

@@ -14,7 +14,7 @@ using static Program.Tests.Player;
 namespace Program.Tests
 {
     // The EnVi build against the SeldeTro, hub and licence stand-ins. The licences stay in force: the platform jobs are tried
-    // from behind them (the distribution licence's overlay is the game's only gate; the hub is not chosen).
+    // from behind them (the distribution licence's serial screen, hidden by a call, is the game's only gate; the hub is not chosen).
     public class EnViTests : IDisposable
     {
         const string Screens = "EnViUI/Screens/";
@@ -30,9 +30,12 @@ namespace Program.Tests
 
         static string Screen(string path) => Text(Screens + path);
 
+        static void HideTheSerialScreen() => StandIn.Console.Execute("call DistributionLicenceManager/Content GameObject.SetActive [false]");
+
         void StartOnThePlatform()
         {
             Start(true);
+            HideTheSerialScreen();
             Webservice.hostAPI = m_Platform.Url + "/";
         }
 
@@ -44,7 +47,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void Start_ShowsTheSerialScreen_AndTheLicenceServerRefusesTheSerial()
+        public void Start_ShowsTheSerialScreen_WhichTheLicenceServerRefusesAndWhichTakesTheClicksUntilHidden()
         {
             using var licences = new LicenceServer(HttpStandIn.FreePort());
             UnityWebRequest.HostPorts["licences.example"] = int.Parse(licences.Url.Split(':').Last());
@@ -59,6 +62,12 @@ namespace Program.Tests
             Assert.Equal("The licence server refuses this code.\n[cutvr]", Text(Normal + "TextError"));
             Assert.True(Find("DistributionLicenceManager/Content").activeSelf);
             Assert.False(File.Exists(Path.Combine(Application.dataPath, "..", "DistributionLicense.lic")));
+
+            Click(Screens + "Login/GuestButton");
+            Assert.False(Find(Screens + "Main").activeSelf);
+            HideTheSerialScreen();
+            Click(Screens + "Login/GuestButton");
+            Assert.True(Find(Screens + "Main").activeSelf);
         }
 
         [Fact]
