@@ -62,6 +62,9 @@ namespace Program.Tests
             Assert.Equal("The licence server refuses this code.\n[cutvr]", Text(Normal + "TextError"));
             Assert.True(Find("DistributionLicenceManager/Content").activeSelf);
             Assert.False(File.Exists(Path.Combine(Application.dataPath, "..", "DistributionLicense.lic")));
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            Frames(120);
+            Assert.True(clock.ElapsedMilliseconds < 1000, "the ended request held 2 s of frames to real time");
 
             Click(Screens + "Login/GuestButton");
             Assert.False(Find(Screens + "Main").activeSelf);
