@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using SeldeTro;
 using SeldeTro.nWebservice;
 using Servers;
 using StandIn;
@@ -13,7 +14,7 @@ using static Program.Tests.Player;
 namespace Program.Tests
 {
     // The EnVi build against the SeldeTro, hub and licence stand-ins. The licences stay in force: the platform jobs are tried
-    // from behind them (the distribution licence's overlay is the game's only gate; the hub is not chosen).
+    // from behind them (the distribution licence's serial screen, hidden by a call, is the game's only gate; the hub is not chosen).
     public class EnViTests : IDisposable
     {
         const string Screens = "EnViUI/Screens/";
@@ -29,9 +30,12 @@ namespace Program.Tests
 
         static string Screen(string path) => Text(Screens + path);
 
+        static void HideTheSerialScreen() => StandIn.Console.Execute("call DistributionLicenceManager/Content GameObject.SetActive [false]");
+
         void StartOnThePlatform()
         {
             Start(true);
+            HideTheSerialScreen();
             Webservice.hostAPI = m_Platform.Url + "/";
         }
 
@@ -43,7 +47,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void Start_ShowsTheSerialScreen_AndTheLicenceServerRefusesTheSerial()
+        public void Start_ShowsTheSerialScreen_WhichTheLicenceServerRefusesAndWhichTakesTheClicksUntilHidden()
         {
             using var licences = new LicenceServer(HttpStandIn.FreePort());
             UnityWebRequest.HostPorts["licences.example"] = int.Parse(licences.Url.Split(':').Last());
@@ -58,6 +62,15 @@ namespace Program.Tests
             Assert.Equal("The licence server refuses this code.\n[cutvr]", Text(Normal + "TextError"));
             Assert.True(Find("DistributionLicenceManager/Content").activeSelf);
             Assert.False(File.Exists(Path.Combine(Application.dataPath, "..", "DistributionLicense.lic")));
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            Frames(120);
+            Assert.True(clock.ElapsedMilliseconds < 1000, "the ended request held 2 s of frames to real time");
+
+            Click(Screens + "Login/GuestButton");
+            Assert.False(Find(Screens + "Main").activeSelf);
+            HideTheSerialScreen();
+            Click(Screens + "Login/GuestButton");
+            Assert.True(Find(Screens + "Main").activeSelf);
         }
 
         [Fact]
@@ -78,6 +91,9 @@ namespace Program.Tests
 
             Assert.True(Engine.QuitRequested);
             Assert.EndsWith("Not authorized by server</color>", Text("SeldeTroDesc/Canvas/Image/Text"));
+            Assert.True(SeldeTroDesc.IsHubServerConnected());
+            StandIn.Console.Run(new StringReader(""));
+            Assert.Null(SeldeTroDesc.GetClient());
             Engine.QuitRequested = false;
         }
 
@@ -142,6 +158,22 @@ namespace Program.Tests
             Assert.Equal("2 erreurs", Screen("InGame/Results/ProcessScore/Com"));
             Assert.Equal(new[] { "GlobalScore" }, Find(Screens + "InGame/Results").GetComponentsInChildren<Text>()
                 .Where(t => t.text.EndsWith("%")).Select(t => t.transform.parent.name));
+        }
+
+        [Fact]
+        public void SkillValidation_IsRefusedForASkillThePlatformHasNot()
+        {
+            StartOnThePlatform();
+            LogIn("lea.durand", "trainee-pass");
+            Click(Screens + "Main/StartButton", 30);
+            var answers = new System.Collections.Generic.List<bool>();
+
+            Webservice.ValidSkill("p-1", "juggling", (ok, error) => answers.Add(ok));
+            Webservice.ValidSkill("p-1", "cut-duck", (ok, error) => answers.Add(ok));
+            Frames(30);
+
+            Assert.Equal(new[] { false, true }, answers);
+            Assert.Equal(new[] { ("p-1", "cut-duck") }, m_Platform.Skills);
         }
 
         [Fact]
