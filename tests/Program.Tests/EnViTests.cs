@@ -106,11 +106,11 @@ namespace Program.Tests
             {
                 Start(true);
                 System.Threading.Thread.Sleep(2500);
-                Assert.InRange(SeldeTro.SeldeTroDesc.GetTentativesConnectionCount(), 3, 5);
+                Assert.InRange(SeldeTroDesc.GetTentativesConnectionCount(), 3, 5);
             }
             finally
             {
-                SeldeTro.SeldeTroDesc.DisconnectFromHubServer();
+                SeldeTroDesc.DisconnectFromHubServer();
             }
         }
 
