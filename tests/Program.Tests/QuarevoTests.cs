@@ -296,6 +296,32 @@ namespace Program.Tests
             Assert.Equal("Wrench", Text("ToolboxUI(Clone)/Slot/Label"));
         }
 
+        // Held in velocity mode, the object is pushed each physics step by the hand's move over that step: 0.1 in 0.02 s is 5 m/s.
+        [Fact]
+        public void VelocityGrab_AHandMovingUnderTheMaximumVelocity_KeepsItsObject()
+        {
+            Start();
+            Lay(() =>
+            {
+                GameObject wrench = Node("Wrench", null, typeof(Rigidbody), typeof(BoxCollider));
+                var item = wrench.AddComponent<InventoryItem>();
+                item.Set("m_Rigidbody", wrench.GetComponent<Rigidbody>());
+                item.Set("m_MaximumVelocitySqrMagnitude", 30f);
+            });
+            Frames(1);
+            GameObject hand = Find("HandManager/RightHand"), wrench = Find("Wrench");
+            Contacts.Touch(hand, wrench);
+            Controllers.Press("RightGrab");
+            Frames(3);
+            Assert.Same(wrench.GetComponent<InventoryItem>(), hand.GetComponent<Hand>().grabbedObject);
+
+            hand.transform.position += new Vector3(0.1f, 0f, 0f);
+            Frames(3);
+            Assert.Same(wrench.GetComponent<InventoryItem>(), hand.GetComponent<Hand>().grabbedObject);
+            Assert.True(wrench.GetComponent<Rigidbody>().velocity.x >= 5f);
+            Controllers.Release("RightGrab");
+        }
+
         [Fact]
         public void OutlineMesh_ShowsAndHides_UnlessBlocked()
         {

@@ -278,7 +278,7 @@ namespace Quarevo.SDK
 
 		private void UpdateVelocity()
 		{
-			float num = Time.unscaledDeltaTime;
+			float num = Time.fixedDeltaTime;
 
 			Vector3 position = m_GrabbingHand.transform.TransformPoint(m_GrabPositionDelta);
 			Quaternion rotation = m_GrabbingHand.transform.rotation * m_GrabRotationDelta;
