@@ -126,6 +126,29 @@ namespace Program.Tests
             Assert.False(fade.activeSelf);
         }
 
+        // The actions outlive the hand and the teleport controller, as an input action asset does.
+        [Fact]
+        public void HandAndTeleportController_OnceDestroyed_NoLongerAnswerTheirButtons()
+        {
+            ToolboxScene();
+            GameObject hand = Find("HandManager/RightHand");
+            Contacts.Touch(hand, Find("Toolbox/Latch"));
+            var teleport = Find("PlayerRoot/TeleportController").GetComponent<TeleportController>();
+            int activations = 0;
+            teleport.onTeleportActivate.AddListener(() => activations++);
+            Object.Destroy(hand);
+            Object.Destroy(teleport);
+            Frames(1);
+
+            Controllers.Press("RightUse");
+            Controllers.Press("Teleport");
+            Assert.False(Find("Toolbox").GetComponent<Toolbox>().open);
+            Assert.Equal(0, activations);
+            Assert.False(Find("PlayerRoot/TeleportController/TeleportRay").activeSelf);
+            Controllers.Release("RightUse");
+            Controllers.Release("Teleport");
+        }
+
         [Fact]
         public void Bot_WalksToThePlayerAfterATeleport()
         {
@@ -246,7 +269,7 @@ namespace Program.Tests
             Controllers.Release("RightGrab");
 
             Assert.True(right.SendHapticImpulse(0.5f, 0.2f));
-            Assert.Equal("RightHaptic on XRController {RightHand} (last haptic impulse: channel 1, amplitude 0.5, duration 0.2)", right.hapticDeviceAction.ToString());
+            Assert.Equal("RightHaptic on XRController {RightHand} (last haptic impulse: channel 0, amplitude 0.5, duration 0.2)", right.hapticDeviceAction.ToString());
             Assert.False(Find("HandManager/LeftHand").GetComponent<HandController>().SendHapticImpulse(0.5f, 0.2f));
         }
 

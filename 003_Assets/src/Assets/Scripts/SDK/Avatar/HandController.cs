@@ -83,18 +83,31 @@ namespace Quarevo.SDK
         {
             m_Hand = GetComponent<Hand>();
             
-            grabAction.action.performed += (c) => GrabButtonPressed();
-            grabAction.action.canceled += (c) => GrabButtonReleased();
+            grabAction.action.performed += GrabButtonPressed;
+            grabAction.action.canceled += GrabButtonReleased;
 
-            interactAction.action.performed += (c) => InteractButtonPressed();
-            interactAction.action.canceled += (c) => InteractButtonReleased();
+            interactAction.action.performed += InteractButtonPressed;
+            interactAction.action.canceled += InteractButtonReleased;
+        }
+        /**
+        * <summary>
+        *  Mandatory Unity function to release the actions, which outlive the hand
+        * </summary>
+        */
+        private void OnDestroy()
+        {
+            grabAction.action.performed -= GrabButtonPressed;
+            grabAction.action.canceled -= GrabButtonReleased;
+
+            interactAction.action.performed -= InteractButtonPressed;
+            interactAction.action.canceled -= InteractButtonReleased;
         }
         /**
          * <summary>
          * Grab button is pressed and we want to activate the animation to grab the object.
          * </summary>
          */
-        private void GrabButtonPressed()
+        private void GrabButtonPressed(InputAction.CallbackContext pObj)
         {
             if (m_GrabButtonPressed)
                 return;
@@ -107,7 +120,7 @@ namespace Quarevo.SDK
          * Grab button is released and we want to activate the animation to release the object.
          * </summary>
          */
-        private void GrabButtonReleased()
+        private void GrabButtonReleased(InputAction.CallbackContext pObj)
         {
             if (!m_GrabButtonPressed)
                 return;
@@ -120,7 +133,7 @@ namespace Quarevo.SDK
          * Interact button is pressed and we want to activate the interaction with the object.
          * </summary>
          */
-        private void InteractButtonPressed()
+        private void InteractButtonPressed(InputAction.CallbackContext pObj)
         {
             if (m_UseButtonPressed)
                 return;
@@ -133,7 +146,7 @@ namespace Quarevo.SDK
          * Interact button is released and we want to desactivate the interaction with the object.
          * </summary>
          */
-        private void InteractButtonReleased()
+        private void InteractButtonReleased(InputAction.CallbackContext pObj)
         {
             if (!m_UseButtonPressed)
                 return;
@@ -154,7 +167,7 @@ namespace Quarevo.SDK
             var device = m_HapticDeviceAction.action?.activeControl?.device;
             if (device != null)
             {
-                var command = SendHapticImpulseCommand.Create(1, amplitude, duration);
+                var command = SendHapticImpulseCommand.Create(0, amplitude, duration);
                 device.ExecuteCommand(ref command);
                 return true;
             }

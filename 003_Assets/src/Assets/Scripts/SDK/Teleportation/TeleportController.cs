@@ -50,6 +50,17 @@ namespace Quarevo.SDK
         }
 
         /**
+        * <summary>
+        * Release the teleporting action, which outlives the controller
+        * </summary>
+        */
+        private void OnDestroy()
+        {
+            m_teleportActivationActionReference.action.performed -= TeleportModeActivate;
+            m_teleportActivationActionReference.action.canceled -= TeleportModeCancel;
+        }
+
+        /**
          * <summary>
          * Call the event that the teleportation's button is pressed
          * </summary>
