@@ -183,8 +183,9 @@ namespace Quarevo.Localization
 				m_LanguageLoaded = true;
 
 			}
-			catch (System.Exception)
+			catch (System.Exception e)
 			{
+				Debug.LogError(string.Format("Language file {0} could not be loaded : {1}", fileName, e.Message));
 			}
 		}
 

@@ -38,6 +38,7 @@ public class SceneManager<T> : MonoBehaviour, ISceneManager where T : System.Enu
         else
         {
             Destroy(this);
+            return;
         }
 
         foreach (SceneConfig config in m_AvailableScenes)

@@ -123,7 +123,9 @@ namespace Quarevo.SDK
         public void UnsubscribeQuarevoEvent(string pKey, Action pAction)
         {
             m_actionWrappers.TryGetValue(pAction, out Action<object> a);
-            GetQuarevoEvent(pKey).QuarevoActionEvent1Param -= a;
+            var quarevoEvent = GetQuarevoEvent(pKey);
+            if (quarevoEvent != null)
+                quarevoEvent.QuarevoActionEvent1Param -= a;
             CheckEventStillRegistered(pKey);
         }
 
@@ -134,7 +136,9 @@ namespace Quarevo.SDK
         /// <param name="pAction">Callbacks</param>
         public void UnsubscribeQuarevoEvent(string pKey, Action<object> pAction)
         {
-            GetQuarevoEvent(pKey).QuarevoActionEvent1Param -= pAction;
+            var quarevoEvent = GetQuarevoEvent(pKey);
+            if (quarevoEvent != null)
+                quarevoEvent.QuarevoActionEvent1Param -= pAction;
             CheckEventStillRegistered(pKey);
         }
 

@@ -52,7 +52,7 @@ namespace Quarevo.SDK
 
         protected override void Update()
         {
-            if (!validRequest || !BeginLocomotion())
+            if (!validRequest || m_fadeScript == null || !BeginLocomotion())
                 return;
             m_fadeScript.FadeInCallback(m_teleportationFadeDuration * 0.5f, Teleport);
         }

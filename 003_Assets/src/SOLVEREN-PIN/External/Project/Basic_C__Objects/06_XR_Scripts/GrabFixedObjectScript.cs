@@ -138,6 +138,8 @@ namespace Quarevo.SDK
             m_interactor = null;
 
             IsGrabbed = false;
+            CurrentActionValue = 0f;
+            IsActionButtonPressed = false;
 
             if (m_collidedDropZoneList.Count > 0)
             {
