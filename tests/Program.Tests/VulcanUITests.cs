@@ -58,6 +58,23 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ExercisesPanel_ShownBeforeAModuleIsChosen_ClearsTheDetailsAndListsNothing()
+        {
+            Start();
+            UI.InitOfflineMode();
+            Frames(5);
+            Assert.Equal("Poulet", Text(Layout + "DetailsPanel/Title"));
+
+            StandIn.Console.Execute("call VulcanUI/Layout/ExercisesPanel GameObject.SetActive [true]");
+            Frames(2);
+
+            Assert.True(Find(Layout + "ExercisesPanel").activeSelf);
+            Assert.True(Find(Layout + "DetailsPanel").activeSelf);
+            Assert.Equal(" ", Text(Layout + "DetailsPanel/Title"));
+            Assert.Equal(0, Find(Layout + "ExercisesPanel/List").transform.childCount);
+        }
+
+        [Fact]
         public void VulcanUIButton_HeldLongEnough_FillsItsGaugeAndCallsItsLongClick()
         {
             Start();

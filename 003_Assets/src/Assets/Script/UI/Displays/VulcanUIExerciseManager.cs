@@ -37,6 +37,9 @@ public class VulcanUIExercisesManager : VulcanUIListManager
     private int GetExercisesCount()
     {
         m_ExercisesListWithoutDuplicates = new List<Exercise>();
+        if (m_Module == null)
+            return 0;
+
         foreach (Exercise exercise in m_Module.exercises)
         {
             if (m_ExercisesListWithoutDuplicates.Find(ex => ex.tag + ex.name == exercise.tag + exercise.name) == null)
