@@ -219,6 +219,27 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ClassesAndUsersPages_WithoutAConnector_SayThereAreNoClassesAndListNoUsers()
+        {
+            Start();
+            var output = new StringWriter();
+            TextWriter console = System.Console.Out;
+            System.Console.SetOut(output);
+
+            UI.OnStartButtonClick();
+            Frames(3);
+            UI.m_UsersPanel.GetComponent<VulcanUIUsersManager>().SetClass(new Vulcan.Objects.User.Class { id = "class-1" });
+            UI.showPanel(UI.m_UsersPanel);
+            Frames(3);
+            System.Console.SetOut(console);
+
+            Assert.DoesNotContain("NullReferenceException", output.ToString());
+            Assert.Equal("Aucune classe n'a été trouvée pour votre organisation.", Text("VulcanUI/Modal/Text"));
+            Assert.Equal("1/0", Text(Layout + "UsersPanel/Count"));
+            Assert.Equal(0, Find(Layout + "UsersPanel/List").transform.childCount);
+        }
+
+        [Fact]
         public void ImposedLearningPath_MovesToItsNextExerciseOnceASucceededResultIsHeldByThePlatform()
         {
             using var server = new VulcanServer(HttpStandIn.FreePort());

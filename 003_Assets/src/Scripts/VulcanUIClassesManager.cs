@@ -19,7 +19,7 @@ public class VulcanUIClassesManager : VulcanUIListManager
         VulcanManager.GetClassesList(pPage * m_MaxElementsPerPage, m_MaxElementsPerPage, () =>
         {
             VulcanUIManager.loading = false;
-            m_PagesCount = Mathf.CeilToInt((float)VulcanManager.Classes.size / m_MaxElementsPerPage);
+            m_PagesCount = VulcanManager.Classes != null ? Mathf.CeilToInt((float)VulcanManager.Classes.size / m_MaxElementsPerPage) : 0;
         });
         base.GetPage(pPage);
     }
@@ -33,7 +33,7 @@ public class VulcanUIClassesManager : VulcanUIListManager
 
     protected override void UpdateContent()
     {
-        if (VulcanManager.Classes.List.Count != 0)
+        if (VulcanManager.Classes != null && VulcanManager.Classes.List.Count != 0)
         {
             for (int i = 0; i < VulcanManager.Classes.List.Count; i++)
             {

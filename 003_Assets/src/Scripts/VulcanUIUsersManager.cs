@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Vulcan;
@@ -26,14 +27,14 @@ public class VulcanUIUsersManager : VulcanUIListManager
         VulcanManager.GetUsersByClassId(m_Class.id, pPage * m_MaxElementsPerPage, m_MaxElementsPerPage, () =>
         {
             VulcanUIManager.loading = false;
-            m_PagesCount = Mathf.CeilToInt((float)VulcanManager.Users.size / m_MaxElementsPerPage);
+            m_PagesCount = VulcanManager.Users != null ? Mathf.CeilToInt((float)VulcanManager.Users.size / m_MaxElementsPerPage) : 0;
         });
         base.GetPage(pPage);
     }
 
     protected override void UpdateContent()
     {
-        foreach (User lUser in VulcanManager.Users.List)
+        foreach (User lUser in VulcanManager.Users?.List ?? new List<User>())
         {
             /// Create a new user
             var u = Instantiate(m_UserPrefab, m_List.transform);
