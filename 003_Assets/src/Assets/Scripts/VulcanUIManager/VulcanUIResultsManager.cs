@@ -115,6 +115,7 @@ public class VulcanUIResultsManager : MonoBehaviour
                 {
                     Debug.LogError("Incoherence between vulcan exercise sensor and result sensor, applying default coef" + exn);
                     lGlobalScore += sensorResult.Value;
+                    lTotalCoefs += 1;
                 }
             }
         }
