@@ -135,6 +135,17 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void Volume_TurnedOffThenOnWithoutMovingTheSlider_PlaysAgain()
+        {
+            Start();
+
+            StandIn.Console.Execute("call VulcanUIManager VulcanUIManager.ToggleVolume [false]");
+            Assert.Equal(0f, AudioListener.volume);
+            StandIn.Console.Execute("call VulcanUIManager VulcanUIManager.ToggleVolume [true]");
+            Assert.Equal(1f, AudioListener.volume);
+        }
+
+        [Fact]
         public void RangeSensor_ScoresFromOneOnTheTargetToZeroAtTheEdge()
         {
             var sensor = new Vulcan.Objects.Pedagogy.Sensor { min = 0, target = 4, max = 8 };

@@ -66,7 +66,7 @@ public class VulcanUIManager : MonoBehaviour
     private List <GameObject> m_AllPanels;
     static public bool loading;
     private bool loginAttempt;
-    private float volumeValue;
+    private float volumeValue = 1f;
 
     public static VulcanUIManager Instance;
     [SerializeField] private VulcanSimulatorConfiguration m_VulcanSimulatorConfiguration;
