@@ -58,7 +58,12 @@ public class DemoScript : MonoBehaviour
 
     public void CheckUserExists()
     {
-        User l_UserToCheck = VulcanManager.Users.List.Find(user => user.role != UserRoleEnum.ROLE_SUPER_ADMIN); ;
+        User l_UserToCheck = VulcanManager.Users?.List.Find(user => user.role != UserRoleEnum.ROLE_SUPER_ADMIN);
+        if (l_UserToCheck == null)
+        {
+            Debug.LogError("You have to retrieve users other than super admins first");
+            return;
+        }
         Debug.Log("User email to check : " + l_UserToCheck.email);
         VulcanManager.GetTrainee(l_UserToCheck.email, () =>
         {
@@ -148,7 +153,7 @@ public class DemoScript : MonoBehaviour
 
     public void SendSimpleResult()
     {
-        if (VulcanManager.LoggedUser == null)
+        if (VulcanManager.LearningPath == null)
         {
             Debug.LogError("You have to retrieve a learning path");
             return;
