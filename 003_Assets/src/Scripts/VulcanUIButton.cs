@@ -216,6 +216,8 @@ public class VulcanUIButton : VulcanUI, IPointerDownHandler, IPointerUpHandler, 
     /// Perform the hold check while the button is pressed.
     /// </summary>
     public override void Update() {
+        base.Update();
+
         if (pointerDown)
         {
             pointerDownTimer += Time.deltaTime;

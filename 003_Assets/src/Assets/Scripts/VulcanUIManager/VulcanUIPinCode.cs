@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Vulcan.Objects.User;
-using System.Threading;
 using Vulcan;
 using Vulcan.Objects.Pedagogy;
 using Localization = Quarevo.Localization.Localization;
@@ -102,7 +101,7 @@ public class VulcanUIPinCode : MonoBehaviour
         {
             yield return null;
         } while(m_PinAnim.isPlaying);
-        Thread.Sleep(100);
+        yield return new WaitForSeconds(0.1f);
         onResetClick();
     }
 

@@ -169,7 +169,7 @@ public class VulcanUIResultsManager : MonoBehaviour
     IEnumerator ReScale(Transform pTransform, Vector3 pNewScale, float pDuration)
     {
         Vector3 initialScale = pTransform.localScale;
-        for(float time = 0; time < pDuration*2; time += Time.deltaTime)
+        for(float time = 0; time < pDuration; time += Time.deltaTime)
         {
             var lScaleFactor = time / pDuration;
             pTransform.localScale = Vector3.Lerp(initialScale, pNewScale, lScaleFactor);

@@ -55,6 +55,8 @@ public abstract class VulcanUIListManager : MonoBehaviour
     {
         CleanUp();
         m_CurrentPage = pPage;
+        m_PrevPageButton.GetComponent<Button>().interactable = false;
+        m_NextPageButton.GetComponent<Button>().interactable = false;
 
         StartCoroutine(WaitForFetch());
     }
