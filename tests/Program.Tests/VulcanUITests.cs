@@ -185,29 +185,15 @@ namespace Program.Tests
             Assert.Equal(Color.white, Find(Results + "/LeftSide/Body/Star3").GetComponent<Image>().color);
             Assert.Equal(4, Find(Results + "/Sensors").transform.childCount);
             Assert.Equal("30%", Text(Results + "/Sensors/Sensor#CUTVR._SENSORS_.KNIFE_UPKEEP#s-knife/Score"));
-        }
 
-        [Fact]
-        public void Results_ASensorTheExerciseLacks_CountsWithTheDefaultCoefInTheAverage()
-        {
-            Start();
-            UI.InitOfflineMode();
-            Frames(5);
-            var exercise = VulcanManager.LearningPath.exercises[0];
-            var module = new Vulcan.Objects.Pedagogy.Module("CUTVR.CHICKEN");
-            module.exercises.Add(exercise);
-            UI.m_ExercisesPanel.GetComponent<VulcanUIExercisesManager>().SetModule(module);
-            UI.m_LevelsPanel.GetComponent<VulcanUILevelsManager>().SetLevels(exercise);
-            UI.LaunchExercise(exercise);
-
+            // A sensor the exercise lacks counts with the default coef, 1: (390 + 48) / 6.
             UI.SetDisplayAndSendResults(new VulcanUIResult(new Dictionary<string, float>
             {
                 { "CUTVR._SENSORS_.AVERAGE_TIME", 100 }, { "CUTVR._SENSORS_.CUT_PROCESS", 80 },
                 { "CUTVR._SENSORS_.KNIFE_UPKEEP", 30 }, { "CUTVR._SENSORS_.QUALITY_CONTROL", 100 }, { "CUTVR._SENSORS_.GLOVES", 48 }
             }, 95f, string.Empty, null, false));
             Frames(2);
-
-            Assert.Equal("73%", Text(Layout + "ResultsPanel/LeftSide/Body/Score"));
+            Assert.Equal("73%", Text(Results + "/LeftSide/Body/Score"));
         }
 
         // Past the licence check: the connector of a licence that names the stand-in, then the classes panel.
