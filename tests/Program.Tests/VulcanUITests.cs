@@ -58,6 +58,23 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ExercisesPanel_ShownBeforeAModuleIsChosen_ClearsTheDetailsAndListsNothing()
+        {
+            Start();
+            UI.InitOfflineMode();
+            Frames(5);
+            Assert.Equal("Poulet", Text(Layout + "DetailsPanel/Title"));
+
+            StandIn.Console.Execute("call VulcanUI/Layout/ExercisesPanel GameObject.SetActive [true]");
+            Frames(2);
+
+            Assert.True(Find(Layout + "ExercisesPanel").activeSelf);
+            Assert.True(Find(Layout + "DetailsPanel").activeSelf);
+            Assert.Equal(" ", Text(Layout + "DetailsPanel/Title"));
+            Assert.Equal(0, Find(Layout + "ExercisesPanel/List").transform.childCount);
+        }
+
+        [Fact]
         public void VulcanUIButton_HeldLongEnough_FillsItsGaugeAndCallsItsLongClick()
         {
             Start();
@@ -118,6 +135,17 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void Volume_TurnedOffThenOnWithoutMovingTheSlider_PlaysAgain()
+        {
+            Start();
+
+            StandIn.Console.Execute("call VulcanUIManager VulcanUIManager.ToggleVolume [false]");
+            Assert.Equal(0f, AudioListener.volume);
+            StandIn.Console.Execute("call VulcanUIManager VulcanUIManager.ToggleVolume [true]");
+            Assert.Equal(1f, AudioListener.volume);
+        }
+
+        [Fact]
         public void RangeSensor_ScoresFromOneOnTheTargetToZeroAtTheEdge()
         {
             var sensor = new Vulcan.Objects.Pedagogy.Sensor { min = 0, target = 4, max = 8 };
@@ -157,6 +185,15 @@ namespace Program.Tests
             Assert.Equal(Color.white, Find(Results + "/LeftSide/Body/Star3").GetComponent<Image>().color);
             Assert.Equal(4, Find(Results + "/Sensors").transform.childCount);
             Assert.Equal("30%", Text(Results + "/Sensors/Sensor#CUTVR._SENSORS_.KNIFE_UPKEEP#s-knife/Score"));
+
+            // A sensor the exercise lacks counts with the default coef, 1: (390 + 48) / 6.
+            UI.SetDisplayAndSendResults(new VulcanUIResult(new Dictionary<string, float>
+            {
+                { "CUTVR._SENSORS_.AVERAGE_TIME", 100 }, { "CUTVR._SENSORS_.CUT_PROCESS", 80 },
+                { "CUTVR._SENSORS_.KNIFE_UPKEEP", 30 }, { "CUTVR._SENSORS_.QUALITY_CONTROL", 100 }, { "CUTVR._SENSORS_.GLOVES", 48 }
+            }, 95f, string.Empty, null, false));
+            Frames(2);
+            Assert.Equal("73%", Text(Results + "/LeftSide/Body/Score"));
         }
 
         // Past the licence check: the connector of a licence that names the stand-in, then the classes panel.
@@ -199,6 +236,27 @@ namespace Program.Tests
             Click("VulcanUI/Modal/Buttons/ModalButton(Clone)");
             Assert.Null(VulcanManager.LoggedUser);
             Assert.True(Find(Layout + "ClassesPanel").activeSelf);
+        }
+
+        [Fact]
+        public void ClassesAndUsersPages_WithoutAConnector_SayThereAreNoClassesAndListNoUsers()
+        {
+            Start();
+            var output = new StringWriter();
+            TextWriter console = System.Console.Out;
+            System.Console.SetOut(output);
+
+            UI.OnStartButtonClick();
+            Frames(3);
+            UI.m_UsersPanel.GetComponent<VulcanUIUsersManager>().SetClass(new Vulcan.Objects.User.Class { id = "class-1" });
+            UI.showPanel(UI.m_UsersPanel);
+            Frames(3);
+            System.Console.SetOut(console);
+
+            Assert.DoesNotContain("NullReferenceException", output.ToString());
+            Assert.Equal("Aucune classe n'a été trouvée pour votre organisation.", Text("VulcanUI/Modal/Text"));
+            Assert.Equal("1/0", Text(Layout + "UsersPanel/Count"));
+            Assert.Equal(0, Find(Layout + "UsersPanel/List").transform.childCount);
         }
 
         [Fact]

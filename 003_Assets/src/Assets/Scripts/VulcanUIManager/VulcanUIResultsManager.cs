@@ -115,6 +115,7 @@ public class VulcanUIResultsManager : MonoBehaviour
                 {
                     Debug.LogError("Incoherence between vulcan exercise sensor and result sensor, applying default coef" + exn);
                     lGlobalScore += sensorResult.Value;
+                    lTotalCoefs += 1;
                 }
             }
         }
@@ -168,7 +169,7 @@ public class VulcanUIResultsManager : MonoBehaviour
     IEnumerator ReScale(Transform pTransform, Vector3 pNewScale, float pDuration)
     {
         Vector3 initialScale = pTransform.localScale;
-        for(float time = 0; time < pDuration*2; time += Time.deltaTime)
+        for(float time = 0; time < pDuration; time += Time.deltaTime)
         {
             var lScaleFactor = time / pDuration;
             pTransform.localScale = Vector3.Lerp(initialScale, pNewScale, lScaleFactor);
