@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
 using Servers;
 using Vulcan;
+using Vulcan.Com;
 using Vulcan.Config;
 using Vulcan.License;
 using Vulcan.Objects.Pedagogy;
@@ -35,6 +39,8 @@ namespace Program.Tests
         public void Dispose()
         {
             mServer.Dispose();
+            VulcanOverseer.Samples.Clear();
+            VulcanOverseer.Events.Clear();
         }
 
         [Fact]
@@ -78,6 +84,44 @@ namespace Program.Tests
             }));
             Assert.Equal(2, mServer.Results.Count);
             Assert.Single(mServer.Results[lResultId]["samplings"]);
+        }
+
+        [Fact]
+        public async Task Connector_EventHubLoops_SendWhatCameInWhileAPostWasInFlight()
+        {
+            VulcanAPI.EventHubBaseURI = mServer.Url;
+            VulcanOverseer.Samples.Add(new SensorSamples { tag = "knife", timestamps = new List<long> { 1 }, values = new List<float> { 0.5f }, scores = new List<float> { 1 } });
+            VulcanOverseer.Events.Add(new Event { timestamp = 1, description = "first cut" });
+            Task lSamples, lEvents;
+            // The stand-in answers under its lock: while the test holds it, the first posts stay in flight
+            lock (mServer)
+            {
+                lSamples = mConnector.requestSendSamples("r-live", "CUTVR");
+                lEvents = mConnector.requestSendEvents("r-live", "CUTVR");
+                VulcanOverseer.Samples[0].timestamps.Add(2);
+                VulcanOverseer.Samples[0].values.Add(0.7f);
+                VulcanOverseer.Samples[0].scores.Add(0);
+                VulcanOverseer.Events.Add(new Event { timestamp = 2, description = "second cut" });
+            }
+
+            await Task.WhenAll(mConnector.requestStopSamples("r-live", "CUTVR"), mConnector.requestStopEvents(), lSamples, lEvents).WaitAsync(TimeSpan.FromSeconds(20));
+
+            List<Newtonsoft.Json.Linq.JObject> lSent = mServer.HubMessages["samples"];
+            Assert.Equal(new long[] { 1, 2 }, lSent.Where(m => !(bool)m["isResultEnd"]).SelectMany(m => m["sensors"][0]["timestamps"].Select(t => (long)t)));
+            Assert.True((bool)lSent.Last()["isResultEnd"]);
+            Assert.Equal(new[] { "first cut", "second cut" }, mServer.HubMessages["events"].SelectMany(m => m["events"].Select(e => (string)e["description"])));
+        }
+
+        [Fact]
+        public async Task Connector_EndOfResultPostFailing_EndsTheSampleLoopAndFailsTheStop()
+        {
+            VulcanAPI.EventHubBaseURI = mServer.Url;
+            VulcanOverseer.Samples.Add(new SensorSamples { tag = "knife", timestamps = new List<long>(), values = new List<float>(), scores = new List<float>() });
+            Task lSamples = mConnector.requestSendSamples("r-live", "CUTVR");
+            mServer.Dispose();
+
+            await Assert.ThrowsAnyAsync<Exception>(() => mConnector.requestStopSamples("r-live", "CUTVR"));
+            await lSamples.WaitAsync(TimeSpan.FromSeconds(10));
         }
 
         [Fact]

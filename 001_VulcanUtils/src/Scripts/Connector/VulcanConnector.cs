@@ -485,17 +485,20 @@ namespace Vulcan.Com
                 };
 
                 string itemToSend = JsonConvert.SerializeObject(dataToSend);
-                httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("SharedAccessSignature", evhToken);
+                // Only what was sent is removed: samples added while the post is in flight go with the next one
+                List<int[]> sentCounts = VulcanOverseer.Samples.ConvertAll(sensor => new[] { sensor.timestamps.Count, sensor.values.Count, sensor.scores.Count });
                 StringContent content = new StringContent(itemToSend, Encoding.UTF8, "application/json");
-                var response = await httpClient.PostAsync(VulcanAPI.getEventHubURI(VulcanAPI.SamplesEventName), content);
+                HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, VulcanAPI.getEventHubURI(VulcanAPI.SamplesEventName)) { Content = content };
+                request.Headers.Authorization = new AuthenticationHeaderValue("SharedAccessSignature", evhToken);
+                var response = await httpClient.SendAsync(request);
                 if (response.IsSuccessStatusCode)
                 {
-                    VulcanOverseer.Samples.ForEach(sensor =>
+                    for (int i = 0; i < sentCounts.Count; i++)
                     {
-                        sensor.timestamps.Clear();
-                        sensor.values.Clear();
-                        sensor.scores.Clear();
-                    });
+                        VulcanOverseer.Samples[i].timestamps.RemoveRange(0, sentCounts[i][0]);
+                        VulcanOverseer.Samples[i].values.RemoveRange(0, sentCounts[i][1]);
+                        VulcanOverseer.Samples[i].scores.RemoveRange(0, sentCounts[i][2]);
+                    }
                 }
                 else
                 {
@@ -531,8 +534,9 @@ namespace Vulcan.Com
 
                 StringContent content = new StringContent(itemToSend, Encoding.UTF8, "application/json");
 
-                httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("SharedAccessSignature", samplesEvhToken);
-                var response = await httpClient.PostAsync(VulcanAPI.getEventHubURI(VulcanAPI.SamplesEventName), content);
+                HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, VulcanAPI.getEventHubURI(VulcanAPI.SamplesEventName)) { Content = content };
+                request.Headers.Authorization = new AuthenticationHeaderValue("SharedAccessSignature", samplesEvhToken);
+                var response = await httpClient.SendAsync(request);
                 if (response.IsSuccessStatusCode)
                 {
                     Logger.LogInfo("Succesfully sent result end to samples event hub ");
@@ -546,6 +550,8 @@ namespace Vulcan.Com
             catch (Exception e)
             {
                 Logger.LogError(string.Format("An error happened while sending samples result end flag to result id {0}: {1}", resultId, e));
+                stopSamples = true;
+                throw;
             }
         }
         public async Task requestSendEvents(string resultId, string simTag)
@@ -581,12 +587,15 @@ namespace Vulcan.Com
                 };
 
                 string itemToSend = JsonConvert.SerializeObject(dataToSend);
-                httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("SharedAccessSignature", evhToken);
+                // Only what was sent is removed: events added while the post is in flight go with the next one
+                int sentCount = VulcanOverseer.Events.Count;
                 StringContent content = new StringContent(itemToSend, Encoding.UTF8, "application/json");
-                var response = await httpClient.PostAsync(VulcanAPI.getEventHubURI(VulcanAPI.EventsEventName), content);
+                HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, VulcanAPI.getEventHubURI(VulcanAPI.EventsEventName)) { Content = content };
+                request.Headers.Authorization = new AuthenticationHeaderValue("SharedAccessSignature", evhToken);
+                var response = await httpClient.SendAsync(request);
                 if (response.IsSuccessStatusCode)
                 {
-                    VulcanOverseer.Events.Clear();
+                    VulcanOverseer.Events.RemoveRange(0, sentCount);
                 }
                 else
                 {
