@@ -107,7 +107,7 @@ namespace Vulcan.Objects.Com
                 pValues = new NameValueCollection();
             }
             byte[] responseArray = this.UploadValues(pRoute, pValues);
-            string result = System.Text.Encoding.Default.GetString(responseArray);
+            string result = System.Text.Encoding.UTF8.GetString(responseArray);
             return JsonConvert.DeserializeObject<T>(result);
         }
 
@@ -122,9 +122,9 @@ namespace Vulcan.Objects.Com
                 this.Headers.Set(cVulcanSession, JsonSerializeObject(this.VulcanSession));
                 Logger.LogInfo("Vulcan Session : " + JsonSerializeObject(this.VulcanSession));
             }
-            this.Headers.Add(HttpRequestHeader.ContentType, "application/json; charset=utf-8");
-            byte[] responseArray = this.UploadData(pRoute, "POST", System.Text.Encoding.Default.GetBytes(this.JsonSerializeObject(pObject)));
-            string result = System.Text.Encoding.Default.GetString(responseArray);
+            this.Headers.Set(HttpRequestHeader.ContentType, "application/json; charset=utf-8");
+            byte[] responseArray = this.UploadData(pRoute, "POST", System.Text.Encoding.UTF8.GetBytes(this.JsonSerializeObject(pObject)));
+            string result = System.Text.Encoding.UTF8.GetString(responseArray);
             return JsonConvert.DeserializeObject<U>(result);
         }
 
@@ -139,9 +139,9 @@ namespace Vulcan.Objects.Com
                 this.Headers.Set(cVulcanSession, JsonSerializeObject(this.VulcanSession));
                 Logger.LogInfo("Vulcan Session : " + JsonSerializeObject(this.VulcanSession));
             }
-            this.Headers.Add(HttpRequestHeader.ContentType, "application/json; charset=utf-8");
-            byte[] responseArray = this.UploadData(pRoute, "POST", System.Text.Encoding.Default.GetBytes(pJsonObject));
-            string result = System.Text.Encoding.Default.GetString(responseArray);
+            this.Headers.Set(HttpRequestHeader.ContentType, "application/json; charset=utf-8");
+            byte[] responseArray = this.UploadData(pRoute, "POST", System.Text.Encoding.UTF8.GetBytes(pJsonObject));
+            string result = System.Text.Encoding.UTF8.GetString(responseArray);
             return JsonConvert.DeserializeObject<T>(result);
         }
 
@@ -156,9 +156,9 @@ namespace Vulcan.Objects.Com
                 this.Headers.Set(cVulcanSession, JsonSerializeObject(this.VulcanSession));
                 Logger.LogInfo("Vulcan Session : " + JsonSerializeObject(this.VulcanSession));
             }
-            this.Headers.Add(HttpRequestHeader.ContentType, "application/json; charset=utf-8");
-            byte[] responseArray = this.UploadData(pRoute, "POST", System.Text.Encoding.Default.GetBytes(this.JsonSerializeObject(pObject)));
-            string result = System.Text.Encoding.Default.GetString(responseArray);
+            this.Headers.Set(HttpRequestHeader.ContentType, "application/json; charset=utf-8");
+            byte[] responseArray = this.UploadData(pRoute, "POST", System.Text.Encoding.UTF8.GetBytes(this.JsonSerializeObject(pObject)));
+            string result = System.Text.Encoding.UTF8.GetString(responseArray);
             return result;
         }
 
@@ -173,9 +173,9 @@ namespace Vulcan.Objects.Com
                 this.Headers.Set(cVulcanSession, JsonSerializeObject(this.VulcanSession));
                 Logger.LogInfo("Vulcan Session : " + JsonSerializeObject(this.VulcanSession));
             }
-            this.Headers.Add(HttpRequestHeader.ContentType, "application/json; charset=utf-8");
-            byte[] responseArray = this.UploadData(pRoute, "PUT", System.Text.Encoding.Default.GetBytes(this.JsonSerializeObject(pObject)));
-            string result = System.Text.Encoding.Default.GetString(responseArray);
+            this.Headers.Set(HttpRequestHeader.ContentType, "application/json; charset=utf-8");
+            byte[] responseArray = this.UploadData(pRoute, "PUT", System.Text.Encoding.UTF8.GetBytes(this.JsonSerializeObject(pObject)));
+            string result = System.Text.Encoding.UTF8.GetString(responseArray);
             return JsonConvert.DeserializeObject<U>(result);
         }
 
