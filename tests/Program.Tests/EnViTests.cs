@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using SeldeTro;
@@ -148,16 +149,56 @@ namespace Program.Tests
             Assert.Equal("Evaluation", (string)m_Platform.Passages.Values.Single()["mode"]);
             Assert.Equal("1 / 1", Screen("InGame/Remaining"));
 
-            Click("ValidationButton", 30);
+            // On a machine with a comma decimal separator, as a French one.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            var output = new StringWriter();
+            TextWriter console = System.Console.Out;
+            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("fr-FR");
+            System.Console.SetOut(output);
+            try
+            {
+                Click("ValidationButton", 30);
+            }
+            finally
+            {
+                System.Console.SetOut(console);
+                CultureInfo.CurrentCulture = culture;
+            }
 
             var passage = m_Platform.Passages.Values.Single();
             Assert.Equal(4, passage["events"].Count());
             Assert.Equal("Ordre de découpe", (string)passage["events"][0]["name"]);
             Assert.Equal("False", (string)passage["end"]["success"]);
+            Assert.Equal("0.5833333", (string)passage["end"]["score"]);
+            Assert.Single(output.ToString().Split('\n'), line => line.StartsWith("[Log] End Mission request done !"));
             Assert.True(Find(Screens + "InGame/Results").GetComponent<Canvas>().enabled);
             Assert.Equal("2 erreurs", Screen("InGame/Results/ProcessScore/Com"));
             Assert.Equal(new[] { "GlobalScore" }, Find(Screens + "InGame/Results").GetComponentsInChildren<Text>()
                 .Where(t => t.text.EndsWith("%")).Select(t => t.transform.parent.name));
+        }
+
+        [Fact]
+        public void MissionStart_WhenThePlatformIsGoneOnceTheMissionIsAdded_ReportsTheError()
+        {
+            StartOnThePlatform();
+            LogIn("lea.durand", "trainee-pass");
+            var output = new StringWriter();
+            TextWriter console = System.Console.Out;
+            System.Console.SetOut(output);
+            try
+            {
+                Click(Screens + "Main/StartButton", 0);
+                Assert.Contains(m_Platform.Url + "/stats-vr/add-or-update-missions", output.ToString());
+                Webservice.hostAPI = "http://127.0.0.1:" + HttpStandIn.FreePort() + "/";
+                Frames(30);
+            }
+            finally
+            {
+                System.Console.SetOut(console);
+            }
+
+            Assert.Contains("[Error] Start Mission request Error: Request error", output.ToString());
+            Assert.Empty(m_Platform.Passages);
         }
 
         [Fact]

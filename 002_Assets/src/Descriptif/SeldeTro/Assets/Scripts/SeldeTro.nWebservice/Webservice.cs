@@ -3,6 +3,7 @@ using UnityEngine;
 using JsonFx.Json;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 using UnityEngine.Networking;
 
 namespace SeldeTro.nWebservice
@@ -438,6 +439,12 @@ namespace SeldeTro.nWebservice
                 {
                     GetInfosApplication(SeldeTroDesc.GetAppId(), (res2, err2) =>
                     {
+                        if (res2 == false)
+                        {
+                            cb?.Invoke(res2, err2);
+                            return;
+                        }
+
                         if (mCurrentApplication.mMissions.ContainsKey(missionId) == false)
                         {               
                             Debug.LogError("SendStartMission: Mission not exist.");
@@ -577,11 +584,11 @@ namespace SeldeTro.nWebservice
             form.AddField("apikey", UserLoged().token);
             form.AddField("tokenPassage", mCurrentMission.tokenPassage);
             form.AddField("success", success.ToString());
-            form.AddField("score", score.ToString());
+            form.AddField("score", score.ToString(CultureInfo.InvariantCulture));
 
             if (time > 0.0f)
             {
-                form.AddField("time", time.ToString());
+                form.AddField("time", time.ToString(CultureInfo.InvariantCulture));
             }
             if (comment != null)
             {
@@ -623,7 +630,6 @@ namespace SeldeTro.nWebservice
                    });
             mCurrentMission.Terminate();
             mCurrentMission = null;
-            cb?.Invoke(true, "");
         }
 
         public static void AddMission(string missionId, string name, string description, System.Action<bool /*res*/, string /*err*/> cb = null)
@@ -782,13 +788,13 @@ namespace SeldeTro.nWebservice
             dic.Add("tokenPassage", mCurrentMission.tokenPassage);            
             dic.Add("name", titre);
             dic.Add("type", sendType.ToString() );
-            dic.Add("value", value.ToString());
+            dic.Add("value", Convert.ToString(value, CultureInfo.InvariantCulture));
             dic.Add("type_result", typeResult.ToString());
             dic.Add("description", description);
             dic.Add("comment", remarks);
             if (typeResult == eTypeResult.RateCalculatedByValueDivideByLimit)
             {
-                dic.Add("score_limit", limit.ToString());
+                dic.Add("score_limit", limit.ToString(CultureInfo.InvariantCulture));
             }
 
             switch (sendType)
@@ -800,7 +806,7 @@ namespace SeldeTro.nWebservice
                 case eSendType.Event:
                     dic.Add("success", succes.ToString());
                     dic.Add("mode_eval", modeEvaluation.ToString());
-                    dic.Add("time", timeInSeconds.ToString());
+                    dic.Add("time", timeInSeconds.ToString(CultureInfo.InvariantCulture));
                     break;
                 case eSendType.Choice:
                     break;
