@@ -122,8 +122,14 @@ namespace Program.Tests
 
             LogIn("lea.durand", "wrong");
             Assert.False(Find(Screens + "Main").activeSelf);
+            var output = new StringWriter();
+            TextWriter console = System.Console.Out;
+            System.Console.SetOut(output);
             LogIn("lea.durand", "trainee-pass");
+            System.Console.SetOut(console);
             Assert.True(Find(Screens + "Main").activeSelf);
+            Assert.Contains(m_Platform.Url + "/editor/login", output.ToString());
+            Assert.DoesNotContain("trainee-pass", output.ToString());
             Assert.Equal("p-1", Webservice.mLoggedUser.idPerso);
             Assert.Equal("cutvr", Webservice.mCurrentApplication.id);
             Click(Screens + "Main/LogoutButton");

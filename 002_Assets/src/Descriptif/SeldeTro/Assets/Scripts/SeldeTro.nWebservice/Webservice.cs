@@ -116,8 +116,17 @@ namespace SeldeTro.nWebservice
             string fLogin = login;
             string fPass = password;
             
-            url = hostAPI + URI_Login + "?username=" + UnityWebRequest.EscapeURL(login) + "&password=" + UnityWebRequest.EscapeURL(password) + "&origin=playerVr" + (String.IsNullOrEmpty(appId) ? "" : "&application=" + appId);
-            RequestManagerUNet.GET(url, null,
+            WWWForm form = new WWWForm();
+            form.AddField("username", login);
+            form.AddField("password", password);
+            form.AddField("origin", "playerVr");
+            if (!String.IsNullOrEmpty(appId))
+            {
+                form.AddField("application", appId);
+            }
+
+            url = hostAPI + URI_Login;
+            RequestManagerUNet.POST(url, form, null,
                     req =>
                     {
                         if (String.IsNullOrEmpty(req.www.error))
