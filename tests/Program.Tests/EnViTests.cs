@@ -116,6 +116,41 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void HubSide_WithoutACanvas_ConnectsToTheHub_AndGetsItsAnswers()
+        {
+            int port = HttpStandIn.FreePort();
+            using var hub = new HubServer(port);
+            var errors = new System.Collections.Generic.List<string>();
+            UnityEngine.Events.UnityAction<SeldeTro.LauncherSystem.ProtocolError, string> onError = (code, error) => errors.Add(code + ": " + error);
+            SeldeTroDesc.onServerSentError.AddListener(onError);
+            try
+            {
+                Start(true);
+                StandIn.Console.Execute("add EnViConnector SeldeTroDesc");
+                StandIn.Console.Execute("set EnViConnector SeldeTroDesc.clientType Server");
+                StandIn.Console.Execute("set EnViConnector SeldeTroDesc.port " + port);
+                for (int i = 0; i < 60 * 5 && !SeldeTroDesc.IsHubServerConnected(); i++)
+                {
+                    System.Threading.Thread.Sleep(5);
+                    Frames(1);
+                }
+                StandIn.Console.Execute("call SeldeTro.SeldeTroDesc.AskLaunchApp [\"CutVR.exe\", \"cutvr\"]");
+                for (int i = 0; i < 60 * 5 && errors.Count == 0; i++)
+                {
+                    System.Threading.Thread.Sleep(5);
+                    Frames(1);
+                }
+
+                Assert.Equal(new[] { "AppNotFound: No application cutvr in the hub." }, errors);
+            }
+            finally
+            {
+                SeldeTroDesc.onServerSentError.RemoveListener(onError);
+                SeldeTroDesc.DisconnectFromHubServer();
+            }
+        }
+
+        [Fact]
         public void Trainee_LogsInOnlyWithTheRightPassword_AndACoachGetsHisTrainees()
         {
             StartOnThePlatform();

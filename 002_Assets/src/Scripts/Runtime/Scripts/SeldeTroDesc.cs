@@ -134,7 +134,8 @@ namespace SeldeTro
             if (GetClientType() == nsClientTcp.ClientType.Server)
             {
                 launchedAppOutOfHubServer = false;
-                canvas.gameObject.SetActive(false);
+                if (canvas != null)
+                    canvas.gameObject.SetActive(false);
                 ConnectToHubServer();
             }
             //If client: show the canvas and connect tcp client to server
@@ -174,7 +175,7 @@ namespace SeldeTro
 
             if (canvasMustBeRefresh)
             {
-                if (client?.mTcpClient != null && client.mTcpClient.Connected)
+                if (canvas != null && client?.mTcpClient != null && client.mTcpClient.Connected)
                     canvas.transform.Find("Image/Text").GetComponent<Text>().text = "Waiting authorization...";
                 canvasMustBeRefresh = false;
             }
