@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -180,9 +181,8 @@ namespace SeldeTro
                 canvasMustBeRefresh = false;
             }
 
-            while (queue.Count > 0)
+            while (queue.TryDequeue(out QueuedEvent qe))
             {
-                QueuedEvent qe = queue.Dequeue();
                 Debug.Log("Process Queue message: " + qe.ev.ToString());
                 switch (qe.ev)
                 {
@@ -370,7 +370,7 @@ namespace SeldeTro
             client.Start();
         }
 
-        private static Queue<QueuedEvent> queue = new Queue<QueuedEvent>();
+        private static ConcurrentQueue<QueuedEvent> queue = new ConcurrentQueue<QueuedEvent>();
         public enum ProtocoleEvent
         {
             OnServerSayToHubThatAppJustStopped,
