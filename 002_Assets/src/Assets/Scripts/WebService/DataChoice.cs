@@ -22,7 +22,7 @@ namespace SeldeTro.nWebservice
             catch (Exception e)
             {
                 Debug.LogError("Error of generic type: " + e);
-                return (T) (object) 0;
+                return default(T);
             }
         }
     }

@@ -37,7 +37,7 @@ namespace SeldeTro.nWebservice
             catch (Exception e)
             {
                 Debug.LogError("Error of generic type: " + e);
-                return (T1) (object) 0;
+                return default(T1);
             }
         }
     }

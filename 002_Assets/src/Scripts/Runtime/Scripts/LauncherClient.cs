@@ -133,6 +133,7 @@ namespace SeldeTro.LauncherSystem
             }
             catch (SocketException)
             {
+                lTcpClient.Close();
                 onConnectionFail?.Invoke(this, EventArgs.Empty);
                 return;
             }
