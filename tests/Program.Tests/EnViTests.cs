@@ -40,6 +40,33 @@ namespace Program.Tests
             Webservice.hostAPI = m_Platform.Url + "/";
         }
 
+        // What the program writes on the console while the action runs.
+        static string Output(Action action)
+        {
+            var output = new StringWriter();
+            TextWriter console = System.Console.Out;
+            System.Console.SetOut(output);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                System.Console.SetOut(console);
+            }
+            return output.ToString();
+        }
+
+        // Frames that also take real time, while the hub answers on its own thread: 5 s of them at most.
+        static void FramesUntil(Func<bool> done)
+        {
+            for (int i = 0; i < 60 * 5 && !done(); i++)
+            {
+                System.Threading.Thread.Sleep(5);
+                Frames(1);
+            }
+        }
+
         void LogIn(string login, string password)
         {
             StandIn.Console.Execute("type " + Screens + "Login/Login " + login);
@@ -84,11 +111,7 @@ namespace Program.Tests
 
             Start(true);
             Assert.False(Find("DistributionLicenceManager").activeSelf);
-            for (int i = 0; i < 60 * 5 && !Engine.QuitRequested; i++)
-            {
-                System.Threading.Thread.Sleep(5);
-                Frames(1);
-            }
+            FramesUntil(() => Engine.QuitRequested);
 
             Assert.True(Engine.QuitRequested);
             Assert.EndsWith("Not authorized by server</color>", Text("SeldeTroDesc/Canvas/Image/Text"));
@@ -129,17 +152,9 @@ namespace Program.Tests
                 StandIn.Console.Execute("add EnViConnector SeldeTroDesc");
                 StandIn.Console.Execute("set EnViConnector SeldeTroDesc.clientType Server");
                 StandIn.Console.Execute("set EnViConnector SeldeTroDesc.port " + port);
-                for (int i = 0; i < 60 * 5 && !SeldeTroDesc.IsHubServerConnected(); i++)
-                {
-                    System.Threading.Thread.Sleep(5);
-                    Frames(1);
-                }
+                FramesUntil(SeldeTroDesc.IsHubServerConnected);
                 StandIn.Console.Execute("call SeldeTro.SeldeTroDesc.AskLaunchApp [\"CutVR.exe\", \"cutvr\"]");
-                for (int i = 0; i < 60 * 5 && errors.Count == 0; i++)
-                {
-                    System.Threading.Thread.Sleep(5);
-                    Frames(1);
-                }
+                FramesUntil(() => errors.Count > 0);
 
                 Assert.Equal(new[] { "AppNotFound: No application cutvr in the hub." }, errors);
             }
@@ -157,14 +172,10 @@ namespace Program.Tests
 
             LogIn("lea.durand", "wrong");
             Assert.False(Find(Screens + "Main").activeSelf);
-            var output = new StringWriter();
-            TextWriter console = System.Console.Out;
-            System.Console.SetOut(output);
-            LogIn("lea.durand", "trainee-pass");
-            System.Console.SetOut(console);
+            string output = Output(() => LogIn("lea.durand", "trainee-pass"));
             Assert.True(Find(Screens + "Main").activeSelf);
-            Assert.Contains(m_Platform.Url + "/editor/login", output.ToString());
-            Assert.DoesNotContain("trainee-pass", output.ToString());
+            Assert.Contains(m_Platform.Url + "/editor/login", output);
+            Assert.DoesNotContain("trainee-pass", output);
             Assert.Equal("p-1", Webservice.mLoggedUser.idPerso);
             Assert.Equal("cutvr", Webservice.mCurrentApplication.id);
             Click(Screens + "Main/LogoutButton");
@@ -192,17 +203,14 @@ namespace Program.Tests
 
             // On a machine with a comma decimal separator, as a French one.
             CultureInfo culture = CultureInfo.CurrentCulture;
-            var output = new StringWriter();
-            TextWriter console = System.Console.Out;
             CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("fr-FR");
-            System.Console.SetOut(output);
+            string output;
             try
             {
-                Click("ValidationButton", 30);
+                output = Output(() => Click("ValidationButton", 30));
             }
             finally
             {
-                System.Console.SetOut(console);
                 CultureInfo.CurrentCulture = culture;
             }
 
@@ -211,7 +219,7 @@ namespace Program.Tests
             Assert.Equal("Ordre de découpe", (string)passage["events"][0]["name"]);
             Assert.Equal("False", (string)passage["end"]["success"]);
             Assert.Equal("0.5833333", (string)passage["end"]["score"]);
-            Assert.Single(output.ToString().Split('\n'), line => line.StartsWith("[Log] End Mission request done !"));
+            Assert.Single(output.Split('\n'), line => line.StartsWith("[Log] End Mission request done !"));
             Assert.True(Find(Screens + "InGame/Results").GetComponent<Canvas>().enabled);
             Assert.Equal("2 erreurs", Screen("InGame/Results/ProcessScore/Com"));
             Assert.Equal(new[] { "GlobalScore" }, Find(Screens + "InGame/Results").GetComponentsInChildren<Text>()
@@ -223,22 +231,10 @@ namespace Program.Tests
         {
             StartOnThePlatform();
             LogIn("lea.durand", "trainee-pass");
-            var output = new StringWriter();
-            TextWriter console = System.Console.Out;
-            System.Console.SetOut(output);
-            try
-            {
-                Click(Screens + "Main/StartButton", 0);
-                Assert.Contains(m_Platform.Url + "/stats-vr/add-or-update-missions", output.ToString());
-                Webservice.hostAPI = "http://127.0.0.1:" + HttpStandIn.FreePort() + "/";
-                Frames(30);
-            }
-            finally
-            {
-                System.Console.SetOut(console);
-            }
 
-            Assert.Contains("[Error] Start Mission request Error: Request error", output.ToString());
+            Assert.Contains(m_Platform.Url + "/stats-vr/add-or-update-missions", Output(() => Click(Screens + "Main/StartButton", 0)));
+            Webservice.hostAPI = "http://127.0.0.1:" + HttpStandIn.FreePort() + "/";
+            Assert.Contains("[Error] Start Mission request Error: Request error", Output(() => Frames(30)));
             Assert.Empty(m_Platform.Passages);
         }
 
