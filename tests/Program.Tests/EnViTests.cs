@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using SeldeTro;
@@ -37,6 +38,33 @@ namespace Program.Tests
             Start(true);
             HideTheSerialScreen();
             Webservice.hostAPI = m_Platform.Url + "/";
+        }
+
+        // What the program writes on the console while the action runs.
+        static string Output(Action action)
+        {
+            var output = new StringWriter();
+            TextWriter console = System.Console.Out;
+            System.Console.SetOut(output);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                System.Console.SetOut(console);
+            }
+            return output.ToString();
+        }
+
+        // Frames that also take real time, while the hub answers on its own thread: 5 s of them at most.
+        static void FramesUntil(Func<bool> done)
+        {
+            for (int i = 0; i < 60 * 5 && !done(); i++)
+            {
+                System.Threading.Thread.Sleep(5);
+                Frames(1);
+            }
         }
 
         void LogIn(string login, string password)
@@ -83,11 +111,7 @@ namespace Program.Tests
 
             Start(true);
             Assert.False(Find("DistributionLicenceManager").activeSelf);
-            for (int i = 0; i < 60 * 5 && !Engine.QuitRequested; i++)
-            {
-                System.Threading.Thread.Sleep(5);
-                Frames(1);
-            }
+            FramesUntil(() => Engine.QuitRequested);
 
             Assert.True(Engine.QuitRequested);
             Assert.EndsWith("Not authorized by server</color>", Text("SeldeTroDesc/Canvas/Image/Text"));
@@ -115,14 +139,43 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void HubSide_WithoutACanvas_ConnectsToTheHub_AndGetsItsAnswers()
+        {
+            int port = HttpStandIn.FreePort();
+            using var hub = new HubServer(port);
+            var errors = new System.Collections.Generic.List<string>();
+            UnityEngine.Events.UnityAction<SeldeTro.LauncherSystem.ProtocolError, string> onError = (code, error) => errors.Add(code + ": " + error);
+            SeldeTroDesc.onServerSentError.AddListener(onError);
+            try
+            {
+                Start(true);
+                StandIn.Console.Execute("add EnViConnector SeldeTroDesc");
+                StandIn.Console.Execute("set EnViConnector SeldeTroDesc.clientType Server");
+                StandIn.Console.Execute("set EnViConnector SeldeTroDesc.port " + port);
+                FramesUntil(SeldeTroDesc.IsHubServerConnected);
+                StandIn.Console.Execute("call SeldeTro.SeldeTroDesc.AskLaunchApp [\"CutVR.exe\", \"cutvr\"]");
+                FramesUntil(() => errors.Count > 0);
+
+                Assert.Equal(new[] { "AppNotFound: No application cutvr in the hub." }, errors);
+            }
+            finally
+            {
+                SeldeTroDesc.onServerSentError.RemoveListener(onError);
+                SeldeTroDesc.DisconnectFromHubServer();
+            }
+        }
+
+        [Fact]
         public void Trainee_LogsInOnlyWithTheRightPassword_AndACoachGetsHisTrainees()
         {
             StartOnThePlatform();
 
             LogIn("lea.durand", "wrong");
             Assert.False(Find(Screens + "Main").activeSelf);
-            LogIn("lea.durand", "trainee-pass");
+            string output = Output(() => LogIn("lea.durand", "trainee-pass"));
             Assert.True(Find(Screens + "Main").activeSelf);
+            Assert.Contains(m_Platform.Url + "/editor/login", output);
+            Assert.DoesNotContain("trainee-pass", output);
             Assert.Equal("p-1", Webservice.mLoggedUser.idPerso);
             Assert.Equal("cutvr", Webservice.mCurrentApplication.id);
             Click(Screens + "Main/LogoutButton");
@@ -148,16 +201,41 @@ namespace Program.Tests
             Assert.Equal("Evaluation", (string)m_Platform.Passages.Values.Single()["mode"]);
             Assert.Equal("1 / 1", Screen("InGame/Remaining"));
 
-            Click("ValidationButton", 30);
+            // On a machine with a comma decimal separator, as a French one.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("fr-FR");
+            string output;
+            try
+            {
+                output = Output(() => Click("ValidationButton", 30));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
 
             var passage = m_Platform.Passages.Values.Single();
             Assert.Equal(4, passage["events"].Count());
             Assert.Equal("Ordre de découpe", (string)passage["events"][0]["name"]);
             Assert.Equal("False", (string)passage["end"]["success"]);
+            Assert.Equal("0.5833333", (string)passage["end"]["score"]);
+            Assert.Single(output.Split('\n'), line => line.StartsWith("[Log] End Mission request done !"));
             Assert.True(Find(Screens + "InGame/Results").GetComponent<Canvas>().enabled);
             Assert.Equal("2 erreurs", Screen("InGame/Results/ProcessScore/Com"));
             Assert.Equal(new[] { "GlobalScore" }, Find(Screens + "InGame/Results").GetComponentsInChildren<Text>()
                 .Where(t => t.text.EndsWith("%")).Select(t => t.transform.parent.name));
+        }
+
+        [Fact]
+        public void MissionStart_WhenThePlatformIsGoneOnceTheMissionIsAdded_ReportsTheError()
+        {
+            StartOnThePlatform();
+            LogIn("lea.durand", "trainee-pass");
+
+            Assert.Contains(m_Platform.Url + "/stats-vr/add-or-update-missions", Output(() => Click(Screens + "Main/StartButton", 0)));
+            Webservice.hostAPI = "http://127.0.0.1:" + HttpStandIn.FreePort() + "/";
+            Assert.Contains("[Error] Start Mission request Error: Request error", Output(() => Frames(30)));
+            Assert.Empty(m_Platform.Passages);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -134,7 +135,8 @@ namespace SeldeTro
             if (GetClientType() == nsClientTcp.ClientType.Server)
             {
                 launchedAppOutOfHubServer = false;
-                canvas.gameObject.SetActive(false);
+                if (canvas != null)
+                    canvas.gameObject.SetActive(false);
                 ConnectToHubServer();
             }
             //If client: show the canvas and connect tcp client to server
@@ -174,14 +176,13 @@ namespace SeldeTro
 
             if (canvasMustBeRefresh)
             {
-                if (client?.mTcpClient != null && client.mTcpClient.Connected)
+                if (canvas != null && client?.mTcpClient != null && client.mTcpClient.Connected)
                     canvas.transform.Find("Image/Text").GetComponent<Text>().text = "Waiting authorization...";
                 canvasMustBeRefresh = false;
             }
 
-            while (queue.Count > 0)
+            while (queue.TryDequeue(out QueuedEvent qe))
             {
-                QueuedEvent qe = queue.Dequeue();
                 Debug.Log("Process Queue message: " + qe.ev.ToString());
                 switch (qe.ev)
                 {
@@ -369,7 +370,7 @@ namespace SeldeTro
             client.Start();
         }
 
-        private static Queue<QueuedEvent> queue = new Queue<QueuedEvent>();
+        private static ConcurrentQueue<QueuedEvent> queue = new ConcurrentQueue<QueuedEvent>();
         public enum ProtocoleEvent
         {
             OnServerSayToHubThatAppJustStopped,
