@@ -160,7 +160,7 @@ namespace Host
         // The controllers' actions, enabled as the input action manager of the XR rig does.
         static InputAction Action(string name, string binding = null)
         {
-            var action = new InputAction(name, binding);
+            var action = new InputAction(name, binding: binding);
             action.Enable();
             return action;
         }

@@ -15,7 +15,7 @@ namespace UnityEngine.InputSystem
         float m_Value;
 
         // The binding's device is the XR controller of its usage: "<XRController>{RightHand}/gripPressed"; "/*" binds every control of it.
-        public InputAction(string name = null, string binding = null)
+        public InputAction(string name = null, InputActionType type = default, string binding = null)
         {
             this.name = name;
             if (binding == null)
@@ -80,6 +80,12 @@ namespace UnityEngine.InputSystem
         }
 
         public override string ToString() => name + (activeControl == null ? "" : " on " + activeControl.device);
+    }
+
+    // The kind of an action: the project's actions take the default.
+    public enum InputActionType
+    {
+        Value
     }
 
     public struct InputActionProperty
