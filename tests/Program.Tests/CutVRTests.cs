@@ -110,6 +110,41 @@ namespace Program.Tests
             Assert.Equal("80%", Score("KNIFE_UPKEEP#s-knife"));
         }
 
+        [Fact]
+        public void KnifeSharpenedBeforeItsFirstCut_IsBluntAfterItsMaximumOfCuts()
+        {
+            Launch("CUTVR.CHICKEN.FULLCUT", exercise => exercise.variables.Find(v => v.tag.EndsWith("NEXT_PART_HELPER")).value = "false");
+            for (int stroke = 0; stroke < 4; stroke++)
+            {
+                Contacts.Touch(Find("Knife"), Find("KnifeSharpener"));
+                Contacts.Untouch(Find("Knife"), Find("KnifeSharpener"));
+            }
+
+            foreach (string part in new[] { "Wing_Left", "Wing_Right", "Thigh_Left", "Thigh_Right", "Fillet_Left" })
+                Assert.True(Cut(part, false).isCut);
+            Assert.False(Cut("Fillet_Right", false).isCut);
+        }
+
+        [Fact]
+        public void PartInTheWrongBox_IsHighlightedOverItsMeshesAtTheEnd()
+        {
+            Launch("CUTVR.DUCK.THIGH", exercise => exercise.variables.Find(v => v.tag.EndsWith("SUPPLY")).value = "1");
+            MeatPart thigh = Part("Thigh_Left");
+            Transform mesh = new GameObject("Skin", typeof(MeshFilter), typeof(MeshRenderer)).transform;
+            mesh.SetParent(thigh.transform, false);
+            mesh.localPosition = new Vector3(0.04f, 0f, 0.02f);
+            mesh.localRotation = Quaternion.Euler(0f, 90f, 0f);
+
+            Cut(thigh);
+            Contacts.Touch(thigh.gameObject, Find(thigh.isTrashPart ? "ValidBox" : "HematomaBox"));
+            Frames(1);
+            Click("ValidationButton");
+
+            Transform highlight = thigh.transform.Find("Highlighter/FilterHolder");
+            Assert.True(Vector3.Distance(mesh.position, highlight.position) < 0.0001f);
+            Assert.True(Vector3.Distance(mesh.forward, highlight.forward) < 0.0001f);
+        }
+
         static GameObject LeftHand => Find("HandManager/LeftHand");
 
         static GameObject Disk => Find("RotationDisk");
@@ -184,7 +219,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void CutThigh_GrabbedAndReleasedOnThePlank_IsReplacedByItsPieces()
+        public void CutThigh_GrabbedAndReleasedOnThePlank_IsReplacedByItsPieces_WhichTheHandTakesAndLetsGo()
         {
             Launch("CUTVR.CHICKEN.FULLCUT", exercise => exercise.variables.Find(v => v.tag.EndsWith("NEXT_PART_HELPER")).value = "false");
             GameObject thigh = Cut("Thigh_Left").gameObject;
@@ -206,7 +241,35 @@ namespace Program.Tests
             Assert.False(thigh);
             Assert.False(Find("CutPlank/ThighGhost").activeSelf);
             Assert.NotNull(Find("ChickenThighPrecut(Clone)/Drumette"));
-            Assert.True(Find("ChickenThighPrecut(Clone)/Thigh").GetComponent<MeatPart>().isCut);
+            GameObject piece = Find("ChickenThighPrecut(Clone)/Thigh");
+            Assert.True(piece.GetComponent<MeatPart>().isCut);
+
+            // A piece, which has no arc line, is taken and let go away from the hand: its outline goes.
+            Contacts.Touch(hand, piece);
+            Controllers.Press("LeftGrab");
+            Frames(1);
+            hand.transform.position += Vector3.up;
+            Contacts.Untouch(hand, piece);
+            Controllers.Release("LeftGrab");
+            Frames(1);
+            Assert.False(piece.transform.Find("Outline").GetComponent<MeshRenderer>().enabled);
+        }
+
+        [Fact]
+        public void PartWithAKinematicBody_GrabbedAndReleased_KeepsItsMass()
+        {
+            Launch("CUTVR.CHICKEN.FULLCUT");
+            Rigidbody wing = Game.currentAnimal.Find("Wing_Left").GetComponent<Rigidbody>();
+            wing.isKinematic = true;
+            float mass = wing.mass;
+
+            Contacts.Touch(LeftHand, wing.gameObject);
+            Controllers.Press("LeftGrab");
+            Frames(1);
+            Controllers.Release("LeftGrab");
+            Frames(1);
+
+            Assert.Equal(mass, wing.mass);
         }
 
         [Fact]
@@ -239,6 +302,8 @@ namespace Program.Tests
 
             Assert.Equal(UserLaterality.Left, HandManager.instance.userLaterality);
             Assert.True(HandManager.IsKnifeHand(HandManager.GetLeftHand()));
+            Assert.Same(HandManager.GetLeftHand(), HandManager.GetCurrentKnifeHand());
+            Assert.Same(HandManager.GetRightHand(), HandManager.GetFreeHand());
             Assert.True(Find("HandManager/LeftHand/Knife").activeSelf);
             Assert.False(Find("HandManager/RightHand/Knife").activeSelf);
         }

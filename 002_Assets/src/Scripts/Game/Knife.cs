@@ -124,7 +124,7 @@ public class Knife : MonoBehaviour
 
     void ResetCutCount()
     {
-        m_NbCuts -= 1.5f;
+        m_NbCuts = Mathf.Max(0f, m_NbCuts - 1.5f);
         m_ErrorSet = false;
         m_ArcLine.showArc = false;
     }

@@ -64,9 +64,9 @@ public class Meat : GenericTellaNexObject
     protected override void OnGrab(Hand hand)
     {
         base.OnGrab(hand);
+        m_PreviousMass = m_Rigidbody.mass;
         if (!m_Rigidbody.isKinematic)
         {
-            m_PreviousMass = m_Rigidbody.mass;
             if (m_ParentMeat.isCut)
             {
                 ApplyMassMultiplier(null);

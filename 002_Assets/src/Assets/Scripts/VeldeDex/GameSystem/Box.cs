@@ -201,7 +201,10 @@ public class Box : MonoBehaviour
 			MeshFilter foundFilter = foundMesh[i];
 			MeshRenderer foundRenderer = foundFilter.GetComponent<MeshRenderer>();
 			if (foundFilter == null || foundRenderer == null || !foundRenderer.enabled || !foundRenderer.gameObject.activeInHierarchy) continue;
-			GameObject rendField = new GameObject("FilterHolder") {transform = {parent = highlight.transform}};
+			// The holder takes its source's place relative to the part, where the highlight goes at the end
+			GameObject rendField = new GameObject("FilterHolder") {transform = {parent = foundFilter.transform, localPosition = Vector3.zero, localRotation = Quaternion.identity, localScale = Vector3.one}};
+			rendField.transform.SetParent(source.transform);
+			rendField.transform.SetParent(highlight.transform, false);
 			rendField.AddComponent < MeshFilter>().sharedMesh = foundFilter.sharedMesh;
 			MeshRenderer rendFieldR = rendField.AddComponent < MeshRenderer>();
 			Material[] sharedMaterials = new Material[foundRenderer.sharedMaterials.Length];

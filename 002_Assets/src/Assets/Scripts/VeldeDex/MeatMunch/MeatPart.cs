@@ -203,8 +203,8 @@ public class MeatPart : MonoBehaviour
 
 	private void UpdateArcStatus(Meat meat, object obj)
 	{
-		// Prevent logic if assigns options are disabled, or if part is not cut (yet...)
-		if (!m_UseArcHelper || !isCut) return;
+		// Prevent logic if assigns options are disabled, if part has no arc line, or if part is not cut (yet...)
+		if (!m_UseArcHelper || !m_ArcLineHelper || !isCut) return;
 
 		if (obj as Hand)
 		{

@@ -237,12 +237,14 @@ public class HandManager : MonoBehaviour
     public void SelectLeftLaterality()
     {
         m_UserLaterality = UserLaterality.Left;
+        m_CurrentKnifeHand = m_LeftHand;
         SetCutScenarioGloves(m_RightHand, m_LeftHand);
     }
 
     public void SelectRightLaterality()
     {
         m_UserLaterality = UserLaterality.Right;
+        m_CurrentKnifeHand = m_RightHand;
         SetCutScenarioGloves(m_LeftHand, m_RightHand);
     }
 }
