@@ -273,6 +273,7 @@ public class NinjaSpawnerManager : MonoBehaviour
 			target.TargetDispose();
 			m_TargetPools[target.key].Dispose(target);
 		}
+		m_Targets.Clear();
 		m_Playing = false;
 	}
 

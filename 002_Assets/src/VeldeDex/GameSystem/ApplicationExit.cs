@@ -12,6 +12,16 @@ public class ApplicationExit : MonoBehaviour
 	private void Start()
 	{
 		action.action.Enable();
-		action.action.performed += (context) => Exit();
+		action.action.performed += OnActionPerformed;
+	}
+
+	private void OnDestroy()
+	{
+		action.action.performed -= OnActionPerformed;
+	}
+
+	private void OnActionPerformed(InputAction.CallbackContext context)
+	{
+		Exit();
 	}
 }

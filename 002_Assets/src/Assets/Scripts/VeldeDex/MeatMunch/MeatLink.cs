@@ -206,12 +206,14 @@ public class MeatLink : MonoBehaviour
 		if (heightTexture == null)
 		{
 			//make material made for height texture
-			m_TargetMeshRenderer.materials[m_MaterialIndex] = new Material(m_TargetMeshRenderer.materials[m_MaterialIndex]);
+			var materials = m_TargetMeshRenderer.sharedMaterials;
+			materials[m_MaterialIndex] = new Material(materials[m_MaterialIndex]);
+			m_TargetMeshRenderer.sharedMaterials = materials;
 
 			heightTexture = new Texture2D(__HEIGHTMAP_WIDTH_AND_HEIGHT, __HEIGHTMAP_WIDTH_AND_HEIGHT);
 			heightTexture.SetPixels(new Color[heightTexture.width * heightTexture.height]);
 			heightTexture.Apply();
-			m_TargetMeshRenderer.materials[m_MaterialIndex].SetTexture("_ParallaxMap", heightTexture);
+			materials[m_MaterialIndex].SetTexture("_ParallaxMap", heightTexture);
 		}
 
 		//mark directly as cut for debug reason
