@@ -103,6 +103,27 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void Requests_WithoutAWebRequestEndAsErrors_AndOnesStoppedBeforeTheirTurnNeverStart()
+        {
+            string url = mFiles.Url + "/notes/b.txt";
+            var done = new List<string>();
+            Net.requestCallback log = r => done.Add(r.mMethod + " " + r.mResult);
+
+            Net.cRequest stopped = Net.GET(url, null, log, null);
+            stopped.Stop();
+            Net.PUT(url, (string)null, null, log, null);
+            Net.PUT(url, "hello", null, log, null);
+            Until(() => done.Count == 3);
+            Assert.Equal(new[] { "GET Aborded", "PUT Error", "PUT Complete" }, done);
+            Assert.False(stopped.mStarted);
+
+            RequestManager.cRequest legacy = RequestManager.AddRequest(url, null);
+            legacy.Stop();
+            RequestManager.Process();
+            Assert.False(legacy.mStarted);
+        }
+
+        [Fact]
         public void Download_WholeFile_ThenACutDownloadResumesByRangeToTheSameBytes()
         {
             byte[] source = Served("blob.bin", 300000);
@@ -134,6 +155,38 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void Download_InTwoRangedChunksAppended_GivesTheSameBytes()
+        {
+            byte[] source = Served("parts.bin", 5000);
+            string url = mFiles.Url + "/parts.bin", dest = Path.Combine(mFolder, "parts.bin");
+            byte[] first = null;
+            Net.eRequestResult? second = null;
+
+            Net.DownloadPartFile(url, 0, 2000, (res, bytes, err) => first = bytes, null);
+            Until(() => first != null);
+            File.WriteAllBytes(dest, first);
+            Net.DownloadPartFile(url, dest, 2000, 3000, (res, err) => second = res, null);
+            Until(() => second != null);
+
+            Assert.Equal(Net.eRequestResult.Complete, second);
+            Assert.Equal(source, File.ReadAllBytes(dest));
+        }
+
+        [Fact]
+        public void Download_ToAPathThatCannotBeOpened_IsAnError()
+        {
+            Served("blob.bin", 3000);
+            string dest = Path.Combine(mFolder, "taken");
+            Directory.CreateDirectory(dest);
+            eRequestResult? result = null;
+
+            FileRequestManager.FileDownloadByStream(mFiles.Url + "/blob.bin", dest, false, (res, err) => result = res, null);
+            Until(() => result != null);
+
+            Assert.Equal(eRequestResult.Error, result);
+        }
+
+        [Fact]
         public void FileSize_IsReadFromTheServer()
         {
             Served("blob.bin", 4321);
@@ -143,6 +196,20 @@ namespace Program.Tests
             Until(() => size != null);
 
             Assert.Equal((true, 4321UL, true), size);
+        }
+
+        [Fact]
+        public void FileSize_QueryStoppedBeforeItEnds_IsAFailure()
+        {
+            Served("blob.bin", 4321);
+            var sizes = new List<(bool, ulong, bool)>();
+
+            Net.cRequest running = Net.GetFileSize(mFiles.Url + "/blob.bin", (ok, length, ranges) => sizes.Add((ok, length, ranges)));
+            Engine.Frame();
+            running.Stop();
+            Net.GetFileSize(mFiles.Url + "/blob.bin", (ok, length, ranges) => sizes.Add((ok, length, ranges))).Stop();
+
+            Assert.Equal(new[] { (false, 0UL, false), (false, 0UL, false) }, sizes);
         }
 
         [Fact]

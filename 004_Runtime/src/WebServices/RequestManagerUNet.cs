@@ -43,7 +43,7 @@ namespace Torbebex.Falcon.RUNTIME.WebServices
 
             protected override bool ReceiveData(byte[] data, int dataLength)
             {
-                if (data == null || data.Length < 1)
+                if (data == null || data.Length < 1 || fileStream == null)
                 {
                     return false;
                 }
@@ -428,7 +428,7 @@ namespace Torbebex.Falcon.RUNTIME.WebServices
                 int itemsStarted = 0;
                 foreach (cRequest item in mItemList)
                 {
-                    if (!item.mStarted)
+                    if (!item.mStarted && !item.canBeDeleted)
                     {
                         if (itemsStarted < itemsToStart)
                         {
@@ -507,7 +507,7 @@ namespace Torbebex.Falcon.RUNTIME.WebServices
                 null,
                 new requestCallback((r) =>
                 {
-                    if (r.IsError())
+                    if (r.IsError() || r.mResult == eRequestResult.Aborded)
                     {
                         cbResult?.Invoke(false, 0, false);
                     }
@@ -541,7 +541,7 @@ namespace Torbebex.Falcon.RUNTIME.WebServices
                 headerByte,
                 new requestCallback((r) =>
                 {
-                    if (r.IsError())
+                    if (r.IsError() || r.mResult == eRequestResult.Aborded)
                     {
                         cbResult?.Invoke(false, 0, false);
                     }
@@ -683,7 +683,7 @@ namespace Torbebex.Falcon.RUNTIME.WebServices
                     {
                         if (r.IsError())
                         {
-                            cbResult?.Invoke(r.mResult, null, r.www.error);
+                            cbResult?.Invoke(r.mResult, null, r.www?.error);
                         }
                         else
                         {
@@ -707,7 +707,7 @@ namespace Torbebex.Falcon.RUNTIME.WebServices
                  {
                      if (r.IsError())
                      {
-                         cbResult?.Invoke(r.mResult, r.www.error);
+                         cbResult?.Invoke(r.mResult, r.www?.error);
                      }
                      else
                      {
@@ -723,7 +723,7 @@ namespace Torbebex.Falcon.RUNTIME.WebServices
 
             Dictionary<string, string> headerByte = new Dictionary<string, string>();
 
-            headerByte.Add("Range", "bytes=" + start + "-" + (start + len));
+            headerByte.Add("Range", "bytes=" + start + "-" + (start + len - 1));
 
             return GET(url,
                     headerByte,
@@ -731,13 +731,13 @@ namespace Torbebex.Falcon.RUNTIME.WebServices
                     {
                         if (r.IsError())
                         {
-                            cbResult?.Invoke(r.mResult, null, r.www.error);
+                            cbResult?.Invoke(r.mResult, null, r.www?.error);
                         }
                         else
                         {
-                            Debug.Log("DownloadPartFile - receivedData len = " + r.www.downloadHandler.data.Length);
+                            Debug.Log("DownloadPartFile - receivedData len = " + r.www?.downloadHandler.data.Length);
 
-                            cbResult?.Invoke(r.mResult, r.www.downloadHandler.data, "");
+                            cbResult?.Invoke(r.mResult, r.www?.downloadHandler.data, "");
                         }
                     }),
                     cbEachFrame);
@@ -749,7 +749,7 @@ namespace Torbebex.Falcon.RUNTIME.WebServices
 
             Dictionary<string, string> headerByte = new Dictionary<string, string>();
 
-            headerByte.Add("Range", "bytes=" + start + "-" + (start + len));
+            headerByte.Add("Range", "bytes=" + start + "-" + (start + len - 1));
 
             return GETFile(url,
                 destFile,
@@ -759,12 +759,12 @@ namespace Torbebex.Falcon.RUNTIME.WebServices
                  {
                      if (r.IsError())
                      {
-                         cbResult?.Invoke(r.mResult, r.www.error);
+                         cbResult?.Invoke(r.mResult, r.www?.error);
                      }
                      else
                      {
-                         ToFileDownloadHandler toFileResult = (ToFileDownloadHandler)r.www.downloadHandler;
-                         Debug.Log("DownloadPartFile - receivedData len = " + toFileResult.GetReceivedLength());
+                         ToFileDownloadHandler toFileResult = (ToFileDownloadHandler)r.www?.downloadHandler;
+                         Debug.Log("DownloadPartFile - receivedData len = " + toFileResult?.GetReceivedLength());
 
                          cbResult?.Invoke(r.mResult, "");
                      }
@@ -945,7 +945,7 @@ namespace Torbebex.Falcon.RUNTIME.WebServices
             {
                 try
                 {
-                    www.Dispose();
+                    www?.Dispose();
                 }
                 catch (Exception e)
                 {
@@ -1025,9 +1025,9 @@ namespace Torbebex.Falcon.RUNTIME.WebServices
                     return;
                 }
 
-                if (www.isDone)
+                if (www == null || www.isDone)
                 {
-                    if (string.IsNullOrEmpty(www.error))
+                    if (www != null && string.IsNullOrEmpty(www.error))
                     {
                         if (www.responseCode == 200 || www.responseCode == 206)
                         {
@@ -1043,8 +1043,8 @@ namespace Torbebex.Falcon.RUNTIME.WebServices
                     }
                     else
                     {
-                        Debug.LogWarning("Request Response ERROR: " + www.error + " [code http: " + www.responseCode + "]" +
-                                 "\nOn URL: " + www.url);
+                        Debug.LogWarning("Request Response ERROR: " + www?.error + " [code http: " + www?.responseCode + "]" +
+                                 "\nOn URL: " + mUrl);
 
                         mResult = eRequestResult.Error;
                     }

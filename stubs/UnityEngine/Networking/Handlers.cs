@@ -32,7 +32,8 @@ namespace UnityEngine.Networking
         // The size of the pieces the request hands over.
         internal virtual int ChunkSize => 64 * 1024;
 
-        internal virtual void Receive(byte[] chunk) => ReceiveData(chunk, chunk.Length);
+        // False when the handler refuses the data: the request is then aborted, as the engine does.
+        internal virtual bool Receive(byte[] chunk) => ReceiveData(chunk, chunk.Length);
 
 #pragma warning disable CS0618
         internal void ContentLength(long length) => ReceiveContentLength((int)length);
@@ -66,14 +67,16 @@ namespace UnityEngine.Networking
 
         internal override int ChunkSize => m_Buffer.Length;
 
-        internal override void Receive(byte[] chunk)
+        internal override bool Receive(byte[] chunk)
         {
             for (int start = 0; start < chunk.Length; start += m_Buffer.Length)
             {
                 int length = Math.Min(m_Buffer.Length, chunk.Length - start);
                 Array.Copy(chunk, start, m_Buffer, 0, length);
-                ReceiveData(m_Buffer, length);
+                if (!ReceiveData(m_Buffer, length))
+                    return false;
             }
+            return true;
         }
     }
 

@@ -199,7 +199,13 @@ namespace UnityEngine.Networking
             while (m_Chunks.TryDequeue(out byte[] chunk))
             {
                 downloadedBytes += (ulong)chunk.Length;
-                downloadHandler?.Receive(chunk);
+                if (downloadHandler != null && !downloadHandler.Receive(chunk))
+                {
+                    m_Cancel.Cancel();
+                    isNetworkError = true;
+                    Finish("Data Processing Error, see Download Handler error");
+                    return;
+                }
             }
             if (!ended)
                 return;

@@ -177,7 +177,7 @@ namespace Torbebex.Falcon.RUNTIME.WebServices {
 
                     int cptStarted = 0;
                     foreach (var item in mItemList) {
-                        if (!item.mStarted && cptStarted < nbCanBeLaunched) {
+                        if (!item.mStarted && !item.canBeDeleted && cptStarted < nbCanBeLaunched) {
                             item.Start();
 
                             cptStarted++;
@@ -195,6 +195,7 @@ namespace Torbebex.Falcon.RUNTIME.WebServices {
             // Remove terminated items
             for (int i = mItemList.Count - 1; i >= 0; i--) {
                 if (mItemList[i].canBeDeleted && RemoveLastItem) {
+                    mItemList[i].www?.Dispose();
                     mItemList.RemoveAt(i);
                 }
             }
