@@ -235,6 +235,17 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void HelperFile_CopiesIntoAFolderWhoseNameHasADot()
+        {
+            string orig = Path.Combine(mFolder, "a.txt"), dest = Path.Combine(mFolder, "v1.2", "a.txt");
+            File.WriteAllText(orig, "a");
+
+            Torbebex.Falcon.RUNTIME.IO.HelperFile.Copy(orig, dest, false);
+
+            Assert.Equal("a", File.ReadAllText(dest));
+        }
+
+        [Fact]
         public void Effects_RunTheirCourseOverSimulatedTime_WithTheirEasing()
         {
             var go = new GameObject("Fx", typeof(RectTransform), typeof(Image), typeof(EffectsPro));

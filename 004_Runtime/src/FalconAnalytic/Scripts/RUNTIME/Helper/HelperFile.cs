@@ -13,7 +13,8 @@ namespace Torbebex.Falcon.RUNTIME.IO
         /// <param name="orig">Original and full file path</param>
         /// <param name="dest">Copy file destination</param>
         /// <param name="overwrite">Whether or not to overwrite a file at the destination, if it does not exist, it is created.</param>
-        public static void Copy(string orig, string dest,bool overwrite)
+        /// <returns>false if the file could not be copied</returns>
+        public static bool Copy(string orig, string dest,bool overwrite)
         {
             try
             {
@@ -21,12 +22,14 @@ namespace Torbebex.Falcon.RUNTIME.IO
                 if (File.Exists(orig))
                 {
                     File.Copy(orig, dest, overwrite);
+                    return true;
                 }
             }
             catch
             {
 
             }
+            return false;
         }
     }
     /// <summary>
@@ -40,7 +43,7 @@ namespace Torbebex.Falcon.RUNTIME.IO
         /// <param name="dir">directory</param>
         public static void CreateDirectoryIfNotExist(string dir)
         {
-            if (Path.HasExtension(dir))
+            if (File.Exists(dir))
             {
                 string filename = Path.GetFileName(dir);
                 string fullPath = Path.GetFullPath(dir);
@@ -51,7 +54,7 @@ namespace Torbebex.Falcon.RUNTIME.IO
                     Directory.CreateDirectory(dirWithoutFilename);
                 }
             }
-            else if (!Directory.Exists(dir))
+            else if (dir != string.Empty && !Directory.Exists(dir))
             {
                 Directory.CreateDirectory(dir);
             }
