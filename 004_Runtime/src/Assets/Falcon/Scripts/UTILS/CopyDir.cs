@@ -8,7 +8,7 @@ namespace Torbebex.Falcon.RUNTIME
 {
     public class CopyDir
     {
-        static public void Copy(string sourceDirectory, string targetDirectory)
+        static public bool Copy(string sourceDirectory, string targetDirectory)
         {
             try { 
                 if (Directory.Exists(sourceDirectory))
@@ -21,7 +21,9 @@ namespace Torbebex.Falcon.RUNTIME
             } catch ( System.Exception e )
             {
                 Debug.LogError("Copy error: "+e.ToString());
+                return false;
             }
+            return true;
         }
 
         static private void CopyAll(DirectoryInfo source, DirectoryInfo target)

@@ -172,6 +172,8 @@ namespace Torbebex.Falcon.RUNTIME.CacheSystem
 			areCacheItemsSaved = false;
 
 			Debug.Log("Cache.AddItem added (static): " + url + " ; local: " + localFilename);
+			itemLookedFor = url;
+			cacheItems.RemoveAll(cacheItemMatchPredicate);
 			cacheItems.Add(new CacheItem(url, url, localFilename, DateTime.Now));
 		}
 
@@ -216,7 +218,7 @@ namespace Torbebex.Falcon.RUNTIME.CacheSystem
 			if (!HasItem(url))
 			{
 				filename = System.Guid.NewGuid().ToString() + Path.GetExtension(originalFilename);
-				cacheItems.Add(new CacheItem(url, originalFilename, filename, DateTime.Now));
+				cacheItems.Add(new CacheItem(url, originalFilename, filename, DateTime.Now) { Size = bytesLength });
 			}
 			else
 			{
@@ -224,6 +226,8 @@ namespace Torbebex.Falcon.RUNTIME.CacheSystem
 				CacheItem item = cacheItems.Find(cacheItemMatchPredicate);
 				filename = item.Filename;
 				item.LastUsed = DateTime.Now;
+				settings.Size -= item.Size;
+				item.Size = bytesLength;
 			}
 
 			settings.Size += bytesLength;
@@ -280,7 +284,9 @@ namespace Torbebex.Falcon.RUNTIME.CacheSystem
 		static void RemoveLastUsedItem()
 		{
 			//Remove last used item from the cached items list
-			CacheItem item = cacheItems.Find(LastUsedItemMatchPredicate);
+			lastUsedTime = DateTime.MaxValue;
+			List<CacheItem> found = cacheItems.FindAll(LastUsedItemMatchPredicate);
+			CacheItem item = found[found.Count - 1];
 
 			//Delete the cached file from the file system
 			File.Delete(cacheFullPath + item.Filename);
