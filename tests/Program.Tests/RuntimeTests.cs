@@ -78,6 +78,64 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TaskManager_EndsItsTask_AfterACallerStopsAFinishedSubTask_OrMakesAKilledTaskAgain()
+        {
+            Player.Start();
+            var ended = new List<string>();
+            AsynchronousTaskManager.CreateMainTask("pair");
+            AsynchronousTaskManager.AddSubTask("pair", "quick", (sub, frame, elapsed, data) => AsynchronousTaskManager.eSubTaskReturn.Terminate);
+            AsynchronousTaskManager.AddSubTask("pair", "slow", (sub, frame, elapsed, data) => frame == 3 ? AsynchronousTaskManager.eSubTaskReturn.Terminate : AsynchronousTaskManager.eSubTaskReturn.ContinuToExecute);
+            AsynchronousTaskManager.StartMainTask("pair", ended.Add);
+            Player.Frames(1);
+            AsynchronousTaskManager.AskToTerminateSubTask("pair", "quick");
+            Player.Frames(4);
+            Assert.Equal(new[] { "pair" }, ended);
+
+            AsynchronousTaskManager.CreateMainTask("pair");
+            AsynchronousTaskManager.AddSubTask("pair", "long", (sub, frame, elapsed, data) => AsynchronousTaskManager.eSubTaskReturn.ContinuToExecute);
+            AsynchronousTaskManager.StartMainTask("pair", ended.Add);
+            Player.Frames(1);
+            AsynchronousTaskManager.KillMainTask("pair");
+            AsynchronousTaskManager.CreateMainTask("pair");
+            AsynchronousTaskManager.AddSubTask("pair", "again", (sub, frame, elapsed, data) => AsynchronousTaskManager.eSubTaskReturn.Terminate);
+            Player.Frames(1);
+            AsynchronousTaskManager.StartMainTask("pair", ended.Add);
+            Player.Frames(2);
+            Assert.Equal(new[] { "pair", "pair" }, ended);
+        }
+
+        [Fact]
+        public void TaskManager_GoesOnWithEveryTask_WhenASubTaskAddsToItsTaskOrKillsIt()
+        {
+            Player.Start();
+            var ended = new List<string>();
+            int ticks = 0;
+            AsynchronousTaskManager.CreateMainTask("clock");
+            AsynchronousTaskManager.AddSubTask("clock", "tick", (sub, frame, elapsed, data) => ++ticks == 3 ? AsynchronousTaskManager.eSubTaskReturn.Terminate : AsynchronousTaskManager.eSubTaskReturn.ContinuToExecute);
+            AsynchronousTaskManager.StartMainTask("clock", ended.Add);
+            AsynchronousTaskManager.CreateMainTask("grow");
+            AsynchronousTaskManager.AddSubTask("grow", "first", (sub, frame, elapsed, data) =>
+            {
+                AsynchronousTaskManager.AddSubTask("grow", "second", (sub2, frame2, elapsed2, data2) => AsynchronousTaskManager.eSubTaskReturn.Terminate);
+                return AsynchronousTaskManager.eSubTaskReturn.Terminate;
+            });
+            AsynchronousTaskManager.StartMainTask("grow", ended.Add);
+            AsynchronousTaskManager.CreateMainTask("stop");
+            AsynchronousTaskManager.AddSubTask("stop", "self", (sub, frame, elapsed, data) =>
+            {
+                AsynchronousTaskManager.KillMainTask("stop");
+                return AsynchronousTaskManager.eSubTaskReturn.Terminate;
+            });
+            AsynchronousTaskManager.AddSubTask("stop", "other", (sub, frame, elapsed, data) => { ticks += 100; return AsynchronousTaskManager.eSubTaskReturn.ContinuToExecute; });
+            AsynchronousTaskManager.StartMainTask("stop", ended.Add);
+
+            Player.Frames(4);
+            Assert.Equal(3, ticks);
+            Assert.Equal(new[] { "grow", "clock" }, ended);
+            Assert.False(AsynchronousTaskManager.MainTaskExist("stop") || AsynchronousTaskManager.MainTaskExist("grow"));
+        }
+
+        [Fact]
         public void RequestManager_RunsTheQueuedVerbsInTurn_AndCallsEachBackWithItsResultAndBody()
         {
             using var vulcan = new VulcanServer(HttpStandIn.FreePort());

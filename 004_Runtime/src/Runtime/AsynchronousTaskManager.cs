@@ -87,7 +87,7 @@ namespace Torbebex.Falcon.RUNTIME
             //To kill if from the principal program
             public void AskToTerminateSubTask(string subId)
             {
-                if (!subTasks.ContainsKey(subId))
+                if (!subTasks.ContainsKey(subId) || subTasks[subId].terminateState == cSubItem.eState.Terminate)
                 {
                     return;
                 }
@@ -116,13 +116,15 @@ namespace Torbebex.Falcon.RUNTIME
                 {
                     int subTaskProcessedCount = 0;
 
-                    foreach (var item in subTasks)
+                    foreach (var item in new List<KeyValuePair<string, cSubItem>>(subTasks))
                     {
                         if (item.Value.terminateState == cSubItem.eState.Terminate)
                             continue;
                         if (subTaskProcessedCount >= maxSubtaskSimultaneously)
                             break;
                         eSubTaskReturn ret = item.Value.Process();
+                        if (state != eItemState.Processing)
+                            return;
                         switch (ret)
                         {
                             case eSubTaskReturn.Terminate:
@@ -283,6 +285,7 @@ namespace Torbebex.Falcon.RUNTIME
                 {
                     mTaskDic[mainId].ClearAllSubTask();
                     mTaskDic[mainId].SetProcessTaskConsecutively(processTaskConsecutively);
+                    mTaskDic[mainId].state = eItemState.NotStarted;
 
                 }
                 else
