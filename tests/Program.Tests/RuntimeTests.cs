@@ -277,6 +277,26 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void CrossFade_FromHalfway_EndsAtFullInHalfItsDuration_AndAQuickEffectStoppedByHandCallsItsEnd()
+        {
+            Player.Start();
+            var go = new GameObject("Fade", typeof(MeshRenderer), typeof(EffectsPro));
+            var material = new Material(Shader.Find("CrossFade"));
+            material.SetFloat("_Power", 0.5f);
+            go.GetComponent<Renderer>().sharedMaterial = material;
+            bool ended = false;
+
+            go.GetComponent<EffectsPro>().StartEffect(eEffectType.CrossFadeAB, 1f, EffectBase.eAmortissement.Linear, null);
+            EffectBase quick = EffectsPro.QuickStartEffect("byHand", 0f, 1f, EffectBase.eAmortissement.Linear, 0f, 10f, null, null, data => ended = true);
+            Player.Frames(16);
+            Assert.Equal(0.75f, material.GetFloat("_Power"), 3);
+            quick.Terminate();
+            Assert.True(ended);
+            Player.Frames(16);
+            Assert.Equal(1f, material.GetFloat("_Power"));
+        }
+
+        [Fact]
         public void Sounds_PlayByName_AndCallBackAtTheClipsEnd()
         {
             AudioClip clip = AudioClip.Create("Bip", 44100, 1, 44100, false);

@@ -93,7 +93,7 @@ namespace Torbebex.Falcon.RUNTIME.EffectSystem
                             }
                         }
 
-                        mPreviousProgress = tr;
+                        mPreviousProgress = progress;
                     }
                     else
                     {

@@ -72,7 +72,7 @@ namespace Torbebex.Falcon.RUNTIME.EffectSystem
                             }
                         }
 
-                        mPreviousProgress = tr;
+                        mPreviousProgress = progress;
                     }
                     else
                     {

@@ -30,12 +30,12 @@ namespace Torbebex.Falcon.RUNTIME.EffectSystem
 
             if (type == eType.In)
             {
-                duration = duration * (1f - pow);
+                mDuration = duration * (1f - pow);
                 mStartValue = pow;
             }
             else
             {
-                duration = duration * pow;
+                mDuration = duration * pow;
                 mStartValue = 1f - pow;
             }
         }
@@ -54,7 +54,7 @@ namespace Torbebex.Falcon.RUNTIME.EffectSystem
 
                     if (mElapsedTime < mDuration)
                     {
-                        float tr = mElapsedTime / mDuration + mStartValue;
+                        float tr = mElapsedTime / mDuration * (1f - mStartValue) + mStartValue;
                         float smoothIn = Mathf.Sin(tr * Mathf.PI / 2f);
                         float smoothOut = 1f + Mathf.Cos(tr * Mathf.PI / 2f + Mathf.PI);
                         float smoothInOut = (1f + Mathf.Cos((tr * Mathf.PI) + Mathf.PI)) / 2;
@@ -102,7 +102,7 @@ namespace Torbebex.Falcon.RUNTIME.EffectSystem
                             }
                         }
 
-                        mPreviousProgress = tr;
+                        mPreviousProgress = progress;
                     }
                     else
                     {

@@ -129,9 +129,9 @@ namespace Torbebex.Falcon.RUNTIME.EffectSystem
         public override void Terminate(bool sendEndCallback = true)
         {
             mState = eState.Terminated;
-            if (mCallback != null & sendEndCallback)
+            if (mQuickEndCallback != null & sendEndCallback)
             {
-                mCallback(1, mElapsedTime, mPreviousProgress, eFrameType.End);
+                mQuickEndCallback(mData);
             }
         }
 
