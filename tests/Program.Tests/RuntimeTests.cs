@@ -320,6 +320,45 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void Sounds_FadeDownGradually_PlayAgainAfterTheirObjectWent_AndThe3DPoolLastsAcrossScenes()
+        {
+            Player.Start();
+            AudioClip clip = AudioClip.Create("Hum", 22050, 1, 44100, false);
+            Engine.Resources["Sounds/Hum"] = clip;
+            var speaker = new GameObject("Speaker");
+            Action<int> frames = n =>
+            {
+                for (int i = 0; i < n; i++)
+                {
+                    Player.Frames(1);
+                    AudioManager.Process();
+                }
+            };
+
+            AudioManager.CreateSound("Sounds/Hum", clip, speaker);
+            AudioManager.SetLoop("Sounds/Hum", true);
+            AudioManager.PlaySound("Sounds/Hum", false);
+            AudioManager.FadeTo("Sounds/Hum", 0f, 1f);
+            frames(30);
+            Assert.Equal(0.5f, AudioManager.GetObject("Sounds/Hum").GetComponent<AudioSource>().volume, 2);
+            UnityEngine.Object.Destroy(speaker);
+            frames(1);
+            AudioManager.PlaySound("Sounds/Hum", false);
+            Assert.True(AudioManager.isPlaying("Sounds/Hum"));
+
+            AudioManager.Init();
+            for (int scene = 0; scene < 6; scene++)
+            {
+                UnityEngine.SceneManagement.SceneManager.LoadScene("Empty");
+                Player.Frames(1);
+                for (int i = 0; i < 20; i++)
+                    AudioManager.Play3DSound("Sounds/Hum", new Vector3(i, 0, 0), 1f, 10f);
+                Assert.Equal(20, UnityEngine.Object.FindObjectsOfType<AudioSource>().Count(s => s.clip == clip && s.isPlaying && s.spatialBlend == 1));
+                Player.Frames(31);
+            }
+        }
+
+        [Fact]
         public void Localisation_ReadsItsLanguageFile_AndSwitchesLanguage()
         {
             Engine.Resources["lang"] = new TextAsset(Encoding.UTF8.GetBytes("[English]\n// greetings\nhello = Hello$world\n[French]\nhello = Bonjour\n"));

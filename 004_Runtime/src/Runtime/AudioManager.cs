@@ -62,9 +62,14 @@ namespace Torbebex.Falcon.RUNTIME
         {
             Snd snd;
             float vol;
-            foreach (DictionaryEntry pair in mSound)
+            foreach (DictionaryEntry pair in new Hashtable(mSound))
             {
                 snd = (pair.Value as Snd);
+                if (snd.mGo == null)
+                {
+                    mSound.Remove(pair.Key);
+                    continue;
+                }
 
                 AudioSource src = snd.mGo.GetComponent<AudioSource>();
 
@@ -76,7 +81,7 @@ namespace Torbebex.Falcon.RUNTIME
                             snd.mFadeVal += Time.deltaTime;
 
 
-                            vol = (snd.mFadeVal / snd.mFadeInLength) * snd.mVolume;
+                            vol = Mathf.Lerp(src.volume, snd.mVolume, Time.deltaTime / (snd.mFadeInLength - snd.mFadeVal + Time.deltaTime));
                             src.volume = vol;
                             if (snd.mFadeVal > snd.mFadeInLength)
                             {
@@ -114,7 +119,7 @@ namespace Torbebex.Falcon.RUNTIME
                 AudioSource src = snd.mGo.GetComponent<AudioSource>();
                 snd.mState = SoundState_FADEIN;
                 snd.mFadeInLength = length;
-                snd.mFadeVal = src.volume * length;
+                snd.mFadeVal = 0;
                 snd.mVolume = vol;
             }
         }
@@ -485,7 +490,10 @@ namespace Torbebex.Falcon.RUNTIME
             GameObject newGo = new GameObject("PoolObject_" + mPool.Count);
 
             if (mRoot == null)
+            {
                 mRoot = new GameObject("Root_Audio");
+                UnityEngine.Object.DontDestroyOnLoad(mRoot);
+            }
 
             newGo.transform.parent = mRoot.transform;
             AudioSource src = newGo.AddComponent<AudioSource>();
