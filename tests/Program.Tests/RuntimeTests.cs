@@ -393,6 +393,10 @@ namespace Program.Tests
             again.LoadSettingsFile();
 
             Assert.Equal("http://127.0.0.1:5000/", again.mData.serverIp);
+            Assert.Equal("http://127.0.0.1:5000/", new ConfigFile<Settings>(path).mData.serverIp);
+            string fresh = Path.Combine(mFolder, "cfg", "Fresh.cfg");
+            new ConfigFile<Settings>(fresh);
+            Assert.Contains("<serverIp>https://api.platform-c.example/</serverIp>", File.ReadAllText(fresh));
         }
     }
 }

@@ -15,6 +15,7 @@ public class ConfigFile<T>  where T : class
     public ConfigFile(string pathFile)
     {
         mPathFile = pathFile;
+        mData = Activator.CreateInstance<T>();
 
         Init();
     }
