@@ -107,6 +107,8 @@ namespace Program.Tests
             GameObject bound = UI("Bound", mCanvas, 10, 10, typeof(ExpandLikeChildsBound));
             UI("A", bound.transform, 10, 10);
             UITools.SetPosition(UI("B", bound.transform, 10, 10), 20, 5);
+            GameObject hidden = UI("Hidden", mCanvas, 10, 10, typeof(ExpandLikeChildsBound));
+            UI("C", hidden.transform, 10, 10).SetActive(false);
             GameObject fit = UI("Fit", mCanvas, 400, 100);
             GameObject picture = UI("Picture", fit.transform, 10, 10, typeof(Image), typeof(KeepRatioImage));
             picture.GetComponent<Image>().sprite = Sprite.Create(new Texture2D(200, 100), new Rect(0, 0, 200, 100), Vector2.zero, 100f, 1, SpriteMeshType.FullRect, new Vector4(0, 0, 0, 0));
@@ -128,6 +130,7 @@ namespace Program.Tests
 
             Assert.Equal(new Vector2(54, 30), UITools.GetSize(box));
             Assert.Equal(new Vector2(30, 15), UITools.GetSize(bound));
+            Assert.Equal(new Vector2(10, 10), UITools.GetSize(hidden));
             Assert.Equal(90f, row.GetComponent<LayoutElement>().minWidth);
             Assert.Equal(30f, row.GetComponent<LayoutElement>().preferredHeight);
             Assert.Equal(new Vector2(200, 100), UITools.GetSize(picture));
@@ -192,6 +195,8 @@ namespace Program.Tests
             {
                 CopyDir.Copy(Path.Combine(folder, "src"), Path.Combine(folder, "all"));
                 Assert.True(Tools.CopyDirectory(Path.Combine(folder, "src"), Path.Combine(folder, "some"), out var copied, ".meta"));
+                Assert.True(Tools.CopyDirectory(Path.Combine(folder, "src") + Path.DirectorySeparatorChar, Path.Combine(folder, "slash"), out _));
+                Assert.Equal("b", File.ReadAllText(Path.Combine(folder, "slash", "sub", "b.meta")));
                 HelperFile.Copy(Path.Combine(folder, "src", "a.txt"), Path.Combine(folder, "deep", "er", "a.txt"), false);
                 Assert.True(File.Exists(Path.Combine(folder, "all", "sub", "b.meta")) && File.Exists(Path.Combine(folder, "deep", "er", "a.txt")));
                 Assert.Equal(new[] { Path.Combine(folder, "src", "a.txt") }, copied);
@@ -207,6 +212,13 @@ namespace Program.Tests
             Assert.Equal(24, plane.GetComponent<MeshFilter>().sharedMesh.triangles.Length);
             Assert.Equal(new Vector3(-1f, 0f, -0.5f), fwToolsPlane.getCorner(plane, 0));
             Assert.Equal(new Vector3(1f, 0f, 0.5f), fwToolsPlane.getCorner(plane, 8));
+            var atlas = new Texture2D(200, 100);
+            fwToolsPlane.setUVPlane(plane, new Rect(100, 0, 100, 100), atlas);
+            Assert.Equal(new[] { new Vector2(0.5f, 0f), new Vector2(0.75f, 0.5f), new Vector2(1f, 1f) }, new[] { 0, 4, 8 }.Select(i => plane.GetComponent<MeshFilter>().mesh.uv[i]));
+            GameObject quad = fwToolsPlane.createDynamicPlane("Quad", Vector3.zero, new Vector2(2, 1), new Rect(0, 0, 1, 1), null, new Vector2(0.5f, 0.5f), eBuildUp.Vertical, Shader.Find("Unlit/Texture"));
+            fwToolsPlane.setUV2Plane(quad, new Rect(100, 0, 100, 100), atlas);
+            Assert.Equal(new Vector3(-1f, 0.5f, 0f), fwToolsPlane.getCorner(quad, 1));
+            Assert.Equal(new Vector2(0.5f, 1f), quad.GetComponent<MeshFilter>().mesh.uv2[1]);
 
             for (int i = 0; i <= 100; i++)
                 VarLogger.Log("v", i.ToString());

@@ -165,6 +165,7 @@ namespace Torbebex.Falcon.RUNTIME
         {
             Debug.Log("CopyDirectory dest path : "+DestinationPath);
             dump = new List<string>();
+            SourcePath = SourcePath.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
 
             try
             {

@@ -185,12 +185,12 @@ namespace Torbebex.Falcon.RUNTIME
         public static void setUVPlane(GameObject plane, Rect uvRect, Texture2D tex)
         {
             var mesh = plane.GetComponent("MeshFilter") as MeshFilter;
-            var uv = new Vector2[4];
+            var uv = new Vector2[mesh.mesh.vertices.Length];
             uvRect.y = tex.height - uvRect.y - uvRect.height;
 
             var posMin = new Vector2(uvRect.x / tex.width, uvRect.y / tex.height);
             var posMax = new Vector2((uvRect.x + uvRect.width) / tex.width, (uvRect.y + uvRect.height) / tex.height);
-            var stepCount = (int)(Mathf.Sqrt((float)(mesh.mesh.triangles.Length / 2)));
+            var stepCount = (int)(Mathf.Sqrt((float)(mesh.mesh.triangles.Length / 6)));
             var countStep = stepCount + 1;
             var stepX = (posMax.x - posMin.x) / stepCount;
             var stepY = (posMax.y - posMin.y) / stepCount;
@@ -231,11 +231,11 @@ namespace Torbebex.Falcon.RUNTIME
             // Bottom-left
             uv[0] = new Vector2(posMin.x, posMin.y);
             // Bottom-right
-            uv[1] = new Vector2(posMax.x, posMin.y);
+            uv[2] = new Vector2(posMax.x, posMin.y);
             // Upper-right
-            uv[2] = new Vector2(posMax.x, posMax.y);
+            uv[3] = new Vector2(posMax.x, posMax.y);
             // Upper-left
-            uv[3] = new Vector2(posMin.x, posMax.y);
+            uv[1] = new Vector2(posMin.x, posMax.y);
 
             mesh.mesh.uv2 = uv;
         }

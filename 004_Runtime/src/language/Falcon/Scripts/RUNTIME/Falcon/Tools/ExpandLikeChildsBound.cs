@@ -49,6 +49,7 @@ namespace Torbebex.Falcon.RUNTIME
                     }
                 }
             }
+            if (begin.x > end.x) return;
 
 
             Vector2 finaleSize = end - begin + new Vector2(addHorizontaly, addVerticaly);
