@@ -226,12 +226,12 @@ public class UIResizable : MonoBehaviour
             {
                 bool draw = false;
 
-                if (x < 10 || x > tex.width - 10)
+                if (x < 10 || x >= tex.width - 10)
                 {
                     if (Mathf.FloorToInt(y / 10f) % 2 == 0)
                         draw = true;
                 }
-                if (y < 10 || y > tex.height - 10)
+                if (y < 10 || y >= tex.height - 10)
                 {
                     if (Mathf.FloorToInt(x / 10f) % 2 == 0)
                         draw = true;

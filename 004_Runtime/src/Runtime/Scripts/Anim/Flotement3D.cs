@@ -20,6 +20,11 @@ namespace Torbebex.Falcon.RUNTIME
 		{
 				mElapsedTime = 0.0f;
 				mInitialPosition = transform.localPosition;
+
+				if (playOnAwake)
+				Play ();
+				else
+				Stop ();
 		}
 
 		// Update is called once per frame

@@ -21,6 +21,11 @@ namespace Torbebex.Falcon.RUNTIME
 		{
 				mElapsedTime = 0.0f;
 				mInitialScale = transform.localScale;
+
+				if (playOnAwake)
+				Play ();
+				else
+				Stop ();
 		}
 
 		// Update is called once per frame

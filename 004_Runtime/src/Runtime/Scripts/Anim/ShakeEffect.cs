@@ -33,7 +33,7 @@ namespace Torbebex.Falcon.RUNTIME
 				mRunning = false;
 			}
 
-			mElapsedTime += Time.deltaTime;
+			mElapsedTime += Time.deltaTime * internalSpeedFactor;
 		}
 
 		public void Shake ()

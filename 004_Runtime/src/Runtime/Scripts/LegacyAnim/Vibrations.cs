@@ -8,11 +8,13 @@ namespace Torbebex.Falcon.RUNTIME
 		private float mDuration = 0;
 		private float mElapsedTime = 0;
 		private int mNbCycles = 0;
+		private Vector3 mInitialPosition;
 			
 		// Use this for initialization
 		void Start ()
 		{
 				mElapsedTime = 0;
+				mInitialPosition = transform.localPosition;
 		}
 
 		// Update is called once per frame
@@ -21,7 +23,12 @@ namespace Torbebex.Falcon.RUNTIME
 			if(mElapsedTime < mDuration)
 			{
 				float t = mElapsedTime / mDuration;
-				transform.localPosition = new Vector3(Mathf.Sin(t * Mathf.PI * 2 * mNbCycles) * 60 * 0.001f, 0, 0);
+				transform.localPosition = mInitialPosition + new Vector3(Mathf.Sin(t * Mathf.PI * 2 * mNbCycles) * 60 * 0.001f, 0, 0);
+			}
+			else if (mDuration > 0)
+			{
+				transform.localPosition = mInitialPosition;
+				mDuration = 0;
 			}
 
 			mElapsedTime += Time.deltaTime;

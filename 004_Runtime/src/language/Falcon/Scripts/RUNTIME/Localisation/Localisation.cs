@@ -44,7 +44,7 @@ public static class Localisation
                 IniFileToHastable(txtFile);
             }
         }
-        if (nameFileTab.Count == 0)
+        if (LangSections.Count == 0)
         {
             Debug.LogError("ERROR Lang file not found !!!");
             return;
