@@ -78,6 +78,64 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void TaskManager_EndsItsTask_AfterACallerStopsAFinishedSubTask_OrMakesAKilledTaskAgain()
+        {
+            Player.Start();
+            var ended = new List<string>();
+            AsynchronousTaskManager.CreateMainTask("pair");
+            AsynchronousTaskManager.AddSubTask("pair", "quick", (sub, frame, elapsed, data) => AsynchronousTaskManager.eSubTaskReturn.Terminate);
+            AsynchronousTaskManager.AddSubTask("pair", "slow", (sub, frame, elapsed, data) => frame == 3 ? AsynchronousTaskManager.eSubTaskReturn.Terminate : AsynchronousTaskManager.eSubTaskReturn.ContinuToExecute);
+            AsynchronousTaskManager.StartMainTask("pair", ended.Add);
+            Player.Frames(1);
+            AsynchronousTaskManager.AskToTerminateSubTask("pair", "quick");
+            Player.Frames(4);
+            Assert.Equal(new[] { "pair" }, ended);
+
+            AsynchronousTaskManager.CreateMainTask("pair");
+            AsynchronousTaskManager.AddSubTask("pair", "long", (sub, frame, elapsed, data) => AsynchronousTaskManager.eSubTaskReturn.ContinuToExecute);
+            AsynchronousTaskManager.StartMainTask("pair", ended.Add);
+            Player.Frames(1);
+            AsynchronousTaskManager.KillMainTask("pair");
+            AsynchronousTaskManager.CreateMainTask("pair");
+            AsynchronousTaskManager.AddSubTask("pair", "again", (sub, frame, elapsed, data) => AsynchronousTaskManager.eSubTaskReturn.Terminate);
+            Player.Frames(1);
+            AsynchronousTaskManager.StartMainTask("pair", ended.Add);
+            Player.Frames(2);
+            Assert.Equal(new[] { "pair", "pair" }, ended);
+        }
+
+        [Fact]
+        public void TaskManager_GoesOnWithEveryTask_WhenASubTaskAddsToItsTaskOrKillsIt()
+        {
+            Player.Start();
+            var ended = new List<string>();
+            int ticks = 0;
+            AsynchronousTaskManager.CreateMainTask("clock");
+            AsynchronousTaskManager.AddSubTask("clock", "tick", (sub, frame, elapsed, data) => ++ticks == 3 ? AsynchronousTaskManager.eSubTaskReturn.Terminate : AsynchronousTaskManager.eSubTaskReturn.ContinuToExecute);
+            AsynchronousTaskManager.StartMainTask("clock", ended.Add);
+            AsynchronousTaskManager.CreateMainTask("grow");
+            AsynchronousTaskManager.AddSubTask("grow", "first", (sub, frame, elapsed, data) =>
+            {
+                AsynchronousTaskManager.AddSubTask("grow", "second", (sub2, frame2, elapsed2, data2) => AsynchronousTaskManager.eSubTaskReturn.Terminate);
+                return AsynchronousTaskManager.eSubTaskReturn.Terminate;
+            });
+            AsynchronousTaskManager.StartMainTask("grow", ended.Add);
+            AsynchronousTaskManager.CreateMainTask("stop");
+            AsynchronousTaskManager.AddSubTask("stop", "self", (sub, frame, elapsed, data) =>
+            {
+                AsynchronousTaskManager.KillMainTask("stop");
+                return AsynchronousTaskManager.eSubTaskReturn.Terminate;
+            });
+            AsynchronousTaskManager.AddSubTask("stop", "other", (sub, frame, elapsed, data) => { ticks += 100; return AsynchronousTaskManager.eSubTaskReturn.ContinuToExecute; });
+            AsynchronousTaskManager.StartMainTask("stop", ended.Add);
+
+            Player.Frames(4);
+            Assert.Equal(3, ticks);
+            Assert.Equal(new[] { "grow", "clock" }, ended);
+            Assert.False(AsynchronousTaskManager.MainTaskExist("stop") || AsynchronousTaskManager.MainTaskExist("grow"));
+        }
+
+        [Fact]
         public void RequestManager_RunsTheQueuedVerbsInTurn_AndCallsEachBackWithItsResultAndBody()
         {
             using var vulcan = new VulcanServer(HttpStandIn.FreePort());
@@ -297,6 +355,26 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void CrossFade_FromHalfway_EndsAtFullInHalfItsDuration_AndAQuickEffectStoppedByHandCallsItsEnd()
+        {
+            Player.Start();
+            var go = new GameObject("Fade", typeof(MeshRenderer), typeof(EffectsPro));
+            var material = new Material(Shader.Find("CrossFade"));
+            material.SetFloat("_Power", 0.5f);
+            go.GetComponent<Renderer>().sharedMaterial = material;
+            bool ended = false;
+
+            go.GetComponent<EffectsPro>().StartEffect(eEffectType.CrossFadeAB, 1f, EffectBase.eAmortissement.Linear, null);
+            EffectBase quick = EffectsPro.QuickStartEffect("byHand", 0f, 1f, EffectBase.eAmortissement.Linear, 0f, 10f, null, null, data => ended = true);
+            Player.Frames(16);
+            Assert.Equal(0.75f, material.GetFloat("_Power"), 3);
+            quick.Terminate();
+            Assert.True(ended);
+            Player.Frames(16);
+            Assert.Equal(1f, material.GetFloat("_Power"));
+        }
+
+        [Fact]
         public void Sounds_PlayByName_AndCallBackAtTheClipsEnd()
         {
             AudioClip clip = AudioClip.Create("Bip", 44100, 1, 44100, false);
@@ -317,6 +395,45 @@ namespace Program.Tests
             Player.Frames(5);
             Assert.False(AudioManager.isPlaying("Sounds/Bip") || SoundsManager.IsPLaying(SoundsManager.eSound.Clochette_2D));
             Assert.Equal("Clochette_2D", ended);
+        }
+
+        [Fact]
+        public void Sounds_FadeDownGradually_PlayAgainAfterTheirObjectWent_AndThe3DPoolLastsAcrossScenes()
+        {
+            Player.Start();
+            AudioClip clip = AudioClip.Create("Hum", 22050, 1, 44100, false);
+            Engine.Resources["Sounds/Hum"] = clip;
+            var speaker = new GameObject("Speaker");
+            Action<int> frames = n =>
+            {
+                for (int i = 0; i < n; i++)
+                {
+                    Player.Frames(1);
+                    AudioManager.Process();
+                }
+            };
+
+            AudioManager.CreateSound("Sounds/Hum", clip, speaker);
+            AudioManager.SetLoop("Sounds/Hum", true);
+            AudioManager.PlaySound("Sounds/Hum", false);
+            AudioManager.FadeTo("Sounds/Hum", 0f, 1f);
+            frames(30);
+            Assert.Equal(0.5f, AudioManager.GetObject("Sounds/Hum").GetComponent<AudioSource>().volume, 2);
+            UnityEngine.Object.Destroy(speaker);
+            frames(1);
+            AudioManager.PlaySound("Sounds/Hum", false);
+            Assert.True(AudioManager.isPlaying("Sounds/Hum"));
+
+            AudioManager.Init();
+            for (int scene = 0; scene < 6; scene++)
+            {
+                UnityEngine.SceneManagement.SceneManager.LoadScene("Empty");
+                Player.Frames(1);
+                for (int i = 0; i < 20; i++)
+                    AudioManager.Play3DSound("Sounds/Hum", new Vector3(i, 0, 0), 1f, 10f);
+                Assert.Equal(20, UnityEngine.Object.FindObjectsOfType<AudioSource>().Count(s => s.clip == clip && s.isPlaying && s.spatialBlend == 1));
+                Player.Frames(31);
+            }
         }
 
         [Fact]
@@ -354,6 +471,10 @@ namespace Program.Tests
             again.LoadSettingsFile();
 
             Assert.Equal("http://127.0.0.1:5000/", again.mData.serverIp);
+            Assert.Equal("http://127.0.0.1:5000/", new ConfigFile<Settings>(path).mData.serverIp);
+            string fresh = Path.Combine(mFolder, "cfg", "Fresh.cfg");
+            new ConfigFile<Settings>(fresh);
+            Assert.Contains("<serverIp>https://api.platform-c.example/</serverIp>", File.ReadAllText(fresh));
         }
     }
 }
