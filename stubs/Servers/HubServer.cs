@@ -3,13 +3,11 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Threading;
+using System.Threading.Tasks;
 
 namespace Servers
 {
     // One message a line: its kind, then its fields, separated by '|' and escaped, as the launcher client writes them.
-    // It accepts and serves on threads of its own, as the launcher client reads on its own: on the thread pool, busy in a
-    // test host, an answer could wait a second or more for a new pool thread, and the client could be gone by then.
     public class HubServer : IDisposable
     {
         readonly TcpListener m_Listener;
@@ -18,23 +16,23 @@ namespace Servers
         {
             m_Listener = new TcpListener(IPAddress.Loopback, port);
             m_Listener.Start();
-            new Thread(Accept) { IsBackground = true }.Start();
+            Task.Run(Accept);
         }
 
-        void Accept()
+        async Task Accept()
         {
             while (true)
             {
                 TcpClient client;
                 try
                 {
-                    client = m_Listener.AcceptTcpClient();
+                    client = await m_Listener.AcceptTcpClientAsync();
                 }
                 catch (Exception)
                 {
                     return;
                 }
-                new Thread(() => Serve(client)) { IsBackground = true }.Start();
+                _ = Task.Run(() => Serve(client));
             }
         }
 

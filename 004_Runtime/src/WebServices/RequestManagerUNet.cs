@@ -735,9 +735,9 @@ namespace Torbebex.Falcon.RUNTIME.WebServices
                         }
                         else
                         {
-                            Debug.Log("DownloadPartFile - receivedData len = " + r.www?.downloadHandler.data.Length);
+                            Debug.Log("DownloadPartFile - receivedData len = " + r.www.downloadHandler.data.Length);
 
-                            cbResult?.Invoke(r.mResult, r.www?.downloadHandler.data, "");
+                            cbResult?.Invoke(r.mResult, r.www.downloadHandler.data, "");
                         }
                     }),
                     cbEachFrame);
@@ -763,8 +763,8 @@ namespace Torbebex.Falcon.RUNTIME.WebServices
                      }
                      else
                      {
-                         ToFileDownloadHandler toFileResult = (ToFileDownloadHandler)r.www?.downloadHandler;
-                         Debug.Log("DownloadPartFile - receivedData len = " + toFileResult?.GetReceivedLength());
+                         ToFileDownloadHandler toFileResult = (ToFileDownloadHandler)r.www.downloadHandler;
+                         Debug.Log("DownloadPartFile - receivedData len = " + toFileResult.GetReceivedLength());
 
                          cbResult?.Invoke(r.mResult, "");
                      }
