@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading;
 using StandIn;
 using UnityEngine;
 using UnityEngine.UI;
@@ -15,6 +17,12 @@ namespace Program.Tests
     // Starts the program as the Host does and plays it: frames, clicks, texts.
     public static class Player
     {
+        // The tests play the frames on a thread of the pool, which waits there for the requests and the stand-ins' answers;
+        // these go on on other threads of the pool, which starts with as many as the machine has cores and adds one only
+        // after a while: an answer could come a second late. The Host plays the frames on its own main thread.
+        [ModuleInitializer]
+        internal static void EnoughPoolThreads() => ThreadPool.SetMinThreads(16, 16);
+
         // A new start: what the last one kept across scenes goes, as a new process would not have it.
         public static void Start(bool envi = false)
         {
